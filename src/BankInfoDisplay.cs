@@ -1,0 +1,26 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+
+public class BankInfoDisplay : MonoBehaviour
+{
+    public TextMeshProUGUI header;
+    public TextMeshProUGUI subheader;
+
+    public TextMeshProUGUI goldValue;
+
+    /// <summary>
+    /// Negative balances show in red as their absolute value, so -250 appears as a red "250".
+    /// </summary>
+    public void Init(string _header, string _subheader, int goldAmount)
+    {
+        header.text = _header;
+        subheader.text = _subheader;
+        // The colour is set only when the amount is negative and is never reset, so a pooled
+        // instance keeps red after a negative value.
+        if (goldAmount < 0) {
+            goldValue.color = new Color32(192, 0, 0, 255);
+        }
+        goldValue.text = Mathf.Abs(goldAmount).ToString();
+    }
+}

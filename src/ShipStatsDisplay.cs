@@ -1,0 +1,82 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Fills stat labels for one ship, coloured against another; a null comparison shows plain values
+/// with no bracketed old values.
+/// </summary>
+public class ShipStatsDisplay : MonoBehaviour
+{
+    public TextMeshProUGUI shipSize;
+    public TextMeshProUGUI maxShipFuel;
+    public TextMeshProUGUI fuelConsumption;
+    public TextMeshProUGUI storageSize;
+    public TextMeshProUGUI necessaryCrewSize;
+    public TextMeshProUGUI maxCrewSize;
+    public TextMeshProUGUI maxUpgradeSlots;
+    public TextMeshProUGUI maxSpeed;
+    public TextMeshProUGUI goldCost;
+
+    /// <summary>
+    /// Rounds to two decimals, e.g. 1.2345 becomes 1.23.
+    /// </summary>
+    private float formatFuel(float fuel)
+    {
+        return Mathf.Round(fuel * 100f) / 100f;
+    }
+
+    public void Set(ShipData original, ShipData comparedWith, int adjustedPrice = -1)
+    {
+        bool firstTime = false;
+        if (comparedWith == null)
+        {
+            firstTime = true;
+            comparedWith = original;
+        }
+
+        this.shipSize.text = TranslationHandler.Translate(ShipData.ShipTypeToSizeString(original.shipType));
+        this.maxShipFuel.text = string.Format(TranslationHandler.Translate("ship_max_fuel"), (object) this.addComparisonColor(Mathf.RoundToInt(comparedWith.maxFuel), Mathf.RoundToInt(original.maxFuel), Mathf.Round(original.maxFuel).ToString()));
+        // Arguments are swapped compared with the other stats because lower consumption is better,
+        // so a drop shows green.
+        this.fuelConsumption.text = string.Format(TranslationHandler.Translate("ship_fuel_per_second"), (object) this.addComparisonColor(Mathf.RoundToInt(original.getBaseConsumptionPerSecond()), Mathf.RoundToInt(comparedWith.getBaseConsumptionPerSecond()), this.formatFuel(original.getBaseConsumptionPerSecond()).ToString()));
+        this.storageSize.text = string.Format(TranslationHandler.Translate("ship_storage_size"), (object) this.addComparisonColor(comparedWith.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity.ToString()));
+        this.necessaryCrewSize.text = string.Format(TranslationHandler.Translate("ship_necessary_people_size"), (object) this.addComparisonColor(comparedWith.optimalCrew, original.optimalCrew, original.optimalCrew.ToString()));
+        this.maxCrewSize.text = string.Format(TranslationHandler.Translate("ship_max_people_size"), (object) this.addComparisonColor(comparedWith.maxCrew, original.maxCrew, original.maxCrew.ToString()));
+        this.maxUpgradeSlots.text = string.Format(TranslationHandler.Translate("ship_max_module_slots"), (object) this.addComparisonColor(comparedWith.addonSlotAmount, original.addonSlotAmount, original.addonSlotAmount.ToString()));
+        this.maxSpeed.text = string.Format(TranslationHandler.Translate("ship_max_speed"), (object) this.addComparisonColor(Mathf.RoundToInt(comparedWith.shipSpeed), Mathf.RoundToInt(original.shipSpeed), Mathf.RoundToInt(original.shipSpeed).ToString()));
+        if (adjustedPrice == -1)
+        {
+            this.goldCost.text = original.shipPrice.ToString();
+        }
+        else
+        {
+            // Discount in whole percent, e.g. 850 against 1000 gives 15; a price of 0 would divide
+            // by zero.
+            int num = Mathf.RoundToInt(100f - (float)adjustedPrice / (float)original.shipPrice * 100f);
+            if (num == 0)
+                this.goldCost.text = string.Format(TranslationHandler.Translate("price_normal"), (object) adjustedPrice);
+            else
+                this.goldCost.text = string.Format(TranslationHandler.Translate("price_x_off"), (object) adjustedPrice, (object) num);
+        }
+        // Old values are appended in brackets only when a real comparison ship was passed.
+        if (firstTime)
+            return;
+        this.maxShipFuel.text = this.maxShipFuel.text + " (" + this.formatFuel(comparedWith.maxFuel) + ")";
+        this.fuelConsumption.text = this.fuelConsumption.text + " (" + this.formatFuel(comparedWith.getBaseConsumptionPerSecond()) + ")";
+        this.storageSize.text = this.storageSize.text + " (" + comparedWith.mainShipContainer.storageCapacity + ")";
+        this.necessaryCrewSize.text = this.necessaryCrewSize.text + " (" + comparedWith.optimalCrew.ToString() + ")";
+        this.maxCrewSize.text = this.maxCrewSize.text + " (" + comparedWith.maxCrew.ToString() + ")";
+        this.maxUpgradeSlots.text = this.maxUpgradeSlots.text + " (" + comparedWith.addonSlotAmount.ToString() + ")";
+        this.maxSpeed.text = this.maxSpeed.text + " (" + Mathf.RoundToInt(comparedWith.shipSpeed).ToString() + ")";
+    }
+
+    /// <summary>
+    /// Red when the new value is lower, green when higher, unchanged text when equal.
+    /// </summary>
+    private string addComparisonColor(int oldStatValue, int newStatValue, string str)
+    {
+        if (oldStatValue > newStatValue)
+            return "<color=#c1354b>" + str + "</color>";
+        return newStatValue > oldStatValue ? "<color=#298757>" + str + "</color>" : str;
+    }
+}

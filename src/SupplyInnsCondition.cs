@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Win when enough visited inns reach trust rating 4.
+/// </summary>
+public class SupplyInnsCondition : Wincondition
+{
+    public const string SUPPLY_INNS_KEY = "INNS_SUPPLIED";
+    
+    public SupplyInnsCondition(int targetAmount, bool _revealed) : base(ConditionType.SUPPLY_INNS, targetAmount, _revealed)
+    {
+    }
+
+    /// <summary>
+    /// Until as many inns are visited as the target, it shows the visit count rather than the
+    /// supply progress.
+    /// </summary>
+    public override string getProgress(GameSession session)
+    {
+        List<IslandMapStruct> focusedInns = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        
+        if (focusedInns.Count > 0)
+        {
+            if (this.triggered)
+                return TranslationHandler.Translate("inn_progress_done");
+            
+            int visitedInns = 0;
+            
+            for (int i = 0; i < focusedInns.Count; i++)
+            {
+                if (focusedInns[i].visited)
+                {
+                    visitedInns++;
+                }
+            }
+
+            if (visitedInns >= targetProgress)
+            {
+                return String.Format(TranslationHandler.Translate("inn_progress"), progress, targetProgress);    
+            }
+            else
+            {
+                return String.Format(TranslationHandler.Translate("find_inns_island_progress"), visitedInns, targetProgress);    
+            }
+        }
+        
+        return "Not found";
+    }
+
+    /// <summary>
+    /// Recounts from scratch, so progress can go down as well as up. Only visited inns with trust
+    /// exactly 4 count.
+    /// </summary>
+    public void RefreshProgress(GameSession session)
+    {
+        List<IslandMapStruct> focusedInns = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        if (focusedInns.Count > 0)
+        {
+            int goodPrayerInns = 0;
+
+            for (int i = 0; i < focusedInns.Count; i++)
+            {
+                if (focusedInns[i].visited)
+                {
+                    // Assumes every island listed by getIslandsWithBuilding has an inn tile of
+                    // type InnTileStruct.
+                    InnTileStruct innTileStruct = focusedInns[i].GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
+                    if (innTileStruct.trustRating == 4)
+                        goodPrayerInns++;
+                }
+            }
+            
+            SetProgress(goodPrayerInns);
+        }
+    }
+    /// <summary>
+    /// Unlike the base class, any island with an inn counts, not just one target island.
+    /// </summary>
+    public override bool IsGoalIsland(GameSession session, IslandMapStruct its, bool trueIfRevealed)
+    {
+        if (trueIfRevealed)
+        {
+            return revealed && its.HasTile("ixnenex_inn");    
+        }
+        return its.HasTile("ixnenex_inn");
+    }
+}
