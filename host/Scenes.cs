@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start's scene table (the scenes themselves are not written): per scene, the component types at its root
+/// and the Inspector element counts a job's code needs. Loading a scene builds it from here.
+/// </summary>
+public static class Scenes
+{
+    /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
+    /// Names not (yet) in the Game assembly are skipped.</summary>
+    static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
+    {
+        ["LoadingScene"] = new string[] { },
+        ["MainMenuScene"] = new string[] { },
+        ["NavigationScene"] = new string[] { },
+        ["MapScene"] = new string[] { },
+    };
+
+    /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
+    static readonly Dictionary<string, Dictionary<string, int>> counts = new Dictionary<string, Dictionary<string, int>>
+    {
+        ["LoadingScene"] = new Dictionary<string, int>(),
+        ["MainMenuScene"] = new Dictionary<string, int>(),
+        ["NavigationScene"] = new Dictionary<string, int>(),
+        ["MapScene"] = new Dictionary<string, int>(),
+    };
+
+    static readonly Assembly game = Assembly.Load("Game");
+    static bool installed;
+
+    /// <summary>Builds each scene the engine loads from now on.</summary>
+    public static void Install()
+    {
+        if (!installed)
+        {
+            installed = true;
+            SceneManager.sceneLoaded += (scene, mode) => Build(scene.name);
+        }
+    }
+
+    /// <summary>For tests: a fresh engine with that scene loaded and one frame run.</summary>
+    public static void Load(string scene)
+    {
+        Install();
+        EngineLoop.Reset();
+        SceneManager.LoadScene(scene);
+        EngineLoop.Step();
+    }
+
+    /// <summary>Creates the scene's root objects inactive, then activates them all, so that the Inspector wiring
+    /// finds every root before any Awake.</summary>
+    static void Build(string scene)
+    {
+        EngineLoop.InspectorCounts.Clear();
+        if (counts.TryGetValue(scene, out Dictionary<string, int> sceneCounts))
+        {
+            foreach (KeyValuePair<string, int> pair in sceneCounts)
+            {
+                EngineLoop.InspectorCounts[pair.Key] = pair.Value;
+            }
+        }
+        var created = new List<GameObject>();
+        foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
+        {
+            Type type = game.GetType(name);
+            if (type == null)
+            {
+                continue;
+            }
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.AddComponent(type);
+            created.Add(go);
+        }
+        foreach (GameObject go in created)
+        {
+            go.SetActive(true);
+        }
+    }
+}

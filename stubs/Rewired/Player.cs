@@ -1,0 +1,38 @@
+// Stand-in for Rewired.Player (Rewired input): an action is down only in the frame the start pressed it
+// (EngineLoop.Press with the action's name); an axis reads 1 while its action is pressed, else 0.
+using UnityEngine;
+
+namespace Rewired
+{
+    public class Player
+    {
+        public sealed class ControllerHelper
+        {
+            public Keyboard Keyboard { get; } = new Keyboard();
+            public Mouse Mouse { get; } = new Mouse();
+        }
+
+        public ControllerHelper controllers { get; } = new ControllerHelper();
+
+        public bool GetButton(string actionName)
+        {
+            return EngineLoop.IsPressed(actionName);
+        }
+
+        public bool GetButtonDown(string actionName)
+        {
+            return EngineLoop.IsPressed(actionName);
+        }
+
+        /// <summary>True in the frame after the press.</summary>
+        public bool GetButtonUp(string actionName)
+        {
+            return EngineLoop.IsReleased(actionName);
+        }
+
+        public float GetAxis(string actionName)
+        {
+            return EngineLoop.IsPressed(actionName) ? 1f : 0f;
+        }
+    }
+}
