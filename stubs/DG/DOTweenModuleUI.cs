@@ -31,6 +31,11 @@ namespace DG.Tweening
             return t;
         }
 
+        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Image target, Color endValue, float duration)
+        {
+            return DOTween.To(ColorPlugin.instance, () => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+        }
+
         /// <summary>Fades the image's alpha only; its colour is left as it is.</summary>
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Image target, float endValue, float duration)
         {

@@ -1,0 +1,134 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Job 45: the visual helpers move, fade, scale, count or follow as their Update says, under the frame loop.</summary>
+public class VisualHelperTests
+{
+    public VisualHelperTests()
+    {
+        EngineLoop.Reset();
+    }
+
+    static T Create<T>() where T : Component
+    {
+        return new GameObject(typeof(T).Name).AddComponent<T>();
+    }
+
+    [Fact]
+    public void PulsersFollowTheSineOfTime()
+    {
+        AlphaChanger alpha = Create<AlphaChanger>();
+        alpha.alphaMin = 0.2f;
+        alpha.alphaDiff = 0.5f;
+        AutoScaler scaler = Create<AutoScaler>();
+        scaler.scaleMin = 1f;
+        scaler.scaleDiff = 1f;
+        Image shared = new GameObject("image").AddComponent<Image>();
+        Material sharedMaterial = shared.material;
+        GameObject strengthObject = new GameObject("strength");
+        strengthObject.SetActive(false);
+        ColorStrengthChanger strength = strengthObject.AddComponent<ColorStrengthChanger>();
+        strength.target = shared;
+        strengthObject.SetActive(true);
+
+        EngineLoop.Run(15);
+
+        float t = 15 * EngineLoop.FrameStep;
+        Assert.Equal(0.2f + Mathf.Abs(Mathf.Sin(t)) * 0.5f, alpha.target.color.a, 3);
+        Assert.Equal(1f + Mathf.Abs(Mathf.Sin(t)), scaler.transform.localScale.x, 3);
+        // The pulse works on its own copy of the material.
+        Assert.NotSame(sharedMaterial, shared.material);
+    }
+
+    [Fact]
+    public void ScalePingGrowsThenReturnsToBase()
+    {
+        ScalePing ping = Create<ScalePing>();
+        ping.Ping(0.25f, 2f);
+        EngineLoop.Step();
+        Assert.True(ping.transform.localScale.x > 1.5f);
+        EngineLoop.Run(10);
+        Assert.Equal(Vector3.one, ping.transform.localScale);
+    }
+
+    [Fact]
+    public void AnimatedTextCountsUpToTheTargetThenCallsBack()
+    {
+        AnimatedTextIncrease counter = Create<AnimatedTextIncrease>();
+        bool done = false;
+        counter.SetPrefix("x{0}", false);
+        counter.SetValue(10, () => done = true);
+        counter.AddValue(90);
+        EngineLoop.Step();
+        int shown = int.Parse(counter.text.text.Substring(1));
+        Assert.InRange(shown, 11, 99);
+        EngineLoop.Run(10);
+        Assert.Equal("x100", counter.text.text);
+        Assert.True(done);
+    }
+
+    [Fact]
+    public void FollowerAndPointerTrackTheirTarget()
+    {
+        GameObject target = new GameObject("target");
+        target.transform.position = new Vector3(0, 1000, 0);
+        ObjectFollower follower = Create<ObjectFollower>();
+        follower.Init(target);
+        ObjectivePointer pointer = Create<ObjectivePointer>();
+        pointer.Init(target, false, 1f);
+
+        EngineLoop.Step();
+        Assert.Equal(target.transform.position, follower.transform.position);
+        Assert.Equal(1f, pointer.transform.localScale.x, 3);
+        Assert.Equal(0f, pointer.transform.rotation.z, 3);
+
+        target.transform.position = new Vector3(0, 150, 0);
+        EngineLoop.Step();
+        Assert.Equal(0f, pointer.transform.localScale.x, 3);
+        Assert.False(pointer.returnHint.activeSelf);
+    }
+
+    [Fact]
+    public void SelectorPlacesArrowsOutsideTheWidth()
+    {
+        Selector selector = Create<Selector>();
+        selector.Adjust(200, new GameObject("element"));
+        Assert.Equal(-148f, selector.leftArrow.localPosition.x);
+        Assert.Equal(148f, selector.rightArrow.localPosition.x);
+    }
+
+    [Fact]
+    public void CloudDriftsLeft()
+    {
+        SlowMovingCloud cloud = Create<SlowMovingCloud>();
+        cloud.speed = 30;
+        EngineLoop.Run(30);
+        Assert.Equal(-30f, cloud.transform.position.x, 2);
+    }
+
+    [Fact]
+    public void SpiralMovesAlongACurveAndCompletes()
+    {
+        Transform target = new GameObject("spiral").transform;
+        bool completed = false;
+        target.DOSpiral(1f, null, SpiralMode.Expand, 1, 10).OnComplete(() => completed = true);
+
+        EngineLoop.Run(5);
+        Vector3 a = target.localPosition;
+        EngineLoop.Run(5);
+        Vector3 b = target.localPosition;
+        EngineLoop.Run(5);
+        Vector3 c = target.localPosition;
+        EngineLoop.Run(30);
+
+        Assert.NotEqual(Vector3.zero, a);
+        // Three points of a spiral are not on one line.
+        Vector3 ab = b - a;
+        Vector3 bc = c - b;
+        Assert.True(Mathf.Abs(ab.x * bc.y - ab.y * bc.x) > 1e-6f);
+        Assert.True(completed);
+    }
+}
