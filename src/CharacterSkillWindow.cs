@@ -1,4 +1,4 @@
-using ObserverEngine;
+using static ObserverEngine;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -48,7 +48,7 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener {
 	private void Awake() {
 		// Registered in Awake rather than Show, so the text updates whenever the object is awake,
 		// not only after it is opened.
-		SingletonTemplate<ObserverEngine.ObserverEngine>.instance.AddListener("EXP_GAINED", this);
+		SingletonTemplate<ObserverEngine>.instance.AddListener("EXP_GAINED", this);
 	}
 
 	private void Update() {

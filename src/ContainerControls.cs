@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
 
-using Util = Debugging.Util;
 using DG.Tweening;
 using UnityEngine.TextCore;
 using static ResourceHolder;
