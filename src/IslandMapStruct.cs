@@ -19,7 +19,7 @@ public class IslandMapStruct
     {
         None, Market, City, Forest, LumberCamp, GemMine, StoneMine, Giants, Lake,
         IronMine, HugeFish, Apples, Sand, Bank, Carrot, GiantHands, TradeHub,
-        Wheat, Tea, Spices, Mansion, Wisemen, HiddenTreasure, Shipwreck, Botanical
+        Wheat, Tea, Spices, Mansion, Wisemen, HiddenTreasure, Shipwreck, Botanical, MagicIsland, GooseMafiaArea
     }
 
     public enum Ownership { Purchasable, ByPlayer, ByAiNonPurchasable, ByAiPurchasable }

@@ -1207,7 +1207,7 @@ public static class MapGenerator
                     if (currentMap.capitalIsland == island && !postFixedTilesForTile.Contains("ixnenex_shipshop"))
                     {
                         islandTiles.Add(new ShipVendorTileStruct("ixnenex_shipshop", 0, island.islandId,
-                            new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.STARTER), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY) }));
+                            new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.STARTER), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY) }, false));
                     }
                 }
 

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+/// <summary>
+/// Costs and how they are paid. A cost record is either an item taken from a container or a
+/// purse value ("guild_ticket" for guild tickets, any other id for gold) taken from a
+/// ResourceHolder.
+/// </summary>
+public class ResourceCostHint : MonoBehaviour
+{
+    public class ResourceCostRecord
+    {
+        public enum resType
+        {
+            item,
+            resource,
+            global,
+        }
+
+        public int amount;
+        public resType rType;
+        public string id;
+
+        public ResourceCostRecord(int _amount, resType _rType, string _id)
+        {
+            amount = _amount;
+            rType = _rType;
+            id = _id;
+        }
+
+        public ResourceHolder.RESOURCE_TYPE GetPurseType()
+        {
+            return id == "guild_ticket" ? ResourceHolder.RESOURCE_TYPE.GUILD_TICKET : ResourceHolder.RESOURCE_TYPE.GOLD;
+        }
+    }
+
+    public static bool CanAfford(ResourceCostRecord[] costs, ResourceHolder holder, ResourceContainer container)
+    {
+        foreach (ResourceCostRecord cost in costs)
+        {
+            int owned = cost.rType == ResourceCostRecord.resType.item
+                ? container.CountAmount(cost.id)
+                : holder.GetValue(cost.GetPurseType());
+            if (owned < cost.amount)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Takes every cost; check CanAfford first.
+    /// </summary>
+    public static void Purchase(ResourceCostRecord[] costs, ResourceHolder holder, ResourceContainer container)
+    {
+        foreach (ResourceCostRecord cost in costs)
+        {
+            if (cost.rType == ResourceCostRecord.resType.item)
+            {
+                container.RemoveItem(cost.id, cost.amount);
+            }
+            else
+            {
+                holder.ChangeResourceBy(cost.GetPurseType(), -cost.amount);
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.IO;
+
+/// <summary>
+/// The player's purse: gold and guild tickets. Each change is announced on the "resources" channel
+/// as a "resource" message: data 0 is the type, 1 the change and 2 the new value.
+/// </summary>
+public class ResourceHolder
+{
+    public const string RESOURCES_CHANNEL = "resources";
+    public const string RESOURCE_CHANGED_KEY = "resource";
+
+    public enum RESOURCE_TYPE
+    {
+        GOLD,
+        GUILD_TICKET,
+    }
+
+    private int gold;
+    private int guildTickets;
+
+    public ResourceHolder(int _gold)
+    {
+        gold = _gold;
+    }
+
+    public ResourceHolder(BinaryReader reader, int saveVer)
+    {
+        gold = reader.ReadInt32();
+        guildTickets = reader.ReadInt32();
+    }
+
+    public void Save(BinaryWriter writer)
+    {
+        writer.Write(gold);
+        writer.Write(guildTickets);
+    }
+
+    public int GetValue(RESOURCE_TYPE type)
+    {
+        return type == RESOURCE_TYPE.GOLD ? gold : guildTickets;
+    }
+
+    public bool HasMoney(double amount)
+    {
+        return gold >= amount;
+    }
+
+    public void ChangeMoneyBy(int amount)
+    {
+        ChangeResourceBy(RESOURCE_TYPE.GOLD, amount);
+    }
+
+    /// <summary>
+    /// Adds amount (negative to spend).
+    /// </summary>
+    public void ChangeResourceBy(RESOURCE_TYPE type, int amount)
+    {
+        if (type == RESOURCE_TYPE.GOLD)
+        {
+            gold += amount;
+        }
+        else
+        {
+            guildTickets += amount;
+        }
+        ObserverEngine.ObserverMessage message = new ObserverEngine.ObserverMessage(RESOURCE_CHANGED_KEY);
+        message.data[0] = type;
+        message.data[1] = amount;
+        message.data[2] = GetValue(type);
+        SingletonTemplate<ObserverEngine>.instance.SendGameMessage(RESOURCES_CHANNEL, message);
+    }
+}
