@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Puts each test on a fresh engine and a wiped profile in a save folder of the test run's own, and starts a game
+/// the way ModeSetupMenu.StartGame does.
+/// </summary>
+public static class TestWorld
+{
+    public static Profile Fresh()
+    {
+        EngineLoop.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
+        Profile profile = Profile.getInstance();
+        profile.Reset();
+        return profile;
+    }
+
+    public static GameSession NewGame(Wincondition condition, int size = 8)
+    {
+        Profile profile = Fresh();
+        profile.PrepareNewSession(0, true, new GameSession.SessionSettings(ShipData.SHIP_TYPE.STARTER, 150, true));
+        profile.activeSession.AssignMap(MapGenerator.Generate(size, size, new GameMap.MapSettings { wincondition = condition }));
+        profile.activeSession.gameStarted = true;
+        return profile.activeSession;
+    }
+}
