@@ -131,4 +131,57 @@ public class VisualHelperTests
         Assert.True(Mathf.Abs(ab.x * bc.y - ab.y * bc.x) > 1e-6f);
         Assert.True(completed);
     }
+
+    [Fact]
+    public void PooledParticleFliesFadesAndGoesBackToThePool()
+    {
+        GameObject prefab = new GameObject("particle");
+        prefab.AddComponent<BurstParticle>();
+        BurstParticle particle = IxnenexPoolManager.Create(prefab, Vector3.zero, Quaternion.identity).GetComponent<BurstParticle>();
+        particle.Init(new BurstParticle.ParticleSettings { dx = 30, lifetime = 0.5f, fadeStartTime = 0.25f, scale = 1 });
+
+        EngineLoop.Run(10);
+        Assert.Equal(10f, particle.transform.position.x, 2);
+        Assert.InRange(particle.image.color.a, 0.5f, 0.9f);
+
+        EngineLoop.Run(10);
+        Assert.False(particle.gameObject.activeSelf);
+        Assert.Same(particle.gameObject, IxnenexPoolManager.Create(prefab, Vector3.zero, Quaternion.identity));
+    }
+
+    [Fact]
+    public void AnimationLoopsItsFrames()
+    {
+        GameObject holder = new GameObject("animation");
+        holder.SetActive(false);
+        Image image = holder.AddComponent<Image>();
+        BasicAnimation animation = holder.AddComponent<BasicAnimation>();
+        animation.animationParts = new Sprite[] { Resources.Load("a", typeof(Sprite)) as Sprite, Resources.Load("b", typeof(Sprite)) as Sprite };
+        animation.animTime = 0.1f;
+        animation.returnOnFinish = false;
+        holder.SetActive(true);
+        Assert.Same(animation.animationParts[0], image.sprite);
+
+        EngineLoop.Run(4);
+        Assert.Same(animation.animationParts[1], image.sprite);
+        EngineLoop.Run(4);
+        Assert.Same(animation.animationParts[0], image.sprite);
+    }
+
+    [Fact]
+    public void ParallaxFillsItsSpanAndFollowsTheCamera()
+    {
+        GameObject piece = new GameObject("piece");
+        piece.AddComponent<SpriteRenderer>();
+        piece.AddComponent<FloatingElement>().width = 50;
+        ParallaxBackground background = Create<ParallaxBackground>();
+        background.backgroundPrefabs = new GameObject[] { piece };
+        background.relativeToCameraMovementX = 0.5f;
+        background.Init(new Vector2(-100, 100), new Vector2(100, -100), false, Color.white);
+
+        Assert.Equal(4, background.GetComponentsInChildren<FloatingElement>().Length);
+        Camera.main.transform.position = new Vector3(40, 0, 0);
+        EngineLoop.Step();
+        Assert.Equal(20f, background.transform.position.x, 3);
+    }
 }
