@@ -139,9 +139,9 @@ public class IslandTileStruct : IslandTileMapStruct
     }
 
     /// <summary>
-    /// Crafts the good up to times times from the ingredients in container, as long as they last,
-    /// and puts the output into the same container. extra (a skill bonus) is added, rounded, when
-    /// at least one craft was made.
+    /// Crafts the good up to times times from the ingredients in container, as long as they last
+    /// and the output fits, and puts the output into the same container. extra (a skill bonus) is
+    /// added, rounded, when at least one craft was made.
     /// </summary>
     public void CraftResource(string resourceKey, int times, ResourceContainer container, float extra = 0)
     {
@@ -150,7 +150,8 @@ public class IslandTileStruct : IslandTileMapStruct
             return;
         }
         int crafted = 0;
-        while (crafted < times && HasIngredients(recipe, container))
+        // A craft whose output would not fit in the container is not made, so no ingredients are lost.
+        while (crafted < times && HasIngredients(recipe, container) && container.CanAddItem(resourceKey, (crafted + 1) * recipe.output, ResourceLoader.GetMaxStackSize(resourceKey)))
         {
             foreach (KeyValuePair<string, int> ingredient in recipe.ingredients)
             {
