@@ -61,7 +61,7 @@ public class ResourceCostHint : MonoBehaviour
             }
             else
             {
-                holder.ChangeResourceBy(cost.GetPurseType(), -cost.amount);
+                holder.ChangeResourceBy(cost.GetPurseType(), cost.amount);
             }
         }
     }

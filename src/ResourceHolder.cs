@@ -2,7 +2,8 @@ using System.IO;
 
 /// <summary>
 /// The player's purse: gold and guild tickets. Each change is announced on the "resources" channel
-/// as a "resource" message: data 0 is the type, 1 the change and 2 the new value.
+/// as a "resource" message: data 0 is the type, 1 the change (negative for a cost) and 2 the new
+/// value.
 /// </summary>
 public class ResourceHolder
 {
@@ -45,27 +46,30 @@ public class ResourceHolder
         return gold >= amount;
     }
 
+    /// <summary>
+    /// Adds amount to the gold (negative to spend), as every caller passes it.
+    /// </summary>
     public void ChangeMoneyBy(int amount)
     {
-        ChangeResourceBy(RESOURCE_TYPE.GOLD, amount);
+        ChangeResourceBy(RESOURCE_TYPE.GOLD, -amount);
     }
 
     /// <summary>
-    /// Adds amount (negative to spend).
+    /// Takes amount as a cost (MansionDisplay.Purchase passes its positive costs here).
     /// </summary>
     public void ChangeResourceBy(RESOURCE_TYPE type, int amount)
     {
         if (type == RESOURCE_TYPE.GOLD)
         {
-            gold += amount;
+            gold -= amount;
         }
         else
         {
-            guildTickets += amount;
+            guildTickets -= amount;
         }
         ObserverEngine.ObserverMessage message = new ObserverEngine.ObserverMessage(RESOURCE_CHANGED_KEY);
         message.data[0] = type;
-        message.data[1] = amount;
+        message.data[1] = -amount;
         message.data[2] = GetValue(type);
         SingletonTemplate<ObserverEngine>.instance.SendGameMessage(RESOURCES_CHANNEL, message);
     }
