@@ -474,6 +474,8 @@ public static class MapGenerator
     public static List<PredefinedTile> GetPreGeneratedTiles(int W, int H, GameMap map, GameMap.MapSettings settings)
     {
         List<PredefinedTile> preDefinedTiles = new List<PredefinedTile>();
+        // Only a story-campaign map has an abandoned city; the previous map's must not carry over.
+        abandonedCity = null;
 
         // (0, 0) is always the Giants island, and the centre cell (W/2, H/2) is always the capital
         // city with a tradepost and post office. The capital takes the cell before any random
@@ -618,8 +620,8 @@ public static class MapGenerator
             addedtiles[0].preDefinedTiles.Add("ixnenex_house");
             addedtiles[0].preDefinedTiles.Add("ixnenex_tradepost");
             addedtiles[0].postfixTiles.Add("ixnenex_shipshop");
-            // abandonedCity is static, so it carries over between calls to Generate. The last
-            // story-campaign map sets it, and it is never reset to null in this class.
+            // abandonedCity is static; it is cleared at the top of this method, so only this
+            // map's story city is marked abandoned by Generate.
             abandonedCity = addedtiles[0];
 
             AddPredefinedTileToUniqueRandomCoordinates(ref preDefinedTiles, 0, W / 2, 0, H / 2,
