@@ -164,7 +164,7 @@ public class TradePostTileStruct : IslandTileStruct
 
             // Beyond 4 the index bounces back and forth: distance 5 gives 4, 7 gives 2, 10 gives 0
             // and 12 gives 2.
-            b = b % (POSSIBLE_PRICE_RATIOS.Length * 2) >= POSSIBLE_PRICE_RATIOS.Length ? b % POSSIBLE_PRICE_RATIOS.Length : length - b % POSSIBLE_PRICE_RATIOS.Length;
+            b = b % (POSSIBLE_PRICE_RATIOS.Length * 2) >= POSSIBLE_PRICE_RATIOS.Length ? length - b % POSSIBLE_PRICE_RATIOS.Length : b % POSSIBLE_PRICE_RATIOS.Length;
         }
 
         return b;
