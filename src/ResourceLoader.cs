@@ -4,10 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// Holds every tradeable resource (stack size, base price, icon), read from
-/// Resources/resource_definitions; icons are loaded under the resource's key. The first loader asked for through activeLoader is created on
-/// its own object that survives scene loads.
+/// Resources/resource_definitions; icons are loaded under the resource's key. activeLoader is the scene's loader, or one
+/// made on its own object that survives scene loads.
 /// </summary>
-public class ResourceLoader : MonoBehaviour
+public class ResourceLoader : SingletonTemplate<ResourceLoader>
 {
     public const string DEFINITIONS_PATH = "resource_definitions";
     /// <summary>
@@ -15,24 +15,10 @@ public class ResourceLoader : MonoBehaviour
     /// </summary>
     public const int DEFAULT_STACK_SIZE = 100;
 
-    private static ResourceLoader loaded;
-
     public Resource[] defaultResources;
     public Dictionary<string, Resource> resourceDictionary;
 
-    public static ResourceLoader activeLoader
-    {
-        get
-        {
-            if (loaded == null)
-            {
-                GameObject holder = new GameObject("ResourceLoader");
-                DontDestroyOnLoad(holder);
-                loaded = holder.AddComponent<ResourceLoader>();
-            }
-            return loaded;
-        }
-    }
+    public static ResourceLoader activeLoader { get { return SingletonTemplate<ResourceLoader>.instance; } }
 
     [Serializable]
     public class Resource
@@ -45,17 +31,6 @@ public class ResourceLoader : MonoBehaviour
 
     private void Awake()
     {
-        if (loaded == null)
-        {
-            loaded = this;
-        }
-        if (loaded != this)
-        {
-            // A scene's own loader shares the one already read.
-            defaultResources = loaded.defaultResources;
-            resourceDictionary = loaded.resourceDictionary;
-            return;
-        }
         ReadDefinitions();
     }
 
