@@ -5,23 +5,6 @@ using Xunit;
 /// <summary>Job 41: quests generated, then completed step by step: goods taken, messages sent.</summary>
 public class QuestTests
 {
-    class Recorder : ObserverEngine.ObserverListener
-    {
-        public List<ObserverEngine.ObserverMessage> got = new List<ObserverEngine.ObserverMessage>();
-
-        public void Receive(ObserverEngine.ObserverMessage message)
-        {
-            got.Add(message);
-        }
-    }
-
-    static Recorder Listen()
-    {
-        Recorder r = new Recorder();
-        SingletonTemplate<ObserverEngine>.instance.AddListener(QuestGenerator.QUEST_CHANNEL, r);
-        return r;
-    }
-
     static int Price(string key)
     {
         return ResourceLoader.activeLoader.GetResource(key).basePriceBronzeCoins;
@@ -43,7 +26,7 @@ public class QuestTests
 
         QuestGenerator.Quest q = QuestGenerator.GenerateFetchQuest(s.islandId, 0, guild.islandId, guildTile, QuestGenerator.COMPLEXITY.BASIC, Items(("res_wood", 3), ("res_stone", 2)));
         s.AddQuest(q);
-        Recorder r = Listen();
+        TestWorld.Messages r = TestWorld.Listen(QuestGenerator.QUEST_CHANNEL);
 
         Assert.Equal(40 + Price("res_wood") * 2 * 3 + Price("res_stone") * 2 * 2, q.goldReward);
         Assert.Equal(70 + 5, q.expReward);
@@ -89,7 +72,7 @@ public class QuestTests
 
         QuestGenerator.MultiLayerQuest q = (QuestGenerator.MultiLayerQuest)QuestGenerator.GenerateAshMedicineQuest(s.islandId, 1, s);
         s.AddQuest(q);
-        Recorder r = Listen();
+        TestWorld.Messages r = TestWorld.Listen(QuestGenerator.QUEST_CHANNEL);
 
         Assert.Equal((750, 125, "med"), (q.goldReward, q.expReward, q.specialIndex));
         Assert.Equal(wisemen.islandId, q.GetTargetIslandId());

@@ -4,16 +4,6 @@ using Xunit;
 /// <summary>The rules trade rests on: containers, the purse, costs, market demand and average prices.</summary>
 public class ResourceTests
 {
-    class Recorder : ObserverEngine.ObserverListener
-    {
-        public List<ObserverEngine.ObserverMessage> messages = new List<ObserverEngine.ObserverMessage>();
-
-        public void Receive(ObserverEngine.ObserverMessage message)
-        {
-            messages.Add(message);
-        }
-    }
-
     public ResourceTests()
     {
         TestWorld.Fresh();
@@ -122,8 +112,7 @@ public class ResourceTests
     public void MoneyChangesAddGainsTakeCostsAndAnnounceTheNewValue()
     {
         ResourceHolder purse = new ResourceHolder(100);
-        Recorder recorder = new Recorder();
-        SingletonTemplate<ObserverEngine>.instance.AddListener(ResourceHolder.RESOURCES_CHANNEL, recorder);
+        TestWorld.Messages recorder = TestWorld.Listen(ResourceHolder.RESOURCES_CHANNEL);
 
         // Every ChangeMoneyBy caller passes earnings as positive and payments as negative.
         purse.ChangeMoneyBy(40);
@@ -139,8 +128,8 @@ public class ResourceTests
         Assert.False(purse.HasMoney(100.5));
 
         // Each change tells the displays the type and the new value.
-        Assert.Equal(4, recorder.messages.Count);
-        ObserverEngine.ObserverMessage last = recorder.messages[3];
+        Assert.Equal(4, recorder.got.Count);
+        ObserverEngine.ObserverMessage last = recorder.got[3];
         Assert.Equal(ResourceHolder.RESOURCE_CHANGED_KEY, last.key);
         Assert.Equal(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, last.data[0]);
         Assert.Equal(3, last.data[2]);

@@ -31,13 +31,6 @@ public class SimulationTests
         public override void NewMonth(int monthNum) => months.Add(monthNum);
     }
 
-    private class MapMessages : ObserverEngine.ObserverListener
-    {
-        public List<ObserverEngine.ObserverMessage> got = new List<ObserverEngine.ObserverMessage>();
-
-        public void Receive(ObserverEngine.ObserverMessage message) => got.Add(message);
-    }
-
     /// <summary>
     /// A new player island with these buildings at the level, staffed as hiring leaves them; its
     /// storage is upgraded to 12 slots.
@@ -144,8 +137,7 @@ public class SimulationTests
         {
             storage.Add("res_stone", 100, 100);
         }
-        MapMessages messages = new MapMessages();
-        SingletonTemplate<ObserverEngine>.instance.AddListener("ISLAND_DATA", messages);
+        TestWorld.Messages messages = TestWorld.Listen("ISLAND_DATA");
 
         Days(1);
 

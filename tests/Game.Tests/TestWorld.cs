@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -24,5 +25,23 @@ public static class TestWorld
         profile.activeSession.AssignMap(MapGenerator.Generate(size, size, new GameMap.MapSettings { wincondition = condition }));
         profile.activeSession.gameStarted = true;
         return profile.activeSession;
+    }
+
+    /// <summary>Every message sent on a channel from now on.</summary>
+    public class Messages : ObserverEngine.ObserverListener
+    {
+        public List<ObserverEngine.ObserverMessage> got = new List<ObserverEngine.ObserverMessage>();
+
+        public void Receive(ObserverEngine.ObserverMessage message)
+        {
+            got.Add(message);
+        }
+    }
+
+    public static Messages Listen(string channel)
+    {
+        Messages messages = new Messages();
+        SingletonTemplate<ObserverEngine>.instance.AddListener(channel, messages);
+        return messages;
     }
 }

@@ -6,16 +6,6 @@ using Xunit;
 /// <summary>Job 41: trade post prices, stock, tax and level, price discovery, and caravans trading at posts.</summary>
 public class TradeTests
 {
-    class Recorder : ObserverEngine.ObserverListener
-    {
-        public List<ObserverEngine.ObserverMessage> messages = new List<ObserverEngine.ObserverMessage>();
-
-        public void Receive(ObserverEngine.ObserverMessage message)
-        {
-            messages.Add(message);
-        }
-    }
-
     static GameSession NewGame()
     {
         return TestWorld.NewGame(new GatherGoldWincondition(10000, true));
@@ -124,8 +114,7 @@ public class TradeTests
         GameSession session = NewGame();
         session.sessionSettings.stablePrices = false;
         session.currentMap.ConnectToTimeEvents();
-        Recorder recorder = new Recorder();
-        SingletonTemplate<ObserverEngine>.instance.AddListener("ISLAND_DATA", recorder);
+        TestWorld.Messages recorder = TestWorld.Listen("ISLAND_DATA");
         List<(int island, TradePostTileStruct post)> posts = Posts(session);
         session.currentMap.islands[posts[0].island].visited = true;
         Dictionary<TradePostTileStruct, int[]> firstPrices = posts.ToDictionary(p => p.post, p => p.post.tradeableItems.Select(item => item.priceIndex).ToArray());
@@ -150,12 +139,12 @@ public class TradeTests
             }
         }
         // Only visited islands report their new stock on the map.
-        List<int> noted = recorder.messages.Where(m => m.key == "MAP_ISLAND_MESSAGE").Select(m => (int)m.data[2]).ToList();
+        List<int> noted = recorder.got.Where(m => m.key == "MAP_ISLAND_MESSAGE").Select(m => (int)m.data[2]).ToList();
         List<int> visited = posts.Where(p => session.currentMap.islands[p.island].visited).Select(p => p.post.islandId).ToList();
         Assert.Contains(posts[0].post.islandId, noted);
         Assert.True(visited.Count < posts.Count);
         Assert.Equal(visited.OrderBy(id => id), noted.OrderBy(id => id));
-        Assert.All(recorder.messages.Where(m => m.key == "MAP_ISLAND_MESSAGE"),
+        Assert.All(recorder.got.Where(m => m.key == "MAP_ISLAND_MESSAGE"),
             m => Assert.Equal(TranslationHandler.Translate("new_stock_map_warning"), m.data[5]));
 
         // Five months: prices move, but never more than one step from where the post set them.

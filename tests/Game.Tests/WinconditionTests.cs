@@ -5,24 +5,7 @@ using Xunit;
 /// <summary>Job 42: each win condition's progress and text, and GAME_VICTORY sent at its target.</summary>
 public class WinconditionTests
 {
-    class Recorder : ObserverEngine.ObserverListener
-    {
-        public List<ObserverEngine.ObserverMessage> got = new List<ObserverEngine.ObserverMessage>();
-
-        public void Receive(ObserverEngine.ObserverMessage message)
-        {
-            got.Add(message);
-        }
-    }
-
-    static Recorder ListenToGameState()
-    {
-        Recorder r = new Recorder();
-        SingletonTemplate<ObserverEngine>.instance.AddListener("GAME_STATE", r);
-        return r;
-    }
-
-    static void AssertVictory(Recorder r, Wincondition.ConditionType type)
+    static void AssertVictory(TestWorld.Messages r, Wincondition.ConditionType type)
     {
         ObserverEngine.ObserverMessage m = r.got.Single();
         Assert.Equal("GAME_VICTORY", m.key);
@@ -41,7 +24,7 @@ public class WinconditionTests
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
         Wincondition w = s.GetMajorGoal(Wincondition.ConditionType.GET_RICH);
-        Recorder r = ListenToGameState();
+        TestWorld.Messages r = TestWorld.Listen("GAME_STATE");
 
         Assert.False(w.AddToProgress(400));
         Assert.Empty(r.got);
@@ -67,7 +50,7 @@ public class WinconditionTests
         GameSession s = TestWorld.NewGame(new BuildLighthouseWincondition(5, true));
         Wincondition w = s.currentMap.gamemodeSettings.wincondition;
         IslandMapStruct lighthouse = s.currentMap.getIslandsWithBuilding("ixnenex_lighthouse").Single();
-        Recorder r = ListenToGameState();
+        TestWorld.Messages r = TestWorld.Listen("GAME_STATE");
 
         Assert.Equal(lighthouse.islandId, w.GetTargetIslandId(s));
         Assert.True(w.IsGoalIsland(s, lighthouse, true));
@@ -90,7 +73,7 @@ public class WinconditionTests
         GameSession s = TestWorld.NewGame(new FeedTheMonsterCondition(50, true));
         Wincondition w = s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER);
         IslandMapStruct fish = s.currentMap.getIslandsWithBuilding("ixnenex_hugefish").Single();
-        Recorder r = ListenToGameState();
+        TestWorld.Messages r = TestWorld.Listen("GAME_STATE");
 
         Assert.Equal(fish.islandId, w.GetTargetIslandId(s));
         Assert.Equal("Find the huge fish: it lies " + Direction(s, fish) + " of the capital.", w.getProgress(s));
@@ -117,7 +100,7 @@ public class WinconditionTests
         Assert.Equal(3, inns.Count);
         Assert.Equal(3, w.targetProgress);
         Assert.True(w.IsGoalIsland(s, inns[2], true));
-        Recorder r = ListenToGameState();
+        TestWorld.Messages r = TestWorld.Listen("GAME_STATE");
 
         foreach (IslandMapStruct island in inns)
         {
@@ -154,7 +137,7 @@ public class WinconditionTests
     {
         GameSession s = TestWorld.NewGame(new MultipleConditions(4), 10);
         MultipleConditions campaign = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
-        Recorder r = ListenToGameState();
+        TestWorld.Messages r = TestWorld.Listen("GAME_STATE");
 
         Assert.Equal(5, s.GetWinconditionList().Count);
         Assert.Equal("Gold: 0/15000", campaign.getProgress(s));
