@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 41: trade post prices, stock, tax and level, price discovery, and caravans trading at posts.</summary>
+/// <summary>Trade post prices, stock, tax and level, price discovery, and caravans trading at posts.</summary>
 public class TradeTests
 {
     static GameSession NewGame()
