@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// The scene's sound clips, reachable from anywhere, and the button sounds.
+/// </summary>
+public class MusicHolder : MonoBehaviour
+{
+    public static MusicHolder instance;
+
+    public AudioClip[] menuSlides;
+    public AudioClip purchaseDoneSound;
+    public AudioClip buttonConfirm;
+    public AudioClip buttonCancel;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void PlayButtonConfirm()
+    {
+        MusicHandler.currentHandler.PlayAudio(buttonConfirm);
+    }
+
+    public void PlayButtonCancel()
+    {
+        MusicHandler.currentHandler.PlayAudio(buttonCancel);
+    }
+}
