@@ -17,7 +17,7 @@ public static class Scenes
         ["LoadingScene"] = new string[] { },
         ["MainMenuScene"] = new string[] { },
         ["NavigationScene"] = new string[] { },
-        ["MapScene"] = new string[] { },
+        ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>

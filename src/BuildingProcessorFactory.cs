@@ -1,5 +1,5 @@
 /// <summary>
-/// Makes the saved data of a newly built building from its name.
+/// Makes the saved data of a newly built building from its name, and a building's menu handler.
 /// </summary>
 public static class BuildingProcessorFactory
 {
@@ -38,6 +38,19 @@ public static class BuildingProcessorFactory
             case "ixnenex_ora_workshop": return new OrasWorkshopTileStruct(name, buildingLevel, islandId);
             case "ixnenex_watertower": return new WaterTowerTileStruct(name, buildingLevel, islandId);
             default: return new IslandTileStruct(name, buildingLevel, islandId, 0);
+        }
+    }
+
+    /// <summary>
+    /// The menu handler of the tile's building, or null for a building with no menu.
+    /// </summary>
+    public static BuildingProcessor.BuildingInteractor GetTileProcessor(IslandTileStruct tile)
+    {
+        switch (tile.buildingType)
+        {
+            case "ixnenex_windmill": return new WindmillProcessor(tile);
+            case "ixnenex_wheat_farm": return new WheatFarmProcessor(tile);
+            default: return null;
         }
     }
 }

@@ -14,6 +14,11 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
         /// <summary>Calls each listener in the order added (a copy, so listeners may add or remove).</summary>
         public void Invoke()
         {

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The base of a building's menu handler: the tile it serves, its title, and the quests that
+/// can be handed in there.
+/// </summary>
+public abstract class BuildingProcessor
+{
+    /// <summary>
+    /// What a building's menu asks of its handler.
+    /// </summary>
+    public interface BuildingInteractor
+    {
+        BuildingOptionList getBuildingOptions();
+        GameObject getDescriptor();
+    }
+
+    /// <summary>
+    /// One line of a building's menu: an icon, a text, what a press does and what hovering
+    /// explains. A line marked as a label only shows its text.
+    /// </summary>
+    public class BuildingOption
+    {
+        public enum ICON_TYPE { TRADE, TALK, QUEST, WATER }
+
+        public delegate void Callback();
+        public delegate void HoverCallback();
+
+        public ICON_TYPE icon;
+        public string text;
+        public Callback callback;
+        public HoverCallback hoverCallback;
+        public bool labelOnly;
+
+        public BuildingOption(ICON_TYPE _icon, string _text, Callback _callback, HoverCallback _hoverCallback = null, bool _labelOnly = false)
+        {
+            icon = _icon;
+            text = _text;
+            callback = _callback;
+            hoverCallback = _hoverCallback;
+            labelOnly = _labelOnly;
+        }
+    }
+
+    /// <summary>
+    /// A building's menu. It starts with a line for each quest that can be handed in at the
+    /// tile; the handler adds the building's own lines after them.
+    /// </summary>
+    public class BuildingOptionList
+    {
+        public string title;
+        public IslandTileStruct tile;
+        public List<BuildingOption> options = new List<BuildingOption>();
+
+        public BuildingOptionList(string _title, IslandTileStruct _tile)
+        {
+            title = _title;
+            tile = _tile;
+            Profile p = Profile.getInstance();
+            List<QuestGenerator.Quest> quests = p.activeSession.GetQuest(tile.islandId, tile.tileId);
+            if (quests == null)
+            {
+                return;
+            }
+            foreach (QuestGenerator.Quest quest in quests)
+            {
+                if (quest.CanComplete(p) != QuestGenerator.Quest.COMPLETION_STATUS.NONE)
+                {
+                    options.Add(new BuildingOption(BuildingOption.ICON_TYPE.QUEST, quest.GetName(), () => HandIn(quest)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A multi-step quest moves on by one step; a finished quest is completed and pays its
+        /// gold, guild tickets and experience.
+        /// </summary>
+        private static void HandIn(QuestGenerator.Quest quest)
+        {
+            Profile p = Profile.getInstance();
+            if (quest.CanComplete(p) == QuestGenerator.Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP)
+            {
+                (quest as QuestGenerator.MultiLayerQuest).CompleteStep(p);
+            }
+            else
+            {
+                quest.Complete(p);
+                p.activeSession.resources.ChangeMoneyBy(quest.goldReward);
+                p.activeSession.resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, -quest.ticketReward);
+                p.activeSession.captain.captainExp.GainExp(quest.expReward);
+            }
+            BuildingInteractionMenu.activeMenu.CloseMenuNoCallback();
+        }
+    }
+
+    public IslandTileStruct tile;
+
+    public BuildingProcessor(IslandTileStruct relatedStruct)
+    {
+        tile = relatedStruct;
+    }
+
+    /// <summary>
+    /// The building's name and its level, counted from 1.
+    /// </summary>
+    public static string FormatTitle(IslandTileStruct tile)
+    {
+        return string.Format(TranslationHandler.Translate("building_title_level"), TranslationHandler.Translate(tile.buildingType), tile.buildingLevel + 1);
+    }
+
+    /// <summary>
+    /// Shows what the hovered line does and what comes of it.
+    /// </summary>
+    public void ExplainAction(string action, string description)
+    {
+        BuildingInteractionMenu.activeMenu.Explain(action, description);
+    }
+}

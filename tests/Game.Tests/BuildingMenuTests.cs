@@ -1,0 +1,49 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 12 and 24: a building's menu, as its icon opens it, with the quests handed in there.</summary>
+public class BuildingMenuTests
+{
+    static Button Line(string text)
+    {
+        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
+        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).Single(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).GetComponent<Button>();
+    }
+
+    [Fact]
+    public void WindmillMenuHandsInAFetchQuestForItsRewardAndTogglesFlour()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
+        Scenes.Load("MapScene");
+        Profile p = Profile.getInstance();
+        IslandMapStruct island = s.currentMap.islands[s.islandId];
+        WindmillTileStruct mill = (WindmillTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        island.AddTile(mill);
+        QuestGenerator.Quest q = QuestGenerator.GenerateFetchQuest(s.islandId, 0, s.islandId, mill.tileId, QuestGenerator.COMPLEXITY.BASIC, new[] { new ResourceContainer.StoredItem("res_wood", 2) });
+        s.AddQuest(q);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Add("res_wood", 2, 100);
+        int gold = s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+        int exp = s.captain.captainExp.exp;
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mill).getBuildingOptions());
+        Assert.Equal("Windmill (level 1)", BuildingInteractionMenu.activeMenu.title.text);
+        Line(q.GetName()).onClick.Invoke();
+
+        Assert.True(q.wasCompleted());
+        Assert.Equal(0, hold.CountAmount("res_wood"));
+        Assert.Equal(gold + q.goldReward, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
+        Assert.Equal(q.ticketReward, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET));
+        Assert.Equal(exp + q.expReward, s.captain.captainExp.exp);
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mill).getBuildingOptions());
+        bool flour = mill.flourProductionTurnedOn;
+        Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "on" : "off"))).onClick.Invoke();
+        Assert.NotEqual(flour, mill.flourProductionTurnedOn);
+        Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on")));
+        Assert.Null(BuildingProcessorFactory.GetTileProcessor(island.tiles[0]));
+    }
+}
