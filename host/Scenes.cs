@@ -11,11 +11,12 @@ using UnityEngine.SceneManagement;
 public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
-    /// Names not (yet) in the Game assembly are skipped.</summary>
+    /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
+    /// scene puts on it (a menu's overlay image).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { },
-        ["MainMenuScene"] = new string[] { },
+        ["MainMenuScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu" },
     };
@@ -66,13 +67,18 @@ public static class Scenes
         var created = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            Type type = game.GetType(name);
+            string[] parts = name.Split('+');
+            Type type = game.GetType(parts[0]);
             if (type == null)
             {
                 continue;
             }
-            var go = new GameObject(name);
+            var go = new GameObject(parts[0]);
             go.SetActive(false);
+            for (int i = 1; i < parts.Length; i++)
+            {
+                go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+            }
             go.AddComponent(type);
             created.Add(go);
         }
