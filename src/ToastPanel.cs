@@ -54,7 +54,7 @@ public class ToastPanel : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
         }
     }
 
-    public void Show(string _text, bool isPositive, bool block = false)
+    public void Show(string _text, bool isPositive = false, bool block = false)
     {
         this.gameObject.SetActive(true);
         // Integer division gives one extra second for every 15 characters, e.g. 45 characters
