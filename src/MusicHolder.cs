@@ -11,6 +11,10 @@ public class MusicHolder : MonoBehaviour
     public AudioClip purchaseDoneSound;
     public AudioClip buttonConfirm;
     public AudioClip buttonCancel;
+    public AudioClip appearDone;
+    public AudioClip lightningThunder;
+    public AudioClip noteRevealed;
+    public AudioClip successSound;
 
     void Awake()
     {
