@@ -18,7 +18,8 @@ public static class Scenes
         ["LoadingScene"] = new string[] { },
         ["MainMenuScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
-        ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu" },
+        ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
+            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>

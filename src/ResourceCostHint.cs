@@ -1,3 +1,5 @@
+using System.Linq;
+using TMPro;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +9,10 @@ using UnityEngine;
 /// </summary>
 public class ResourceCostHint : MonoBehaviour
 {
+    public TextMeshProUGUI headerText;
+    public TextMeshProUGUI descriptionText;
+    public TextMeshProUGUI costText;
+
     public class ResourceCostRecord
     {
         public enum resType
@@ -64,5 +70,25 @@ public class ResourceCostHint : MonoBehaviour
                 holder.ChangeResourceBy(cost.GetPurseType(), cost.amount);
             }
         }
+    }
+
+    /// <summary>
+    /// Shows the header, the description and one line per cost, the costs in red when the holder
+    /// and the container cannot pay them all.
+    /// </summary>
+    public void Init(string header, string description, ResourceCostRecord[] costs, ResourceHolder holder, ResourceContainer container)
+    {
+        headerText.text = header;
+        descriptionText.text = description;
+        costText.text = string.Join("\n", costs.Select(cost => cost.amount + " " + TranslationHandler.Translate(cost.id)));
+        costText.color = CanAfford(costs, holder, container) ? Color.white : Color.red;
+    }
+
+    /// <summary>
+    /// The costs of count units: new records, each amount times count.
+    /// </summary>
+    public static ResourceCostRecord[] MultiplyCosts(ResourceCostRecord[] costs, int count)
+    {
+        return costs.Select(cost => new ResourceCostRecord(cost.amount * count, cost.rType, cost.id)).ToArray();
     }
 }

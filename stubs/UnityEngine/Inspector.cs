@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -75,7 +76,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A value for an empty Inspector slot: the scene's component of a game type (when looking up), else a blank
+        /// A value for an empty Inspector slot: the scene's component of a game type on an object that is not a blank
+        /// placeholder (when looking up), else a blank
         /// child object carrying the component, a blank asset, "" for strings, a new [Serializable] instance (not wired).
         /// </summary>
         static object Blank(Type t, string name, Component owner, bool lookup)
@@ -92,7 +94,8 @@ namespace UnityEngine
                 }
                 if (lookup && (t.Assembly != engine || t == typeof(Canvas)))
                 {
-                    foreach (GameObject go in EngineLoop.SceneObjects(true))
+                    // Blank placeholders belong to their owner (a part of a missing prefab), not to the scene.
+                    foreach (GameObject go in EngineLoop.SceneObjects(true).Where(o => !o.placeholder))
                     {
                         foreach (Component c in go.components)
                         {

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, ISelectHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerClickHandler, ISelectHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -36,6 +36,11 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
             Execute(EventTriggerType.PointerEnter, eventData);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            Execute(EventTriggerType.PointerClick, eventData);
         }
 
         public virtual void OnSelect(BaseEventData eventData)
