@@ -46,4 +46,28 @@ public class BuildingMenuTests
         Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on")));
         Assert.Null(BuildingProcessorFactory.GetTileProcessor(island.tiles[0]));
     }
+
+    [Fact]
+    public void AQuestStepHandedInAtABuildingMovesTheQuestOnWithoutPaying()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
+        Scenes.Load("MapScene");
+        IslandMapStruct island = s.currentMap.islands[s.islandId];
+        IslandTileStruct farm = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_farm", 0, s.islandId);
+        island.AddTile(farm);
+        var step = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.VISIT;
+        var q = new QuestGenerator.MultiLayerQuest("letter_delivery_quest_name", s.islandId, 0, s.islandId, 0, 500, 50, 1, step, new[] {
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("letter_delivery_quest_text", s.islandId, farm.tileId, step),
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("letter_delivery_quest_text", s.islandId, 0, step) }, "");
+        s.AddQuest(q);
+        int gold = s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(farm).getBuildingOptions());
+        Line(q.GetName()).onClick.Invoke();
+
+        Assert.Equal(1, q.currentStep);
+        Assert.False(q.wasCompleted());
+        Assert.Equal(gold, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
+        Assert.Empty(BuildingProcessorFactory.GetTileProcessor(farm).getBuildingOptions().options);
+    }
 }
