@@ -14,11 +14,11 @@ public static class PlayerInputAxes
     }
 
     /// <summary>
-    /// Index 0 is the main confirm button; any other index is the alternative one.
+    /// The game asks only for the main confirm button, index 0.
     /// </summary>
     public static string GetConfirmButtonName(int index)
     {
-        return index == 0 ? "Confirm" : "ConfirmAlt";
+        return "Confirm";
     }
 
     public static string GetCancelButtonName()

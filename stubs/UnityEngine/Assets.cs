@@ -52,6 +52,9 @@ namespace UnityEngine
         internal AudioClip()
         {
         }
+
+        /// <summary>Seconds of sound: none in a blank clip.</summary>
+        public float length { get; internal set; }
     }
 
     /// <summary>A text file loaded with Resources.Load.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AudioSource (Unity audio): the clip and its settings as plain state; nothing is played.
+// Stand-in for UnityEngine.AudioSource (Unity audio): the clip and its settings as plain state; a played clip counts
+// as playing for its length (none for the blank clips here). Nothing is heard.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -8,16 +9,13 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
 
-        public bool isPlaying { get; private set; }
+        float endTime;
+
+        public bool isPlaying => Time.time < endTime;
 
         public void Play()
         {
-            isPlaying = clip != null;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
+            endTime = Time.time + (clip == null ? 0f : clip.length);
         }
     }
 }
