@@ -12,11 +12,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        public static Scene GetActiveScene()
-        {
-            return active;
-        }
-
         public static void LoadScene(string sceneName)
         {
             pending = sceneName;
