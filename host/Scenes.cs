@@ -12,11 +12,13 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image).</summary>
+    /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
+    /// of that name (a menu whose overlay is its parent).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
-        ["LoadingScene"] = new string[] { },
-        ["MainMenuScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "CreditsMenu+Image" },
+        ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
+        ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
+            "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
@@ -26,7 +28,12 @@ public static class Scenes
     static readonly Dictionary<string, Dictionary<string, int>> counts = new Dictionary<string, Dictionary<string, int>>
     {
         ["LoadingScene"] = new Dictionary<string, int>(),
-        ["MainMenuScene"] = new Dictionary<string, int>(),
+        ["MainMenuScene"] = new Dictionary<string, int>
+        {
+            ["SessionChoiceMenu.profileDataDisplay"] = Profile.SESSION_SLOTS,
+            ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
+            ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
+        },
         ["NavigationScene"] = new Dictionary<string, int>(),
         ["MapScene"] = new Dictionary<string, int>(),
     };
@@ -68,24 +75,44 @@ public static class Scenes
         var created = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            string[] parts = name.Split('+');
+            string[] path = name.Split('/');
+            string[] parts = path[path.Length - 1].Split('+');
             Type type = game.GetType(parts[0]);
             if (type == null)
             {
                 continue;
             }
-            var go = new GameObject(parts[0]);
-            go.SetActive(false);
-            for (int i = 1; i < parts.Length; i++)
+            GameObject go = WithParts(parts);
+            if (path.Length > 1)
             {
-                go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+                GameObject parent = WithParts(path[0].Split('+'));
+                go.transform.SetParent(parent.transform);
+                go.SetActive(true);
+                go = parent;
             }
-            go.AddComponent(type);
             created.Add(go);
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
         }
+    }
+
+    /// <summary>An inactive object named parts[0] with the UI components parts[1..] name and, when parts[0] is a game type,
+    /// that component.</summary>
+    static GameObject WithParts(string[] parts)
+    {
+        var go = new GameObject(parts[0]);
+        go.SetActive(false);
+        for (int i = 1; i < parts.Length; i++)
+        {
+            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+        }
+        Type type = game.GetType(parts[0]);
+        if (type != null)
+        {
+            go.AddComponent(type);
+        }
+        return go;
     }
 }

@@ -13,6 +13,13 @@ public class BuildLighthouseWincondition : Wincondition
     public const string LIGHTHOUSE_CHANNEL = "lighthouse";
     public const string BUILD_PROGRESS_KEY = "buildprogress";
     
+    /// <summary>
+    /// The mode as the new-game menu lists it, with no length.
+    /// </summary>
+    public BuildLighthouseWincondition() : base(ConditionType.BUILD_A_LIGHTHOUSE, null)
+    {
+    }
+
     public BuildLighthouseWincondition(int maxBuildSteps, bool _revealed) : 
         base(ConditionType.BUILD_A_LIGHTHOUSE, maxBuildSteps, _revealed) { }
 

@@ -12,6 +12,19 @@ public class FeedTheMonsterCondition : Wincondition
     
     public const int APPLE_AMOUNT = 0;
 
+    /// <summary>
+    /// The mode as the new-game menu lists it, with a target for each length.
+    /// </summary>
+    public FeedTheMonsterCondition() : base(ConditionType.FEED_THE_MONSTER, new List<KeyValuePair<ConditionLength, int>>
+        {
+            new KeyValuePair<ConditionLength, int>(ConditionLength.SHORT, 400),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.MEDIUM, 800),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.LONG, 1200),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.VERY_LONG, 2000)
+        })
+    {
+    }
+
     public FeedTheMonsterCondition(int targetAmount, bool _revealed) : base(ConditionType.FEED_THE_MONSTER, targetAmount, _revealed)
     {
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -5,6 +6,19 @@ using UnityEngine;
 /// </summary>
 public class GatherGoldWincondition : Wincondition
 {
+    /// <summary>
+    /// The mode as the new-game menu lists it, with a target for each length.
+    /// </summary>
+    public GatherGoldWincondition() : base(ConditionType.GET_RICH, new List<KeyValuePair<ConditionLength, int>>
+        {
+            new KeyValuePair<ConditionLength, int>(ConditionLength.SHORT, 5000),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.MEDIUM, 10000),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.LONG, 15000),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.VERY_LONG, 25000)
+        })
+    {
+    }
+
     public GatherGoldWincondition(int targetAmount, bool _revealed) : base(ConditionType.GET_RICH, targetAmount, _revealed)
     {
     }

@@ -20,6 +20,13 @@ public class MultipleConditions : Wincondition
     public const string LIGHTHOUSE_CHANNEL = "lighthouse";
     public const string BUILD_PROGRESS_KEY = "buildprogress";
     
+    /// <summary>
+    /// The mode as the new-game menu lists it, with no length.
+    /// </summary>
+    public MultipleConditions() : base(ConditionType.STORY_CAMPAIGN_MULTIPLE, null)
+    {
+    }
+
     public MultipleConditions(int duration) : base(ConditionType.STORY_CAMPAIGN_MULTIPLE, duration, true)
     {
         allConditions = new List<Wincondition>();

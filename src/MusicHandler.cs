@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,11 +9,80 @@ public class MusicHandler : MonoBehaviour
 {
     public static MusicHandler currentHandler;
 
+    /// <summary>
+    /// The settings whose music volume applies (see Connect).
+    /// </summary>
+    [HideInInspector]
+    public Settings activeInterface;
+    public AudioSource musicSource;
+
     private List<AudioSource> channels = new List<AudioSource>();
 
     void Awake()
     {
         currentHandler = this;
+        activeInterface = Profile.getInstance().settings;
+    }
+
+    public void Connect(Settings settings)
+    {
+        activeInterface = settings;
+        RefreshMusicSounds();
+    }
+
+    /// <summary>
+    /// Applies the settings' music volume to the music playing now.
+    /// </summary>
+    public static void RefreshMusicSounds()
+    {
+        if (currentHandler != null)
+        {
+            currentHandler.musicSource.volume = currentHandler.activeInterface.getMusicVolume();
+        }
+    }
+
+    /// <summary>
+    /// Starts the clip as the music, fading it in from silence over fadeTime.
+    /// </summary>
+    public void PlayMusic(AudioClip clip, float pitch, bool loop, float fadeTime)
+    {
+        musicSource.clip = clip;
+        musicSource.pitch = pitch;
+        musicSource.loop = loop;
+        musicSource.Play();
+        FadeIn(musicSource, 0f, activeInterface.getMusicVolume(), fadeTime);
+    }
+
+    public void FadeOutMusic(float fadeTime)
+    {
+        StartCoroutine(FadeVolume(musicSource, musicSource.volume, 0f, fadeTime, false));
+    }
+
+    public static void FadeIn(AudioSource source, float fromVolume, float toVolume, float fadeTime)
+    {
+        currentHandler.StartCoroutine(FadeVolume(source, fromVolume, toVolume, fadeTime, false));
+    }
+
+    /// <summary>
+    /// Fades the channel out over fadeTime, then stops it, so it is free again.
+    /// </summary>
+    public void StopChannel(int channel, float fadeTime)
+    {
+        StartCoroutine(FadeVolume(channels[channel], channels[channel].volume, 0f, fadeTime, true));
+    }
+
+    private static IEnumerator FadeVolume(AudioSource source, float fromVolume, float toVolume, float fadeTime, bool stop)
+    {
+        for (float t = 0f; t < fadeTime; t += Time.unscaledDeltaTime)
+        {
+            source.volume = fromVolume + (toVolume - fromVolume) * t / fadeTime;
+            yield return null;
+        }
+        source.volume = toVolume;
+        if (stop)
+        {
+            source.Stop();
+        }
     }
 
     /// <summary>

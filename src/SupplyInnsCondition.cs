@@ -9,6 +9,19 @@ public class SupplyInnsCondition : Wincondition
 {
     public const string SUPPLY_INNS_KEY = "INNS_SUPPLIED";
     
+    /// <summary>
+    /// The mode as the new-game menu lists it, with a target for each length.
+    /// </summary>
+    public SupplyInnsCondition() : base(ConditionType.SUPPLY_INNS, new List<KeyValuePair<ConditionLength, int>>
+        {
+            new KeyValuePair<ConditionLength, int>(ConditionLength.SHORT, 2),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.MEDIUM, 3),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.LONG, 4),
+            new KeyValuePair<ConditionLength, int>(ConditionLength.VERY_LONG, 5)
+        })
+    {
+    }
+
     public SupplyInnsCondition(int targetAmount, bool _revealed) : base(ConditionType.SUPPLY_INNS, targetAmount, _revealed)
     {
     }

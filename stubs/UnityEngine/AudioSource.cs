@@ -17,5 +17,10 @@ namespace UnityEngine
         {
             endTime = Time.time + (clip == null ? 0f : clip.length);
         }
+
+        public void Stop()
+        {
+            endTime = 0f;
+        }
     }
 }

@@ -13,7 +13,7 @@ public class MainMenuTests
         RectTransform text = credits.creditsText.rectTransform;
         text.sizeDelta = new Vector2(0, 600);
 
-        credits.Open();
+        MainMenuScene.instance.OpenCredits();
         Assert.True(MenuManager.currentManager.isOpen(credits.creditMenu));
         EngineLoop.Run(10);
         Assert.Equal(-100, text.anchoredPosition.y);
@@ -22,7 +22,7 @@ public class MainMenuTests
 
         credits.Close();
         EngineLoop.Run(15);
-        Assert.False(MenuManager.currentManager.hasMenuOpen());
+        Assert.Same(MainMenuScene.instance.menu, MenuManager.currentManager.getCurrentMenu());
         Assert.False(credits.gameObject.activeSelf);
     }
 }
