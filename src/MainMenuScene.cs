@@ -26,6 +26,7 @@ public class MainMenuScene : MonoBehaviour
 
     public void OpenSaveSlots()
     {
+        sessionChoiceMenu.Refresh();
         OpenFromMain(sessionChoiceMenu.profileSelectionMenu.gameObject, sessionChoiceMenu.profileSelectionMenu.transform.GetChild(0).gameObject, sessionChoiceMenu.profileSelectionMenu);
     }
 

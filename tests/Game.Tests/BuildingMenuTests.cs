@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12 and 24: a building's menu, as its icon opens it, with the quests handed in there.</summary>
+/// <summary>A building's menu, as its icon opens it, with the quests handed in there.</summary>
 public class BuildingMenuTests
 {
     static Button Line(string text)
@@ -43,7 +43,7 @@ public class BuildingMenuTests
         bool flour = mill.flourProductionTurnedOn;
         Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "on" : "off"))).onClick.Invoke();
         Assert.NotEqual(flour, mill.flourProductionTurnedOn);
-        Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on")));
+        Assert.NotNull(Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on"))));
         Assert.Null(BuildingProcessorFactory.GetTileProcessor(island.tiles[0]));
     }
 

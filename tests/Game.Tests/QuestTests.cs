@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 41: quests generated, then completed step by step: goods taken, messages sent.</summary>
+/// <summary>Quests generated, then completed step by step: goods taken, messages sent.</summary>
 public class QuestTests
 {
     static int Price(string key)

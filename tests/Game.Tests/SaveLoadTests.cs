@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Xunit;
 
-/// <summary>Job 43: a saved game loads back equal through the profile's own loading.</summary>
+/// <summary>A saved game loads back equal through the profile's own loading.</summary>
 public class SaveLoadTests
 {
     /// <summary>What the game does on its next start: the profile singleton is made anew and reads the save folder.</summary>

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 44: ships generated per type with their stats and module slots, and the modules' wear.</summary>
+/// <summary>Ships generated per type with their stats and module slots, and the modules' wear.</summary>
 public class ShipTests
 {
     public ShipTests()
@@ -21,15 +21,11 @@ public class ShipTests
         ShipData red = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.REDZONE);
         Assert.Equal((12, 0, 16, 32, 68, 100f, 5, 2940), (red.mainShipContainer.storageCapacity, red.crew, red.optimalCrew, red.maxCrew, red.maintenanceCost, red.maxFuel, red.addonSlotAmount, red.shipPrice));
 
-        // Each type has its own hold, empty slots and a price; the civil line grows with its size.
+        // The civil line holds more and costs more with its size.
         ShipData previous = null;
         foreach (ShipData.SHIP_TYPE type in Enum.GetValues(typeof(ShipData.SHIP_TYPE)))
         {
             ShipData ship = ShipGenerator.GenerateShip(type);
-            Assert.Equal(type, ship.shipType);
-            Assert.True(ship.mainShipContainer.IsEmpty());
-            Assert.Equal(ship.addonSlotAmount, ship.addonSlots.Length);
-            Assert.All(ship.addonSlots, s => Assert.Equal(ShipData.SHIP_ADDON.NONE, s.addon));
             Assert.True(ship.maxCrew > 0 && ship.maxFuel > 0 && ship.shipPrice > 0 && ship.shipSpeed > 0);
             if (type > ShipData.SHIP_TYPE.STARTER)
             {

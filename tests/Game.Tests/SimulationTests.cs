@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 39: days and months pass through the timer and GameMap.Receive to every building, which
+/// Days and months pass through the timer and GameMap.Receive to every building, which
 /// produces, crafts, grows, pays or consumes as its file says.
 /// </summary>
 public class SimulationTests

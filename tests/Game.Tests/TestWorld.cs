@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Puts each test on a fresh engine and a wiped profile in a save folder of the test run's own, and starts a game
@@ -9,6 +11,24 @@ using UnityEngine;
 /// </summary>
 public static class TestWorld
 {
+    /// <summary>The name of the scene the engine loaded last.</summary>
+    public static string loadedScene;
+
+    static TestWorld()
+    {
+        SceneManager.sceneLoaded += (scene, mode) => loadedScene = scene.name;
+    }
+
+    /// <summary>A new run of the start on the same save folder: the profile is read again, then LoadingScene runs.</summary>
+    public static Profile NewRun()
+    {
+        typeof(Profile).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Profile.preliminaryLanguage = null;
+        Scenes.Load("LoadingScene");
+        EngineLoop.Run(3);
+        return Profile.getInstance();
+    }
+
     public static Profile Fresh()
     {
         EngineLoop.Reset();

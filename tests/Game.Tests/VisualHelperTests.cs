@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 45: the visual helpers move, fade, scale, count or follow as their Update says, under the frame loop.</summary>
+/// <summary>The visual helpers move, fade, scale, count or follow as their Update says, under the frame loop.</summary>
 public class VisualHelperTests
 {
     public VisualHelperTests()

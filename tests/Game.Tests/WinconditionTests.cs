@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 42: each win condition's progress and text, and GAME_VICTORY sent at its target.</summary>
+/// <summary>Each win condition's progress and text, and GAME_VICTORY sent at its target.</summary>
 public class WinconditionTests
 {
     static void AssertVictory(TestWorld.Messages r, Wincondition.ConditionType type)

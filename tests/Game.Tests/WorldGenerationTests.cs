@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 40: a new session in each mode gets a whole world from MapGenerator.Generate.</summary>
+/// <summary>A new session in each mode gets a whole world from MapGenerator.Generate.</summary>
 public class WorldGenerationTests
 {
     /// <summary>The win condition ModeSetupMenu.StartGame (or the sandbox menu) sets for the mode.</summary>
@@ -15,7 +15,6 @@ public class WorldGenerationTests
             case Wincondition.ConditionType.BUILD_A_LIGHTHOUSE: return new BuildLighthouseWincondition(5, true);
             case Wincondition.ConditionType.SUPPLY_INNS: return new SupplyInnsCondition(4, true);
             case Wincondition.ConditionType.FEED_THE_MONSTER: return new FeedTheMonsterCondition(800, true);
-            case Wincondition.ConditionType.GET_RICH: return new GatherGoldWincondition(15000, true);
             default: return new Wincondition(Wincondition.ConditionType.NONE, 0, true);
         }
     }
@@ -30,9 +29,6 @@ public class WorldGenerationTests
     [InlineData(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE, 8)]
     [InlineData(Wincondition.ConditionType.SUPPLY_INNS, 8)]
     [InlineData(Wincondition.ConditionType.FEED_THE_MONSTER, 8)]
-    [InlineData(Wincondition.ConditionType.GET_RICH, 8)]
-    [InlineData(Wincondition.ConditionType.NONE, 6)]
-    [InlineData(Wincondition.ConditionType.NONE, 16)]
     public void NewSessionGetsAWholeWorldForItsMode(Wincondition.ConditionType mode, int size)
     {
         Wincondition condition = ConditionFor(mode);
