@@ -32,7 +32,11 @@ public class LocalMapScene : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = FindObjectOfType<LocalMapScene>();
+                LocalMapScene[] found = FindObjectsOfType<LocalMapScene>();
+                if (found.Length > 0)
+                {
+                    _instance = found[0];
+                }
             }
             return _instance;
         }
@@ -55,7 +59,7 @@ public class LocalMapScene : MonoBehaviour
     [HideInInspector]
     public bool canLeave;
 
-    private Tween dockingTween;
+    private bool docking;
 
     void Awake()
     {
@@ -92,7 +96,8 @@ public class LocalMapScene : MonoBehaviour
             // The ship sails in from the left to where it lies and docks there.
             Vector3 dockPosition = dockingShip.transform.position;
             dockingShip.transform.position = dockPosition - new Vector3(DOCKING_DISTANCE, 0);
-            dockingTween = dockingShip.transform.DOMove(dockPosition, DOCKING_TIME).OnComplete(FinishDocking);
+            docking = true;
+            dockingShip.transform.DOMove(dockPosition, DOCKING_TIME).OnComplete(FinishDocking);
         }
     }
 
@@ -101,17 +106,15 @@ public class LocalMapScene : MonoBehaviour
     /// </summary>
     public void StopDockingAnimation()
     {
-        if (dockingTween != null)
+        if (docking)
         {
-            Tween tween = dockingTween;
-            dockingTween = null;
-            tween.Complete();
+            dockingShip.transform.DOComplete(true);
         }
     }
 
     private void FinishDocking()
     {
-        dockingTween = null;
+        docking = false;
         Profile.getInstance().activeSession.getPlayerShip().docked = true;
         canLeave = true;
         sceneControls.RefreshControlsMenu();
