@@ -233,7 +233,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
             List<QuestGenerator.Quest> quests = p.activeSession.GetQuest(islandTile.islandId, islandTile.tileId);
             if (quests != null) {
                 for (int i = 0; i < quests.Count; i++) {
-                    if (quests[i].CanComplete(p) != QuestGenerator.QuestCompletion.NotCompleted) {
+                    if (quests[i].CanComplete(p) != QuestGenerator.Quest.COMPLETION_STATUS.NONE) {
                         glow.gameObject.SetActive(true);
                         // Alpha pulses between 25% and 100% of the icon's own alpha, so the glow
                         // stays hidden until the icon has faded in. abs(sin(4t)) repeats every π/4

@@ -116,4 +116,64 @@ public abstract class BuildingProcessor
     {
         BuildingInteractionMenu.activeMenu.Explain(action, description);
     }
+
+    /// <summary>
+    /// Wild goods can be scouted on islands the player does not own; the player's own buildings are worked with
+    /// the ship's tools.
+    /// </summary>
+    public bool canScout()
+    {
+        return Profile.getInstance().activeSession.currentMap.islands[tile.islandId].ownership != IslandMapStruct.Ownership.ByPlayer;
+    }
+
+    /// <summary>
+    /// Scouted goods can be gathered while some are left and today's action is free; otherwise a line says why not.
+    /// </summary>
+    public bool scoutingValidityPassed(BuildingOptionList ol, ResourceContainer scouted)
+    {
+        if (Profile.getInstance().activeSession.dailyActionTaken)
+        {
+            return Refuse(ol, TranslationHandler.Translate("daily_action_taken"));
+        }
+        if (scouted.IsEmpty())
+        {
+            return Refuse(ol, TranslationHandler.Translate("nothing_left_to_gather"));
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Working the building takes today's action and the ship's module; otherwise a line says why not.
+    /// </summary>
+    public bool craftingValidityPassed(BuildingOptionList ol, string resource, ShipData.SHIP_ADDON module)
+    {
+        if (Profile.getInstance().activeSession.dailyActionTaken)
+        {
+            return Refuse(ol, TranslationHandler.Translate("daily_action_taken"));
+        }
+        if (!Profile.getInstance().activeSession.getPlayerShip().hasAddon(module))
+        {
+            return Refuse(ol, string.Format(TranslationHandler.Translate("module_missing"), TranslationHandler.Translate(ShipData.MODULE_PURCHASE_REQUIREMENTS[module].name)));
+        }
+        return true;
+    }
+
+    private static bool Refuse(BuildingOptionList ol, string reason)
+    {
+        ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TRADE, reason, null, null, true));
+        return false;
+    }
+
+    /// <summary>
+    /// Closes the menu, then moves what fits of the scouted goods into the ship's hold; that takes today's action.
+    /// </summary>
+    public void StartExplorationGathering(ResourceContainer scouted)
+    {
+        BuildingInteractionMenu.activeMenu.CloseMenu(() =>
+        {
+            GameSession session = Profile.getInstance().activeSession;
+            scouted.MoveItems(session.getPlayerShip().mainShipContainer);
+            session.dailyActionTaken = true;
+        });
+    }
 }

@@ -263,7 +263,7 @@ public class ContainerControls : MonoBehaviour {
 
     public void OpenCaravanExchange(ResourceContainer originalStorage, ResourceContainer targetStorage,
         Vector3 originalStoragePos, Vector3 targetStoragePos, string header_key, TradePostTileStruct _activeStorage,
-        Util.VoidCallback _caravanActionDoneCallback, bool hideText) {
+        Util.VoidCallback _caravanActionDoneCallback, bool hideText = false) {
         MarkActive();
         exchangeInfo.gameObject.SetActive(true);
         caravanTileStruct = _activeStorage;
@@ -291,7 +291,7 @@ public class ContainerControls : MonoBehaviour {
         shipUi.currentContainer.MoveItemsIfPossible(islandUi.currentContainer);
     }
 
-    public void ViewSingleStorage(ResourceContainer storage, Vector3 storagePos, string header, Util.VoidCallback _storageDoneCallback) {
+    public void ViewSingleStorage(ResourceContainer storage, Vector3 storagePos, string header, Util.VoidCallback _storageDoneCallback = null) {
         MarkActive();
         storageDoneCallback = _storageDoneCallback;
         shipUi = OpenContainer(TranslationHandler.Translate(header), storage, storagePos,

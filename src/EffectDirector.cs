@@ -21,6 +21,12 @@ public class EffectDirector : MonoBehaviour
     public GameObject errorHintPrefab;
     public GameObject coinPrefab;
     public GameObject flyingTextPrefab;
+    public GameObject gainedResourcePrefab;
+    public GameObject yesEffectPrefab;
+    public GameObject noEffectPrefab;
+    public GameObject thinkingPrefab;
+    public GameObject flyingIconPrefab;
+    public Sprite coinResourceIcon;
 
     private GameObject activeHint;
 
@@ -100,5 +106,55 @@ public class EffectDirector : MonoBehaviour
             IxnenexPoolManager.Return(flyingText);
             callback?.Invoke();
         });
+    }
+
+    /// <summary>
+    /// A gained item's icon flies from the screen point to the other, shrinking from the given scale.
+    /// </summary>
+    public void ItemGainedEffect(Vector3 from, Vector3 to, Sprite icon, Vector3 scale)
+    {
+        Fly(flyingIconPrefab, uiEffectHolder.transform, from, to, icon, scale);
+    }
+
+    /// <summary>
+    /// A taken quest flies from the quest giver to the journal button.
+    /// </summary>
+    public void TakeQuestEffect(Vector3 from, Vector3 to)
+    {
+        Fly(flyingIconPrefab, uiEffectHolder.transform, from, to, null, Vector3.one);
+    }
+
+    /// <summary>
+    /// count items fly from one object to the ship, under the canvas.
+    /// </summary>
+    public void LoadToShip(GameObject prefab, RectTransform canvas, GameObject from, GameObject ship, Sprite icon, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Fly(prefab, canvas, from.transform.position, ship.transform.position, icon, Vector3.one);
+        }
+    }
+
+    /// <summary>
+    /// Moves amount water into the ship (out of it when negative) and shows it flying between the two points.
+    /// </summary>
+    public void TakeWater(int amount, Vector3 from, Vector3 to, ShipData ship)
+    {
+        ship.waterStored += amount;
+        Fly(flyingIconPrefab, uiEffectHolder.transform, from, to, null, Vector3.one);
+    }
+
+    private void Fly(GameObject prefab, Transform holder, Vector3 from, Vector3 to, Sprite icon, Vector3 scale)
+    {
+        GameObject flying = IxnenexPoolManager.Create(prefab, from, Quaternion.identity);
+        flying.transform.SetParent(holder);
+        flying.transform.position = from;
+        flying.transform.localScale = scale;
+        if (icon != null)
+        {
+            flying.GetComponent<Image>().sprite = icon;
+        }
+        flying.transform.DOScale(Vector3.one, 0.5f).SetUpdate(true);
+        flying.transform.DOMove(to, 0.5f).SetUpdate(true).OnComplete(() => IxnenexPoolManager.Return(flying));
     }
 }

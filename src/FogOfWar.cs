@@ -48,4 +48,52 @@ public class FogOfWar : MonoBehaviour
             }
         }
     }
+
+    /// <summary>
+    /// Map units covered by one cell of the reveal map.
+    /// </summary>
+    public const int CELL_SIZE = 33;
+
+    private RevealMap revealMap;
+
+    /// <summary>
+    /// Shows the session's fog; a map that has none yet gets a fully fogged one of its size.
+    /// </summary>
+    public void LoadRevealMap(ref RevealMap map)
+    {
+        if (map == null)
+        {
+            GameMap gameMap = Profile.getInstance().activeSession.currentMap;
+            map = new RevealMap(gameMap.GetMapW() / CELL_SIZE + 1, gameMap.GetMapH() / CELL_SIZE + 1);
+        }
+        revealMap = map;
+    }
+
+    /// <summary>
+    /// Every revealer on the map lifts the fog within its sight of its map position.
+    /// </summary>
+    void Update()
+    {
+        if (revealMap == null)
+        {
+            return;
+        }
+        foreach (Revealer revealer in FindObjectsOfType<Revealer>())
+        {
+            Vector2 pos = (revealer.transform as RectTransform).anchoredPosition;
+            int reach = revealer.sight / CELL_SIZE;
+            int cx = (int)(pos.x / CELL_SIZE);
+            int cy = (int)(pos.y / CELL_SIZE);
+            for (int y = Mathf.Max(0, cy - reach); y <= Mathf.Min(revealMap.height - 1, cy + reach); y++)
+            {
+                for (int x = Mathf.Max(0, cx - reach); x <= Mathf.Min(revealMap.width - 1, cx + reach); x++)
+                {
+                    if ((x - cx) * (x - cx) + (y - cy) * (y - cy) <= reach * reach)
+                    {
+                        revealMap.revealed[x + y * revealMap.width] = true;
+                    }
+                }
+            }
+        }
+    }
 }

@@ -329,7 +329,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         }
     }
 
-    public void Show(bool _hideEnabled, bool instant, bool connectToResourceProduction, int selectedCaravanColorIdx, ShipData _caravan)
+    public void Show(bool _hideEnabled, bool instant, bool connectToResourceProduction = false, int selectedCaravanColorIdx = -1, ShipData _caravan = null)
     {
         closing = false;
         caravanOfficeModeHideEnabled = _hideEnabled;
@@ -2078,7 +2078,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         mapNavMenu.Show(this, quickNavButton, selectedCaravan == null ? shipImage.rectTransform.anchoredPosition : selectedCaravan.mapPosition);
     }
 
-    public void FocusMap(Vector2 point, bool centerOnPoint, bool instant, float focusTime = 0, float scale = 1)
+    public void FocusMap(Vector2 point, bool centerOnPoint, bool instant = false, float focusTime = 0, float scale = 1)
     {
         Vector2 newPos = point;
         if (centerOnPoint)

@@ -234,7 +234,7 @@ public class MenuManager : MonoBehaviour
         activeMenu.SetInteractable(false);
     }
 
-    public static void CloseWithOverlay(GameObject menuOverlay, GameObject menuContainer, Menu activeMenu, Vector2 finalPos, OnActionCallback closeCallback, float closeTime = 0.33f, bool fadeBg = true, bool enableSound = true)
+    public static void CloseWithOverlay(GameObject menuOverlay, GameObject menuContainer, Menu activeMenu, Vector2 finalPos, OnActionCallback closeCallback = null, float closeTime = 0.33f, bool fadeBg = true, bool enableSound = true)
     {
         if (fadeBg)
         {

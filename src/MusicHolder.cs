@@ -15,6 +15,14 @@ public class MusicHolder : MonoBehaviour
     public AudioClip lightningThunder;
     public AudioClip noteRevealed;
     public AudioClip successSound;
+    public AudioClip failSound;
+    public AudioClip confirmSound;
+    public AudioClip questDone;
+    public AudioClip touristHmm;
+    public AudioClip chargeUpParticleCollisionSound;
+    public AudioClip[] mapSoundtracks;
+    public AudioClip[] mapEventStorm;
+    public AudioClip[] mapEventWind;
 
     void Awake()
     {

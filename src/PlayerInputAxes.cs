@@ -25,4 +25,54 @@ public static class PlayerInputAxes
     {
         return "Cancel";
     }
+
+    public static string GetPauseButtonName()
+    {
+        return "Pause";
+    }
+
+    public static string GetXSpecialButtonName()
+    {
+        return "SpecialX";
+    }
+
+    public static string GetYSpecialButtonName()
+    {
+        return "SpecialY";
+    }
+
+    public static string GetL1SpecialName()
+    {
+        return "SpecialL1";
+    }
+
+    public static string GetR1SpecialName()
+    {
+        return "SpecialR1";
+    }
+
+    public static string GetL2SpecialName()
+    {
+        return "SpecialL2";
+    }
+
+    public static string GetR2SpecialName()
+    {
+        return "SpecialR2";
+    }
+
+    public static string GetNewCaravanButtonHotkey()
+    {
+        return "NewCaravan";
+    }
+
+    public static string GetHScrollAxis()
+    {
+        return "ScrollHorizontal";
+    }
+
+    public static string GetVScrollAxis()
+    {
+        return "ScrollVertical";
+    }
 }

@@ -33,6 +33,11 @@ public class ResourceCostHint : MonoBehaviour
             id = _id;
         }
 
+        public void AddAmount(int _amount)
+        {
+            amount += _amount;
+        }
+
         public ResourceHolder.RESOURCE_TYPE GetPurseType()
         {
             return id == "guild_ticket" ? ResourceHolder.RESOURCE_TYPE.GUILD_TICKET : ResourceHolder.RESOURCE_TYPE.GOLD;

@@ -43,7 +43,7 @@ public class ShipPurchasedMenu : MonoBehaviour
         sendOffOldLabel.text = String.Format(TranslationHandler.Translate("keep_new_ship"), session.currentMap.islands[shippingOffice.islandId].name);
 
 
-        MenuManager.OpenWithOverlay(gameObject, menuContainer.gameObject, menu);
+        MenuManager.OpenWithOverlay(gameObject, menuContainer.gameObject, menu, new Vector2(0, -1500), null);
     }
 
     /// <summary>
@@ -102,7 +102,7 @@ public class ShipPurchasedMenu : MonoBehaviour
     void Close()
     {
         MusicHolder.instance.PlayButtonConfirm();
-        MenuManager.CloseWithOverlay(gameObject, menuContainer.gameObject, menu);
+        MenuManager.CloseWithOverlay(gameObject, menuContainer.gameObject, menu, new Vector2(0, -1500));
     }
 
     

@@ -81,7 +81,7 @@ public class SoundSheet : MonoBehaviour
     /// Note values index noteOutlines, noteVariations and colors, so each must be in range of all
     /// three arrays.
     /// </summary>
-    public void Init(Color[] _colors, int[] _notes, bool _encrypted, Sprite sheetSprite, Vector2 startPivot, float extraYGap, int notesPerLine, string _header, Vector2 anchodPos, bool hasOverlay)
+    public void Init(Color[] _colors, int[] _notes, bool _encrypted, Sprite sheetSprite, Vector2 startPivot, float extraYGap, int notesPerLine, string _header, Vector2 anchodPos, bool hasOverlay = true)
     {
         NOTES_PER_LINE = notesPerLine;
 
