@@ -18,7 +18,8 @@ public static class Scenes
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
         ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
-            "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "CreditsMenu+Image" },
+            "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "GameSettingsMenu+Image",
+            "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },

@@ -211,13 +211,23 @@ public class MainMenuTests
         settings.ChangeMusicVolume();
         Assert.Equal(string.Format(TranslationHandler.Translate("sound_volume"), 25), settings.soundText.text);
         Assert.Equal(0.5f, MusicHandler.currentHandler.musicSource.volume);
-        profile.settings.showWeeklySummary = false;
+        GameSettingsMenu game = Find<GameSettingsMenu>();
+        game.Open();
+        game.showWeeklySummaryToggle.isOn = false;
+        game.ChangeWeeklyStatus();
+        game.Close();
+        GraphicSettingsMenu graphics = Find<GraphicSettingsMenu>();
+        graphics.Open();
+        graphics.framerateCapSlider.value = 3;
+        graphics.ChangeFramerateCap();
+        graphics.Close();
+        EngineLoop.Run(15);
         settings.Close();
         EngineLoop.Run(30);
         Assert.Same(MainMenuScene.instance.menu, MenuManager.currentManager.getCurrentMenu());
 
         profile = TestWorld.NewRun();
-        Assert.Equal((0.25f, 0.5f, false), (profile.settings.soundVolume, profile.settings.musicVolume, profile.settings.showWeeklySummary));
+        Assert.Equal((0.25f, 0.5f, false, 3), (profile.settings.soundVolume, profile.settings.musicVolume, profile.settings.showWeeklySummary, profile.settings.frameLimitIndex));
 
         // Two questions first; the second's second answer resets.
         StartedSlot(profile, 2);
