@@ -12,15 +12,19 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent).</summary>
+    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
+    /// of that name (a menu whose overlay is its parent). "-Type" stays inactive, as a menu the scene holds hidden until
+    /// it is shown.</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
         ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
             "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "GameSettingsMenu+Image",
             "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
-        ["NavigationScene"] = new string[] { },
+        ["NavigationScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader",
+            "EffectDirector", "AmbientPlayer+DictionaryHolder", "ControllerEngine", "UILookup", "ContainerControls", "BottomMenu/BottomActionMenu",
+            "ResourceHolder/ResourceInfoDisplay", "ShipInfoMenu", "-PriceComparer+Image", "-CaravanMenu", "-NewWeekDisplay+Image", "-PauseMenu+Image",
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image", "MapWindow+Image", "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
     };
@@ -35,7 +39,10 @@ public static class Scenes
             ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
             ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
         },
-        ["NavigationScene"] = new Dictionary<string, int>(),
+        ["NavigationScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+        },
         ["MapScene"] = new Dictionary<string, int>(),
     };
 
@@ -76,7 +83,7 @@ public static class Scenes
         var created = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            string[] path = name.Split('/');
+            string[] path = name.TrimStart('-').Split('/');
             string[] parts = path[path.Length - 1].Split('+');
             Type type = game.GetType(parts[0]);
             if (type == null)
@@ -91,7 +98,10 @@ public static class Scenes
                 go.SetActive(true);
                 go = parent;
             }
-            created.Add(go);
+            if (!name.StartsWith("-"))
+            {
+                created.Add(go);
+            }
         }
         foreach (GameObject go in created)
         {
@@ -107,10 +117,11 @@ public static class Scenes
         go.SetActive(false);
         for (int i = 1; i < parts.Length; i++)
         {
-            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+            Assembly ui = typeof(UnityEngine.UI.Image).Assembly;
+            go.AddComponent(ui.GetType("UnityEngine.UI." + parts[i]) ?? ui.GetType("UnityEngine.EventSystems." + parts[i]) ?? game.GetType(parts[i]));
         }
         Type type = game.GetType(parts[0]);
-        if (type != null)
+        if (type != null && typeof(Component).IsAssignableFrom(type))
         {
             go.AddComponent(type);
         }
