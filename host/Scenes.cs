@@ -13,8 +13,8 @@ public static class Scenes
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
     /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent). "-Type" stays inactive, as a menu the scene holds hidden until
-    /// it is shown.</summary>
+    /// of that name (a menu whose overlay is its parent). A leading "-" makes an object the scene holds hidden until the game
+    /// opens it (a menu): it wakes with the others, then is set inactive.</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
@@ -24,9 +24,13 @@ public static class Scenes
         ["NavigationScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader",
             "EffectDirector", "AmbientPlayer+DictionaryHolder", "ControllerEngine", "UILookup", "ContainerControls", "BottomMenu/BottomActionMenu",
             "ResourceHolder/ResourceInfoDisplay", "ShipInfoMenu", "-PriceComparer+Image", "-CaravanMenu", "-NewWeekDisplay+Image", "-PauseMenu+Image",
-            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image", "MapWindow+Image", "NavigationSceneControls+EventSystem" },
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image", "MapWindow+Image", "WeekClockIndicator", "UnusedCaravanDisplay",
+            "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
+            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow", "-PauseMenu+Image", "-SettingsMenu+Image",
+            "-PriceComparer+Image", "-QuestList+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image",
+            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
@@ -43,7 +47,10 @@ public static class Scenes
         {
             ["MapWindow.tilePrefabs"] = 12,
         },
-        ["MapScene"] = new Dictionary<string, int>(),
+        ["MapScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+        },
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -81,6 +88,7 @@ public static class Scenes
             }
         }
         var created = new List<GameObject>();
+        var hiddenObjects = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
             string[] path = name.TrimStart('-').Split('/');
@@ -98,14 +106,19 @@ public static class Scenes
                 go.SetActive(true);
                 go = parent;
             }
-            if (!name.StartsWith("-"))
+            created.Add(go);
+            if (name.StartsWith("-"))
             {
-                created.Add(go);
+                hiddenObjects.Add(go);
             }
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+        }
+        foreach (GameObject go in hiddenObjects)
+        {
+            go.SetActive(false);
         }
     }
 

@@ -8,7 +8,7 @@ using System.IO;
 /// channel, where GameMap puts the goods into storage and pays the gold.
 /// </summary>
 [System.Serializable]
-public class IslandTileStruct : IslandTileMapStruct
+public class IslandTileStruct
 {
     public const string STORAGE_IDENTIFICATOR = "ixnenex_storage";
     public const string APPLE_GATHERER_IDENTIFICATOR = "ixnenex_apple_garden";

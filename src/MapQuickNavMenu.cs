@@ -93,10 +93,10 @@ public class MapQuickNavMenu : MonoBehaviour
             {
 				if(island.visited)
                 {
-					IslandTileMapStruct grietteHopeTile1 = island.GetFirstTileWithType("ixnenex_griette_builder", false);
-					IslandTileMapStruct grietteHopeTile2 = island.GetFirstTileWithType("ixnenex_griette_explorer", false);
-					IslandTileMapStruct grietteHopeTile3 = island.GetFirstTileWithType("ixnenex_griette_merchant", false);
-					IslandTileMapStruct grietteHopeTile4 = island.GetFirstTileWithType("ixnenex_griette_musician", false);
+					IslandTileStruct grietteHopeTile1 = island.GetFirstTileWithType("ixnenex_griette_builder", false);
+					IslandTileStruct grietteHopeTile2 = island.GetFirstTileWithType("ixnenex_griette_explorer", false);
+					IslandTileStruct grietteHopeTile3 = island.GetFirstTileWithType("ixnenex_griette_merchant", false);
+					IslandTileStruct grietteHopeTile4 = island.GetFirstTileWithType("ixnenex_griette_musician", false);
 					if (grietteHopeTile1 != null || grietteHopeTile2 != null || grietteHopeTile3 != null || grietteHopeTile4 != null)
 					{
 						selectedIslands.Add(island);

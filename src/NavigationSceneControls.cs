@@ -23,6 +23,10 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
 
     public PriceComparer priceComparer;
 
+    public VictoryMenu victoryMenu;
+    public CampaignVictoryMenu campaignVictoryMenu;
+    public DefeatMenu defeatMenu;
+
     /// <summary>
     /// Registers the static instance and sets the current screen before any Start runs.
     /// </summary>
@@ -38,6 +42,7 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
         bottomActionMenu.Refresh(true, IslandMapStruct.Ownership.ByAiNonPurchasable, true, mapWindow.CountUnusedCaravans() > 0, false);
 
         SingletonTemplate<ObserverEngine>.instance.AddListener("caravan_info", this);
+        SingletonTemplate<ObserverEngine>.instance.AddListener("GAME_STATE", this);
     }
 
 
@@ -142,6 +147,7 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
                         + (int)((sess.getBaseMaintenance()) * (1f - economicalSkillPerc))
                         + Mathf.RoundToInt((sess.getCaravanMaintenance()) * (1f - economicalSkillPerc)));
                 }
+                sess.caravanFuelConsumed = 0;
                 // Demand rises once per week, whichever path charged the costs.
                 sess.economy.DriveDemandUp();
 
@@ -151,7 +157,36 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
             int amount = (int)message.data[0];
             bottomActionMenu.Refresh(true, IslandMapStruct.Ownership.ByAiNonPurchasable, true, amount > 0, false);
 		}
+        else if (message.key == "GAME_VICTORY" || message.key == "GAME_DEFEAT")
+        {
+            ShowEnding(message, victoryMenu, campaignVictoryMenu, defeatMenu);
+        }
 
+    }
+
+    /// <summary>
+    /// Shows the victory (the campaign's ending in the campaign) or the defeat. The goal that was
+    /// reached is marked triggered here, so its victory shows once.
+    /// </summary>
+    public static void ShowEnding(ObserverEngine.ObserverMessage message, VictoryMenu victoryMenu, CampaignVictoryMenu campaignVictoryMenu, DefeatMenu defeatMenu)
+    {
+        GameMap.MapSettings settings = Profile.getInstance().activeSession.currentMap.gamemodeSettings;
+        if (message.key == "GAME_DEFEAT")
+        {
+            defeatMenu.Show(true, 0);
+        }
+        else
+        {
+            settings.GetCondition((Wincondition.ConditionType)message.data[Wincondition.VICTORY_MSG_OBJ_TYPE_KEY]).triggered = true;
+            if (settings.wincondition.conditionType == Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE)
+            {
+                campaignVictoryMenu.Show();
+            }
+            else
+            {
+                victoryMenu.gameObject.SetActive(true);
+            }
+        }
     }
 
     public void OnDestroy()

@@ -58,6 +58,9 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
     public IntroDialogMenu tutorialIntroMenu;
     public PauseMenu pauseMenu;
     public BottomActionMenu bottomActionMenu;
+    public VictoryMenu victoryMenu;
+    public CampaignVictoryMenu campaignVictoryMenu;
+    public DefeatMenu defeatMenu;
 
     private Profile p;
 
@@ -684,6 +687,7 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
         else if (message.key == "GAME_VICTORY" || message.key == "GAME_DEFEAT")
         {
             selectedBuildingDisplay.gameObject.SetActive(false);
+            NavigationSceneControls.ShowEnding(message, victoryMenu, campaignVictoryMenu, defeatMenu);
         }
     }
 

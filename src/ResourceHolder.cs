@@ -62,6 +62,12 @@ public class ResourceHolder
         if (type == RESOURCE_TYPE.GOLD)
         {
             gold -= amount;
+            // The player's gold gained counts toward the gold goal (GatherGoldWincondition).
+            GameSession session = Profile.getInstance().activeSession;
+            if (amount < 0 && session != null && session.resources == this && session.currentMap != null)
+            {
+                session.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.GET_RICH)?.AddToProgress(-amount);
+            }
         }
         else
         {

@@ -83,8 +83,8 @@ public class Wincondition
 
     /// <summary>
     /// Returns true and sends GAME_VICTORY on every call that lands at or above the target while
-    /// triggered is false. Nothing here sets triggered, so the message repeats until the caller
-    /// sets it.
+    /// triggered is false. The scene controller that shows the victory sets triggered, so it
+    /// shows once.
     /// </summary>
     public bool SetProgress(int newProgressValue) {
         if (!triggered)

@@ -116,7 +116,7 @@ public class SaveLoadTests
         Assert.Equal("med", back.GetQuest("med").specialIndex);
         MultipleConditions backCampaign = Assert.IsType<MultipleConditions>(back.currentMap.gamemodeSettings.wincondition);
         Assert.Equal(1, backCampaign.currentlySelectedConditionIndex);
-        Assert.Equal(700, backCampaign.allConditions[3].progress);
+        Assert.Equal(700 + 1234, backCampaign.allConditions[3].progress);
         Assert.Equal(campaign.allConditions.Select(c => (c.GetType(), c.targetProgress, c.revealed)), backCampaign.allConditions.Select(c => (c.GetType(), c.targetProgress, c.revealed)));
         Assert.Equal(new[] { "SD" }, back.flagList);
         Assert.Equal(session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD), back.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
