@@ -30,7 +30,8 @@ public static class Scenes
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
             "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow", "-PauseMenu+Image", "-SettingsMenu+Image",
             "-PriceComparer+Image", "-QuestList+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image",
-            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image" },
+            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image",
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>

@@ -14,8 +14,7 @@ public class MapIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler,
     public TextMeshProUGUI nameText;
 
     /// <summary>
-    /// Map units between the island and the ship within which the ship touches the island, when the
-    /// icon is smaller than this.
+    /// Map units between the icon and the ship within which the ship touches the island.
     /// </summary>
     private const float REACH = 32f;
 
@@ -50,9 +49,13 @@ public class MapIcon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler,
         {
             return;
         }
-        float reach = Mathf.Max(REACH, (transform as RectTransform).sizeDelta.x / 2f);
-        bool touching = window.shipImage.gameObject.activeInHierarchy &&
-            Vector2.Distance((transform as RectTransform).anchoredPosition, window.shipImage.rectTransform.anchoredPosition) < reach;
+        // The icon reaches right and down from its position (the map steers to its right edge and
+        // draws routes below it); the ship touches it when it is within REACH of that area.
+        RectTransform rect = transform as RectTransform;
+        Vector2 ship = window.shipImage.rectTransform.anchoredPosition;
+        Vector2 nearest = new Vector2(Mathf.Max(rect.anchoredPosition.x, Mathf.Min(ship.x, rect.anchoredPosition.x + rect.sizeDelta.x)),
+            Mathf.Max(rect.anchoredPosition.y - rect.sizeDelta.y, Mathf.Min(ship.y, rect.anchoredPosition.y)));
+        bool touching = window.shipImage.gameObject.activeInHierarchy && Vector2.Distance(nearest, ship) < REACH;
         if (touching && !shipTouching)
         {
             shipTouching = true;

@@ -108,6 +108,66 @@ public class WorldMapTests
         Assert.False(s.gameStarted);
     }
 
+    [Fact]
+    public void AClickOrTheStickSailsTheShipBurningFuelPassingTimeAndLiftingTheFog()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        ShipData ship = s.getPlayerShip();
+        map.shipImage.GetComponent<Revealer>();
+        Assert.DoesNotContain(true, s.currentMap.revealMap.revealed);
+
+        for (int i = 0; i < 15; i++)
+        {
+            EngineLoop.Press(PlayerInputAxes.GetVMovementAxis());
+            EngineLoop.Step();
+        }
+        Assert.True(ship.mapPosition.y > 45);
+        Assert.Equal(40, ship.mapPosition.x, 1);
+
+        Vector2 before = ship.mapPosition;
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = new Vector2(Screen.width / 2, Screen.height / 2) });
+        EngineLoop.Run(90);
+        Assert.True(Vector2.Distance(before, ship.mapPosition) > 50);
+        Assert.Equal(ship.maxFuel - ship.getFuelConsumptionPerSecond(Profile.getInstance()) * 3.5f, ship.currentFuel, 1);
+        Assert.Equal(3.5f, s.timer.WeekPercentageComplete() * InGameTimer.DAYS_IN_WEEK * InGameTimer.DAY_LENGTH, 1);
+        Assert.Contains(true, s.currentMap.revealMap.revealed);
+    }
+
+    [Fact]
+    public void FastForwardRunsTimeFourTimesAsFastAndAnEmptyTankIsTowedToPortForAFee()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        ShipData ship = s.getPlayerShip();
+        map.FFEnable();
+        EngineLoop.Run(30);
+        map.FFDisable();
+        Assert.Equal(4, s.timer.WeekPercentageComplete() * InGameTimer.DAYS_IN_WEEK * InGameTimer.DAY_LENGTH, 1);
+        Assert.Equal(ship.maxFuel - ship.getFuelConsumptionPerSecond(Profile.getInstance()) * 4, ship.currentFuel, 1);
+
+        // Sailing on burns the last fuel; the click that follows goes nowhere and the tow is offered.
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = new Vector2(Screen.width, Screen.height) });
+        EngineLoop.Run(30 * 15);
+        Assert.Equal(0, ship.currentFuel);
+        Assert.True(map.towButton.gameObject.activeSelf);
+        Vector2 stranded = ship.mapPosition;
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = Vector2.zero });
+        EngineLoop.Run(30);
+        Assert.Equal(stranded, ship.mapPosition);
+
+        int gold = Gold();
+        Assert.Equal(string.Format(TranslationHandler.Translate("button_tow_back"), 10 + gold / 10), map.towButtonText.text);
+        map.TowToPort();
+        Assert.Equal(gold - 10 - gold / 10, Gold());
+        for (int i = 0; i < 120 && TestWorld.loadedScene != "MapScene"; i++)
+        {
+            EngineLoop.Run(30);
+        }
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+        Assert.Equal(36, s.islandId);
+    }
+
     static Vector2 FindClock()
     {
         return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
