@@ -13,7 +13,8 @@ public static class Scenes
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
     /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent).</summary>
+    /// of that name (a menu whose overlay is its parent). A leading "-" makes an object the scene holds hidden until the game
+    /// opens it (a menu): it wakes with the others, then is set inactive.</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
@@ -22,7 +23,10 @@ public static class Scenes
             "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
+            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow", "-PauseMenu+Image", "-SettingsMenu+Image",
+            "-PriceComparer+Image", "-QuestList+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image",
+            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
@@ -36,7 +40,10 @@ public static class Scenes
             ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
         },
         ["NavigationScene"] = new Dictionary<string, int>(),
-        ["MapScene"] = new Dictionary<string, int>(),
+        ["MapScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+        },
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -74,9 +81,10 @@ public static class Scenes
             }
         }
         var created = new List<GameObject>();
+        var hiddenObjects = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            string[] path = name.Split('/');
+            string[] path = name.TrimStart('-').Split('/');
             string[] parts = path[path.Length - 1].Split('+');
             Type type = game.GetType(parts[0]);
             if (type == null)
@@ -92,10 +100,18 @@ public static class Scenes
                 go = parent;
             }
             created.Add(go);
+            if (name.StartsWith("-"))
+            {
+                hiddenObjects.Add(go);
+            }
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+        }
+        foreach (GameObject go in hiddenObjects)
+        {
+            go.SetActive(false);
         }
     }
 
@@ -107,7 +123,7 @@ public static class Scenes
         go.SetActive(false);
         for (int i = 1; i < parts.Length; i++)
         {
-            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]) ?? game.GetType(parts[i]));
         }
         Type type = game.GetType(parts[0]);
         if (type != null)

@@ -64,6 +64,7 @@ public class LocalMapScene : MonoBehaviour
     void Awake()
     {
         _instance = this;
+        LoadingIndicator.Hide();
 
         GameSession session = Profile.getInstance().activeSession;
         session.currentScreen = GameSession.CURRENT_SCREEN.ISLAND;

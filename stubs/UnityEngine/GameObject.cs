@@ -175,7 +175,13 @@ namespace UnityEngine
             {
                 return null;
             }
-            return AddComponent(type);
+            Component c = AddComponent(type);
+            if (!activeInHierarchy)
+            {
+                // A prefab's part holds its data while inactive: its Inspector fields are filled now, Awake waits.
+                Inspector.Wire(c);
+            }
+            return c;
         }
     }
 }

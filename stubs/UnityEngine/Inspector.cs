@@ -131,7 +131,35 @@ namespace UnityEngine
             {
                 return Activator.CreateInstance(t);
             }
-            return Activator.CreateInstance(t, true);
+            // Like the engine's deserializer, a class without a parameterless constructor is made without running one.
+            object made = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            FillArrays(made, owner);
+            return made;
+        }
+
+        /// <summary>A [Serializable] class's own arrays and lists of engine objects get one blank element, as its Inspector
+        /// fields do (a row of sprites in a list of rows).</summary>
+        static void FillArrays(object made, Component owner)
+        {
+            foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Type element = ElementType(f.FieldType);
+                if (element != null && typeof(Object).IsAssignableFrom(element) && f.GetValue(made) == null)
+                {
+                    IList list = f.FieldType.IsArray ? Array.CreateInstance(element, 1) : (IList)Activator.CreateInstance(f.FieldType);
+                    object item = Blank(element, f.Name + 0, owner, false);
+                    if (f.FieldType.IsArray)
+                    {
+                        list[0] = item;
+                    }
+                    else
+                    {
+                        list.Add(item);
+                    }
+                    f.SetValue(made, list);
+                }
+            }
         }
 
         static Transform Child(Component owner, string name)
