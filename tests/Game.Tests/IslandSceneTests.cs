@@ -1,0 +1,239 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The island scene itself: docking, scrolling, buying the island, building, pause, leaving, fast-forward,
+/// ship info and the bottom bar, through ResourceGatheringSceneControls and LocalMapScene.</summary>
+public class IslandSceneTests
+{
+    /// <summary>MapScene for a new gold-mode game, run until the ship has docked.</summary>
+    static ResourceGatheringSceneControls Docked(out GameSession session)
+    {
+        session = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
+        session.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
+        Scenes.Load("MapScene");
+        EngineLoop.Run(100);
+        return ResourceGatheringSceneControls.instance;
+    }
+
+    static IslandMapStruct Island(GameSession session) => session.currentMap.islands[session.islandId];
+
+    static int Gold(GameSession session) => session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+    static string Toast() => ToastPanel.activeToastPanel.toastText.text;
+
+    [Fact]
+    public void DockingLaysOutTheSessionsIslandAndScrollingNamesTheBuildingInFront()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
+        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
+        s.getPlayerShip().docked = false;
+        Scenes.Load("MapScene");
+        ResourceGatheringSceneControls rg = ResourceGatheringSceneControls.instance;
+        IslandRenderer island = LocalMapScene.instance.islandRenderer;
+        Assert.Equal(Island(s).tiles.Select(t => t.buildingType), island.islandList.Select(b => b.name));
+        Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
+
+        EngineLoop.Run(100);
+        Assert.True(s.getPlayerShip().docked);
+        Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
+        Assert.True(rg.bottomActionMenu.travelButton.gameObject.activeSelf);
+        Assert.Equal(Island(s).ownership == IslandMapStruct.Ownership.Purchasable, rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
+        Assert.Equal(BuildingProcessor.FormatTitle(Island(s).tiles[0]), rg.selectedBuildingDisplay.titleText.text);
+
+        // Holding right scrolls, faster the longer it is held, up to the island's end.
+        float x = Camera.main.transform.position.x;
+        for (int i = 0; i < 20; i++)
+        {
+            EngineLoop.Press(PlayerInputAxes.GetHMovementAxis());
+            EngineLoop.Step();
+        }
+        Assert.True(Camera.main.transform.position.x > x);
+        for (int i = 0; i < 200; i++)
+        {
+            EngineLoop.Press(PlayerInputAxes.GetHMovementAxis());
+            EngineLoop.Step();
+        }
+        Assert.Equal(rg.rightBorder + ResourceGatheringSceneControls.BORDER_TRESHOLD, Camera.main.transform.position.x);
+        Assert.False(rg.selectedBuildingDisplay.gameObject.activeSelf);
+
+        // Quick navigation goes back to the last building, which the plate then names.
+        rg.ShowQuickNavMenu();
+        rg.navMenu.optionHolder.GetChild(island.islandList.Count - 1).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.Run(30);
+        Assert.Equal(BuildingProcessor.FormatTitle(Island(s).tiles.Last()), rg.selectedBuildingDisplay.titleText.text);
+        Assert.True(rg.quickNavButton.activeSelf);
+    }
+
+    [Fact]
+    public void BuyingTheIslandPaysItsPriceOwnsItAndReportsTheAchievement()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        s.resources.ChangeMoneyBy(1000);
+        int gold = Gold(s);
+        TestWorld.Messages messages = TestWorld.Listen(string.Empty);
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            rg.OpenIslandManagement();
+            EngineLoop.Run(30);
+            Assert.Equal(string.Format(TranslationHandler.Translate("purchase_island_message"), 200.0), ModalMenu.currentMenu.desc.text);
+            ModalMenu.currentMenu.Confirm();
+            EngineLoop.Run(30);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Equal(gold - 200, Gold(s));
+        Assert.Equal(IslandMapStruct.Ownership.ByPlayer, Island(s).ownership);
+        Assert.Contains("Achievement completed: BOUGHT_AN_ISLAND", log.ToString());
+        Assert.Contains(messages.got, m => m.key == "ISLAND_PURCHASED_KEY");
+        Assert.True(rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
+
+        // Owned, the same button opens the building list.
+        rg.OpenIslandManagement();
+        Assert.True(rg.buildTileMenu.gameObject.activeSelf);
+        Assert.Equal(BuildingRequirements.POSSIBLE_BUILDINGS.Count, rg.buildTileMenu.optionHolder.childCount);
+    }
+
+    [Fact]
+    public void BuildingOnAnOwnedIslandPaysTheCostAndAddsTheTileAtTheEnd()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        Island(s).ownership = IslandMapStruct.Ownership.ByPlayer;
+        string name = BuildingRequirements.POSSIBLE_BUILDINGS.Keys.First(k => BuildingRequirements.POSSIBLE_BUILDINGS[k].costs.Length > 1);
+        ResourceCostHint.ResourceCostRecord[] costs = BuildingRequirements.POSSIBLE_BUILDINGS[name].costs;
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        s.resources.ChangeMoneyBy(10000);
+        foreach (ResourceCostHint.ResourceCostRecord cost in costs.Where(c => c.rType == ResourceCostHint.ResourceCostRecord.resType.item))
+        {
+            hold.Add(cost.id, cost.amount + 1, ResourceLoader.GetMaxStackSize(cost.id));
+        }
+        int gold = Gold(s), tiles = Island(s).tiles.Count;
+
+        rg.OpenIslandManagement();
+        rg.buildTileMenu.optionHolder.GetChild(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.ToList().IndexOf(name)).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineLoop.Run(30);
+
+        Assert.Equal(tiles + 1, Island(s).tiles.Count);
+        Assert.Equal(name, Island(s).tiles.Last().buildingType);
+        Assert.Equal(name, LocalMapScene.instance.islandRenderer.islandList.Last().name);
+        Assert.False(rg.buildTileMenu.gameObject.activeSelf);
+        foreach (ResourceCostHint.ResourceCostRecord cost in costs)
+        {
+            bool item = cost.rType == ResourceCostHint.ResourceCostRecord.resType.item;
+            Assert.Equal(item ? 1 : gold - cost.amount, item ? hold.CountAmount(cost.id) : Gold(s));
+        }
+        Assert.Equal(BuildingProcessor.FormatTitle(Island(s).tiles.Last()), rg.selectedBuildingDisplay.titleText.text);
+    }
+
+    [Fact]
+    public void PauseStopsTimeOpensSettingsAndQuitsToTheMainMenu()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        EngineLoop.Press(PlayerInputAxes.GetPauseButtonName());
+        EngineLoop.Run(30);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Same(rg.pauseMenu.menu, MenuManager.currentManager.getCurrentMenu());
+
+        rg.pauseMenu.OpenSettings();
+        EngineLoop.Run(30);
+        Assert.Same(rg.pauseMenu.settingsMenu.menu, MenuManager.currentManager.getCurrentMenu());
+        rg.pauseMenu.settingsMenu.Close();
+        EngineLoop.Run(30);
+        Assert.Same(rg.pauseMenu.menu, MenuManager.currentManager.getCurrentMenu());
+
+        rg.pauseMenu.Continue();
+        EngineLoop.Run(30);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(MenuManager.currentManager.hasMenuOpen());
+
+        rg.pauseMenu.Show();
+        EngineLoop.Run(30);
+        rg.pauseMenu.Quit();
+        EngineLoop.Run(40);
+        Assert.Equal("MainMenuScene", TestWorld.loadedScene);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void LeavingWithFuelFadesOutAndLoadsTheWorldMap()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        s.getPlayerShip().currentFuel = s.getPlayerShip().maxFuel;
+        rg.BackToNavigation();
+        EngineLoop.Run(30);
+        Assert.Equal("NavigationScene", TestWorld.loadedScene);
+    }
+
+    [Fact]
+    public void FastForwardWhileDockedShipInfoAndBottomBarHints()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        rg.OnFFDown();
+        Assert.Equal(5f, Time.timeScale);
+        rg.ONFFUp();
+        Assert.Equal(1f, Time.timeScale);
+
+        rg.shipInfoMenu.Toggle();
+        EngineLoop.Run(30);
+        Assert.True(rg.shipInfoMenu.isOpen);
+        Assert.True(s.preferences.bottomShipMenuOpen);
+        Assert.Equal(s.getPlayerShip().currentFuel.ToString("F1") + "/" + s.getPlayerShip().maxFuel.ToString("F1"), rg.shipInfoMenu.fuelIndicatorExplanation.text);
+        rg.shipInfoMenu.Toggle();
+        EngineLoop.Run(30);
+        Assert.False(rg.shipInfoMenu.isOpen);
+
+        rg.bottomActionMenu.ShowPurchaseManageHint();
+        Assert.Contains(rg.bottomActionMenu.manageIslandButton.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text == TranslationHandler.Translate("purchase_island_desc"));
+    }
+
+    [Fact]
+    public void WhileTheShipIsStillDockingFastForwardOnlyEndsTheDocking()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
+        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
+        s.getPlayerShip().docked = false;
+        Scenes.Load("MapScene");
+        EngineLoop.Step();
+        Assert.False(s.getPlayerShip().docked);
+        ResourceGatheringSceneControls.instance.OnFFDown();
+        Assert.True(s.getPlayerShip().docked);
+        Assert.True(LocalMapScene.instance.canLeave);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void MistakesAndTheTutorialAreRefusedWithTheirToastAndChangeNothing()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        s.resources.ChangeMoneyBy(-Gold(s));
+        rg.ConfirmIslandPurchase();
+        Assert.Equal(TranslationHandler.Translate("cant_afford_to_purchase_this_island"), Toast());
+        Assert.NotEqual(IslandMapStruct.Ownership.ByPlayer, Island(s).ownership);
+
+        int tiles = Island(s).tiles.Count;
+        rg.BuildTile(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.First());
+        Assert.Equal(TranslationHandler.Translate("cant_afford_building"), Toast());
+        Assert.Equal(tiles, Island(s).tiles.Count);
+
+        s.getPlayerShip().currentFuel = 0;
+        Assert.True(Island(s).HasTile("ixnenex_fueldepot"));
+        rg.BackToNavigation();
+        EngineLoop.Run(30);
+        Assert.Equal(TranslationHandler.Translate("refuel_first"), Toast());
+
+        s.getPlayerShip().currentFuel = s.getPlayerShip().maxFuel;
+        s.tutorialStep = GameSession.TUTORIAL_STEP.GET_GUILD_TASK;
+        rg.BackToNavigation();
+        EngineLoop.Run(30);
+        Assert.Equal(TranslationHandler.Translate("complete_uncles_task_first"), Toast());
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+    }
+}
