@@ -87,7 +87,10 @@ public class LocalMapScene : MonoBehaviour
             }
         }
 
-        ShipData ship = Profile.getInstance().activeSession.getPlayerShip();
+        GameSession session = Profile.getInstance().activeSession;
+        AmbientPlayer.instance.SetLooping(AmbientPlayer.instance.gameObject.GetComponent<DictionaryHolder>().GetRandomClip(session.currentMap.islands[session.islandId].islandType));
+
+        ShipData ship = session.getPlayerShip();
         if (ship.docked)
         {
             FinishDocking();

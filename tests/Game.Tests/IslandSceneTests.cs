@@ -210,7 +210,7 @@ public class IslandSceneTests
     }
 
     [Fact]
-    public void MistakesAndTheTutorialAreRefusedWithTheirToastAndChangeNothing()
+    public void BuyingOrBuildingWithoutTheCostAndLeavingWithAnEmptyTankAreRefusedWithTheirToast()
     {
         ResourceGatheringSceneControls rg = Docked(out GameSession s);
         s.resources.ChangeMoneyBy(-Gold(s));
@@ -228,9 +228,28 @@ public class IslandSceneTests
         rg.BackToNavigation();
         EngineLoop.Run(30);
         Assert.Equal(TranslationHandler.Translate("refuel_first"), Toast());
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+    }
+
+    [Fact]
+    public void TheTutorialShowsTheUnclesLinesOnDockingUntilTheShipMustBeFuelledAndKeepsTheShipHere()
+    {
+        GameSession s = TestWorld.NewGame(new MultipleConditions(4), 10);
+        s.SetStep(GameSession.TUTORIAL_STEP.START_SHOW_INTRO);
+        Scenes.Load("MapScene");
+        EngineLoop.Run(100);
+        ResourceGatheringSceneControls rg = ResourceGatheringSceneControls.instance;
+        Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
+        foreach (string line in new[] { "start_show_intro", "get_order_from_uncle", "fuel_the_ship" })
+        {
+            Assert.Equal(TranslationHandler.Translate("tutorial_" + line), rg.tutorialIntroMenu.dialogText.text);
+            rg.tutorialIntroMenu.Confirm();
+        }
+        Assert.False(rg.tutorialIntroMenu.gameObject.activeSelf);
+        Assert.Equal(GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT, s.tutorialStep);
+        Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
 
         s.getPlayerShip().currentFuel = s.getPlayerShip().maxFuel;
-        s.tutorialStep = GameSession.TUTORIAL_STEP.GET_GUILD_TASK;
         rg.BackToNavigation();
         EngineLoop.Run(30);
         Assert.Equal(TranslationHandler.Translate("complete_uncles_task_first"), Toast());
