@@ -158,6 +158,39 @@ public abstract class BuildingProcessor
         return true;
     }
 
+    /// <summary>
+    /// A line offering the quest, while the journal has room for it; a press shows the quest offer window.
+    /// </summary>
+    public static void AddQuestOffer(BuildingOptionList ol, QuestGenerator.Quest quest)
+    {
+        if (quest != null && Profile.getInstance().activeSession.CanAddQuest())
+        {
+            ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.QUEST, quest.GetName(), () => BuildingInteractionMenu.activeMenu.CloseMenu(() => LocalMapScene.instance.questOfferWindow.Show(quest))));
+        }
+    }
+
+    /// <summary>
+    /// A line for the oldest unread letter, if there is one; a press shows it.
+    /// </summary>
+    public static void AddNewMail(BuildingOptionList ol)
+    {
+        Mail mail = Profile.getInstance().activeSession.getNewMail();
+        if (mail != null)
+        {
+            ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TALK, TranslationHandler.Translate("read_new_letter"), () => BuildingInteractionMenu.activeMenu.CloseMenu(() => LocalMapScene.instance.letterDisplay.Show(mail))));
+        }
+    }
+
+    /// <summary>
+    /// An info card that only names the building.
+    /// </summary>
+    public static GameObject NamedDescriptor(string name)
+    {
+        GameObject ob = IxnenexPoolManager.Create((GameObject)Resources.Load("buildinginfo/genericBuilding", typeof(GameObject)), Vector3.zero, Quaternion.identity);
+        ob.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = name;
+        return ob;
+    }
+
     private static bool Refuse(BuildingOptionList ol, string reason)
     {
         ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TRADE, reason, null, null, true));

@@ -42,15 +42,49 @@ public static class BuildingProcessorFactory
     }
 
     /// <summary>
-    /// The menu handler of the tile's building, or null for a building with no menu.
+    /// The menu handler of the tile's building; sights and wild sites share one that offers their quests.
     /// </summary>
     public static BuildingProcessor.BuildingInteractor GetTileProcessor(IslandTileStruct tile)
     {
         switch (tile.buildingType)
         {
             case "ixnenex_windmill": return new WindmillProcessor(tile);
-            case "ixnenex_wheat_farm": return new WheatFarmProcessor(tile);
-            default: return null;
+            case "ixnenex_wheat_farm":
+            case "ixnenex_lumbermill":
+            case "ixnenex_lumberjack":
+            case "ixnenex_apple_garden":
+            case "ixnenex_oven":
+            case "ixnenex_forge":
+            case "ixnenex_alchemist":
+            case "ixnenex_tool_workshop":
+            case "ixnenex_iron_quarry":
+            case "ixnenex_stone_quarry":
+            case "ixnenex_gem_quarry":
+            case "ixnenex_sand_digging":
+            case "ixnenex_tea_gatherer":
+            case "ixnenex_spice_gatherer": return new WheatFarmProcessor(tile);
+            case "ixnenex_watertower": return new WaterTowerProcessor(tile);
+            case "ixnenex_wheat_field": return new WheatFieldProcessor(tile);
+            case "ixnenex_wisemen": return new WisemenProcessor(tile);
+            case "ixnenex_tradepost": return new TradePostProcessor(tile);
+            case "ixnenex_market": return new MarketProcessor(tile);
+            case "ixnenex_storage":
+            case "ixnenex_mansion": return new StorageProcessor(tile);
+            case "ixnenex_tradeguild": return new TradeGuildProcessor(tile);
+            case "ixnenex_postoffice": return new PostOfficeProcessor(tile);
+            case "ixnenex_ship_workshop":
+            case "ixnenex_ora_workshop": return new ShipWorkshopProcessor(tile);
+            case "ixnenex_house": return new HouseProcessor(tile);
+            case "ixnenex_shipwreck": return new ShipWreckProcessor(tile);
+            case "ixnenex_inn": return new InnProcessor(tile);
+            case "ixnenex_bank": return new BankProcessor(tile);
+            case "ixnenex_fueldepot": return new FuelDepotProcessor(tile);
+            case "ixnenex_shipshop":
+            case "ixnenex_caravan_office": return new ShipShopProcessor(tile);
+            case "ixnenex_carrot": return new CarrotProcessor(tile);
+            case "ixnenex_hugefish": return new HugeFishProcessor(tile);
+            case "ixnenex_lighthouse": return new LighthouseProcessor(tile);
+            default: return new LandmarkProcessor(tile);
         }
     }
 }

@@ -54,6 +54,8 @@ public class LocalMapScene : MonoBehaviour
     public Sprite carrotSheetSprite;
     public GameObject dockingShip;
     public GameObject sceneCaptain;
+    public QuestOfferWindow questOfferWindow;
+    public LetterDisplay letterDisplay;
 
     /// <summary>True once the ship has docked; the travel menu offers leaving only then.</summary>
     [HideInInspector]

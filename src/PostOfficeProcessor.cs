@@ -1,8 +1,43 @@
+using UnityEngine;
+
 /// <summary>
-/// Whether the post office has one of its story quests or gifts to offer.
+/// Post office handler: the uncle's story quests and gifts, and the letters that come for the captain.
 /// </summary>
-public static class PostOfficeProcessor
+public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.BuildingInteractor
 {
+    public PostOfficeProcessor(IslandTileStruct relatedStruct) : base(relatedStruct)
+    {
+    }
+
+    public BuildingProcessor.BuildingOptionList getBuildingOptions()
+    {
+        BuildingProcessor.BuildingOptionList ol = new BuildingProcessor.BuildingOptionList(FormatTitle(this.tile), this.tile);
+        Profile p = Profile.getInstance();
+        if (MailQuestAvailable(p))
+        {
+            AddQuestOffer(ol, QuestGenerator.GenerateMailboxQuest(tile.islandId, tile.tileId));
+        }
+        if (GrietteVisitQuestAvailable(p))
+        {
+            AddQuestOffer(ol, QuestGenerator.GenerateLastGrietteQuest(tile.islandId, tile.tileId));
+        }
+        if (NewspaperArticleQuestAvailable(p))
+        {
+            AddQuestOffer(ol, QuestGenerator.GenerateIraTalesQuest(tile.islandId, tile.tileId));
+        }
+        if (SeedAvailable(p))
+        {
+            ol.options.Add(new BuildingProcessor.BuildingOption(BuildingOption.ICON_TYPE.QUEST, TranslationHandler.Translate("collect_seed"), new BuildingOption.Callback(() => {
+                BuildingInteractionMenu.activeMenu.CloseMenu(new MenuManager.OnActionCallback(() => {
+                    p.activeSession.flagList.Add("S1");
+                    LocalMapScene.instance.itemMenu.Show(LocalMapScene.instance.itemMenu.seed1Sprite, null);
+                }));
+            })));
+        }
+        AddNewMail(ol);
+        return ol;
+    }
+
     /// <summary>
     /// The uncle's mailbox quest ("mbx"): offered in the campaign until it is done (flag "8").
     /// </summary>
@@ -41,5 +76,10 @@ public static class PostOfficeProcessor
     {
         GameSession session = p.activeSession;
         return session.isCampaign() && session.hasFlag("8") && !session.hasFlag("S1");
+    }
+
+    public GameObject getDescriptor()
+    {
+        return NamedDescriptor(FormatTitle(this.tile));
     }
 }

@@ -44,7 +44,6 @@ public class BuildingMenuTests
         Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "on" : "off"))).onClick.Invoke();
         Assert.NotEqual(flour, mill.flourProductionTurnedOn);
         Assert.NotNull(Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on"))));
-        Assert.Null(BuildingProcessorFactory.GetTileProcessor(island.tiles[0]));
     }
 
     [Fact]
