@@ -1,0 +1,164 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The island's buildings: each one's menu, as its icon opens it, and what its lines do to the session.</summary>
+public class BuildingTests
+{
+    static GameSession Docked(Wincondition condition)
+    {
+        GameSession s = TestWorld.NewGame(condition);
+        Scenes.Load("MapScene");
+        s.tutorialStep = GameSession.TUTORIAL_STEP.END;
+        return s;
+    }
+
+    /// <summary>The tile, added to the docked island and its scene, and its icon.</summary>
+    static BuildingInteractionIcon Place(GameSession s, IslandTileStruct tile)
+    {
+        s.currentMap.islands[s.islandId].AddTile(tile);
+        LocalMapScene.instance.islandRenderer.AddTile(tile, false);
+        return LocalMapScene.instance.islandRenderer.islandList.Last().GetComponentInChildren<BuildingInteractionIcon>();
+    }
+
+    static Button Line(string text)
+    {
+        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
+        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).SingleOrDefault(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text)?.GetComponent<Button>();
+    }
+
+    static void Press(string text)
+    {
+        Line(text).onClick.Invoke();
+    }
+
+    static ResourceContainerUI Panel(ResourceContainer container)
+    {
+        return Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.currentContainer == container);
+    }
+
+    static string T(string key, params object[] values) => string.Format(TranslationHandler.Translate(key), values);
+
+    static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+    [Fact]
+    public void IconOpensTheBuildingsMenuOnlyPastTheTutorialGateAndAfterTheWiseMensGreeting()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        BuildingInteractionIcon icon = Place(s, new WisemenTileStruct("ixnenex_wisemen", 0, s.islandId, new ResourceContainer(6), 0, Vector2.zero, Vector2.one));
+        s.tutorialStep = GameSession.TUTORIAL_STEP.START_SHOW_INTRO;
+        icon.ShowMenu();
+        Assert.Equal(T("fuel_the_ship_first"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+
+        s.tutorialStep = GameSession.TUTORIAL_STEP.END;
+        icon.ShowMenu();
+        IntroDialogMenu intro = LocalMapScene.instance.sceneControls.tutorialIntroMenu;
+        Assert.Equal(T("wiseman_intro_1"), intro.dialogText.text);
+        intro.Confirm();
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+        intro.Confirm();
+        EngineLoop.Run(5);
+        Assert.True(s.hasFlag("1"));
+        Assert.Equal(T("ixnenex_wisemen"), BuildingInteractionMenu.activeMenu.title.text);
+        Assert.NotNull(Line(T("start_item_purchase")));
+
+        foreach (IslandTileStruct tile in s.currentMap.islands.SelectMany(i => i.tiles).Concat(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.Select(k => BuildingProcessorFactory.CreateTileStruct(k, 0, s.islandId))))
+        {
+            Assert.False(string.IsNullOrEmpty(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions().title));
+        }
+    }
+
+    [Fact]
+    public void TradePostMenuTradesWithThatPostAndRefusesADealBeyondTheGold()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        TradePostTileStruct post = (TradePostTileStruct)s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_tradepost");
+        string bought = post.tradeableItems[0].key, sold = post.tradeableItems[1].key;
+        post.tileItems.Clear();
+        post.tileItems.Add(bought, 5, ResourceLoader.GetMaxStackSize(bought));
+        post.moneyleft = 100000;
+        post.tradeMoneySpent = post.GetMoneyToNextLevel();
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add(sold, 20, ResourceLoader.GetMaxStackSize(sold));
+        s.resources.ChangeMoneyBy(-Gold(s));
+        int exp = s.captain.captainExp.exp;
+
+        LocalMapScene.instance.islandRenderer.islandList[post.tileId].GetComponentInChildren<BuildingInteractionIcon>().ShowMenu();
+        EngineLoop.Run(5);
+        Press(T("trade"));
+        ContainerControls cc = LocalMapScene.instance.sceneControls.containerControls;
+        Assert.Same(post, cc.activeStorage.tile);
+        Panel(post.tileItems).GetSlot(0).onClick.Invoke();
+        Panel(hold).confirmButton.onClick.Invoke();
+        Assert.Equal(T("cant_afford_to_buy_items"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.Equal((0, 20, 0), (Gold(s), hold.CountAmount(sold), hold.CountAmount(bought)));
+
+        Panel(hold).moveButton.onClick.Invoke();
+        Panel(hold).confirmButton.onClick.Invoke();
+        int earned = Mathf.RoundToInt(20 * post.getPrice(sold) * (1f - post.getTaxRatio(s))) - 5 * post.getPrice(bought);
+        Assert.Equal((earned, 0, 5), (Gold(s), hold.CountAmount(sold), hold.CountAmount(bought)));
+        Assert.Equal((20, 0), (post.tileItems.CountAmount(sold), post.tileItems.CountAmount(bought)));
+        Assert.Equal(2, post.tradePostLevel);
+        Assert.True(s.captain.captainExp.exp > exp);
+    }
+
+    [Fact]
+    public void BazaarStallSellsToTheDaysVisitorsAtTheChosenPriceAndCancelReturnsTheGoods()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        IslandTileStruct bazaar = BuildingProcessorFactory.CreateTileStruct("ixnenex_market", 0, s.islandId);
+        Place(s, bazaar);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_wood", 10, ResourceLoader.GetMaxStackSize("res_wood"));
+        int gold = Gold(s);
+        ContainerControls cc = LocalMapScene.instance.sceneControls.containerControls;
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(bazaar).getBuildingOptions());
+        Press(T("sell_order"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        PriceSetter setter = cc.priceSetter.GetComponent<PriceSetter>();
+        setter.priceSlider.value = 1f;
+        setter.ValueConfirmed();
+        int price = Mathf.RoundToInt(ResourceLoader.activeLoader.resourceDictionary["res_wood"].basePriceBronzeCoins * 2 * s.economy.GetDemandRatio("res_wood"));
+        ResourceContainerUI stall = Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("items_to_sell"));
+        stall.confirmButton.onClick.Invoke();
+        int left = hold.CountAmount("res_wood");
+        Assert.True(left < 10);
+        Assert.Equal(gold + (10 - left) * price, Gold(s));
+
+        hold.Clear();
+        hold.Add("res_stone", 3, ResourceLoader.GetMaxStackSize("res_stone"));
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(bazaar).getBuildingOptions());
+        Press(T("sell_order"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        setter.ValueConfirmed();
+        Assert.Equal(0, hold.CountAmount("res_stone"));
+        Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("items_to_sell")).cancelButton.onClick.Invoke();
+        Assert.Equal((3, gold + (10 - left) * price), (hold.CountAmount("res_stone"), Gold(s)));
+    }
+
+    [Fact]
+    public void StorageMenuMovesGoodsBetweenTheHoldAndTheIslandsStorage()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        StorageTileStruct storage = (StorageTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_storage", 0, s.islandId);
+        Place(s, storage);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_stone", 6, ResourceLoader.GetMaxStackSize("res_stone"));
+        storage.inventory.Add("res_wood", 4, ResourceLoader.GetMaxStackSize("res_wood"));
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(storage).getBuildingOptions());
+        Press(T("storage_tooltip"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        Panel(storage.inventory).GetSlot(0).onClick.Invoke();
+        Panel(storage.inventory).cancelButton.onClick.Invoke();
+        Assert.Equal((0, 4), (hold.CountAmount("res_stone"), hold.CountAmount("res_wood")));
+        Assert.Equal((6, 0), (storage.inventory.CountAmount("res_stone"), storage.inventory.CountAmount("res_wood")));
+        Assert.False(MenuManager.currentManager.hasMenuOpen());
+    }
+}
