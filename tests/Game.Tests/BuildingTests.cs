@@ -161,4 +161,109 @@ public class BuildingTests
         Assert.Equal((6, 0), (storage.inventory.CountAmount("res_stone"), storage.inventory.CountAmount("res_wood")));
         Assert.False(MenuManager.currentManager.hasMenuOpen());
     }
+
+    static void Open(IslandTileStruct tile)
+    {
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+    }
+
+    [Fact]
+    public void WaterTowerAndWheatFieldWorkWithTheShipsModules()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ShipData ship = s.getPlayerShip();
+        ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.WATER_BARREL, 1f);
+        WaterTowerTileStruct tower = (WaterTowerTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_watertower", 0, s.islandId);
+        Place(s, tower);
+        tower.waterLeft = 5;
+        ship.waterStored = 0;
+        Open(tower);
+        Press(T("take_water"));
+        Assert.Equal((0, 5), (tower.waterLeft, ship.waterStored));
+        Open(tower);
+        Assert.Null(Line(T("take_water")));
+        Press(T("store_water"));
+        Assert.Equal((5, 0), (tower.waterLeft, ship.waterStored));
+
+        IslandTileStruct field = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_field", 0, s.islandId);
+        Place(s, field);
+        s.currentMap.islands[s.islandId].ownership = IslandMapStruct.Ownership.ByPlayer;
+        ResourceContainer hold = ship.mainShipContainer;
+        hold.Clear();
+        ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.SCYTHES, 1f);
+        Open(field);
+        Press(T("start_harvesting"));
+        Assert.InRange(hold.CountAmount("res_wheat"), 3, 4);
+        Assert.True(ship.addonSlots[0].durability < 1f);
+        Open(field);
+        Assert.Null(Line(T("start_harvesting")));
+        Assert.NotNull(Line(T("daily_action_taken")));
+    }
+
+    [Fact]
+    public void FeedingTheFishAndRestoringTheLighthouseWinTheirGoals()
+    {
+        GameSession s = Docked(new FeedTheMonsterCondition(10, true));
+        TestWorld.Messages state = TestWorld.Listen("GAME_STATE");
+        IslandTileStruct fish = BuildingProcessorFactory.CreateTileStruct("ixnenex_hugefish", 0, s.islandId);
+        Place(s, fish);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_apple", 12, ResourceLoader.GetMaxStackSize("res_apple"));
+        Open(fish);
+        Press(T("feed_fish", 12));
+        Assert.Equal((0, 12), (hold.CountAmount("res_apple"), s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER).progress));
+        Assert.Single(state.got, m => m.key == "GAME_VICTORY");
+
+        s = Docked(new BuildLighthouseWincondition(2, true));
+        state = TestWorld.Listen("GAME_STATE");
+        IslandTileStruct lighthouse = BuildingProcessorFactory.CreateTileStruct("ixnenex_lighthouse", 0, s.islandId);
+        Place(s, lighthouse);
+        hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        foreach (ResourceCostHint.ResourceCostRecord cost in LighthouseProcessor.STEP_COSTS)
+        {
+            hold.Add(cost.id, cost.amount * 3, ResourceLoader.GetMaxStackSize(cost.id));
+        }
+        Open(lighthouse);
+        Press(T("donate_goods"));
+        ResourceContainerUI donation = Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("donate_goods"));
+        for (int i = 0; i < 6 && !hold.IsEmpty(); i++)
+        {
+            Panel(hold).GetSlot(hold.currentItems.FindIndex(item => item != null)).onClick.Invoke();
+        }
+        Assert.True(hold.IsEmpty());
+        donation.confirmButton.onClick.Invoke();
+        Assert.Equal(2, s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE).progress);
+        Assert.Single(state.got, m => m.key == "GAME_VICTORY");
+        Assert.All(LighthouseProcessor.STEP_COSTS, cost => Assert.Equal(cost.amount, hold.CountAmount(cost.id)));
+    }
+
+    [Fact]
+    public void WiseMenTradeAndTellTheirTalesAndAnAbandonedPostHasNoTrade()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        s.flagList.Add("1");
+        WisemenTileStruct wise = new WisemenTileStruct("ixnenex_wisemen", 0, s.islandId, new ResourceContainer(6), 0, Vector2.zero, Vector2.one);
+        Place(s, wise);
+        Assert.Equal(5, wise.ownedItems.CountAmount("res_gem"));
+        Open(wise);
+        Press(T("ask_about_duduk"));
+        IntroDialogMenu intro = LocalMapScene.instance.sceneControls.tutorialIntroMenu;
+        Assert.Equal(T("wisemen_duduk_1"), intro.dialogText.text);
+        intro.Confirm();
+        intro.Confirm();
+        Assert.True(s.hasFlag("3"));
+        Open(wise);
+        Assert.Null(Line(T("ask_about_duduk")));
+        Press(T("start_item_purchase"));
+        Assert.Same(WisemenTileStruct.COSTS, LocalMapScene.instance.sceneControls.containerControls.activePriceLookup);
+        Assert.True(Panel(wise.ownedItems).gameObject.activeInHierarchy);
+        LocalMapScene.instance.sceneControls.containerControls.CancelBuy();
+
+        TradePostTileStruct post = (TradePostTileStruct)s.currentMap.islands.Select(i => i.GetFirstTileWithType("ixnenex_tradepost", true)).First(t => t != null && (t as TradePostTileStruct).abandoned);
+        Open(post);
+        Assert.Equal(T("abandoned_tradepost"), BuildingInteractionMenu.activeMenu.title.text);
+        Assert.Null(Line(T("trade")));
+    }
 }
