@@ -266,4 +266,91 @@ public class BuildingTests
         Assert.Equal(T("abandoned_tradepost"), BuildingInteractionMenu.activeMenu.title.text);
         Assert.Null(Line(T("trade")));
     }
+
+    [Fact]
+    public void HouseHiresItsPeopleForTheUnstaffedBuildingsWhileTheGoldLasts()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        s.currentMap.islands[s.islandId].ownership = IslandMapStruct.Ownership.ByPlayer;
+        foreach (IslandTileStruct t in s.currentMap.islands[s.islandId].tiles)
+        {
+            t.peopleAssigned = t.peopleToOperate;
+        }
+        IslandTileStruct farm = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_farm", 0, s.islandId);
+        Place(s, farm);
+        HouseTileStruct house = new HouseTileStruct("ixnenex_house", 0, s.islandId, 10, 0, false) { peoplePresent = 8 };
+        Place(s, house);
+        s.resources.ChangeMoneyBy(30 - Gold(s));
+
+        Open(house);
+        Press(T("hire_workers", 8, 10));
+        Assert.Equal((3, 5, 0), (farm.peopleAssigned, house.peoplePresent, Gold(s)));
+        Assert.False(farm.canOperate());
+        s.resources.ChangeMoneyBy(100);
+        Press(T("hire_workers", 5, 10));
+        Assert.Equal((5, 3, 80), (farm.peopleAssigned, house.peoplePresent, Gold(s)));
+        Assert.True(farm.canOperate());
+        Assert.Null(Line(T("hire_workers", 3, 10)));
+
+        house.abandoned = true;
+        farm.peopleAssigned = 0;
+        Open(house);
+        Assert.Null(Line(T("hire_workers", 3, 10)));
+    }
+
+    [Fact]
+    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndMovesTheTutorialOn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        FuelDepotTileStruct depot = new FuelDepotTileStruct("ixnenex_fueldepot", 0, s.islandId, 4);
+        Place(s, depot);
+        ShipData ship = s.getPlayerShip();
+        ship.currentFuel = ship.maxFuel - 10;
+        s.resources.ChangeMoneyBy(-Gold(s));
+        Open(depot);
+        Press(T("refuel_ship", 4));
+        Assert.Equal(T("cant_afford_to_buy_items"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.Equal(ship.maxFuel - 10, ship.currentFuel);
+
+        s.resources.ChangeMoneyBy(22);
+        s.tutorialStep = GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT;
+        Open(depot);
+        Press(T("refuel_ship", 4));
+        Assert.Equal((ship.maxFuel - 5, 2), (ship.currentFuel, Gold(s)));
+        Assert.Equal(GameSession.TUTORIAL_STEP.GET_GUILD_TASK, s.tutorialStep);
+    }
+
+    [Fact]
+    public void StoryBuildingsOfferTheirQuestsUntilTakenAndTheGuildPutsUpAMailbox()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_postoffice", 0, s.islandId);
+        Place(s, office);
+        Open(office);
+        string name = T("quest_13_name_menu");
+        Press(name);
+        QuestOfferWindow offer = LocalMapScene.instance.questOfferWindow;
+        Assert.Equal("mbx", (offer.proposedQuest as QuestGenerator.MultiLayerQuest).specialIndex);
+        offer.TakeQuest();
+        EngineLoop.Run(30);
+        QuestGenerator.MultiLayerQuest mbx = s.GetQuest("mbx");
+        Assert.NotNull(mbx);
+        Open(office);
+        Assert.Null(Line(name));
+
+        var step = (QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING)mbx.GetCurrentStep();
+        TradeGuildTileStruct guild = new TradeGuildTileStruct("ixnenex_tradeguild", 0, s.islandId, step.targetBiome);
+        guild.hasMailbox = false;
+        Place(s, guild);
+        s.currentMap.islands[s.islandId].tiles[0].biome = step.targetBiome;
+        Open(guild);
+        Press(T("install_mailbox"));
+        Assert.True(guild.hasMailbox);
+        Assert.Equal(1, step.mailboxesBuilt);
+
+        ShipWreckChickenTileStruct wreck = new ShipWreckChickenTileStruct("ixnenex_shipwreck", 0, s.islandId);
+        Assert.True(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
+        wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
+        Assert.False(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
+    }
 }
