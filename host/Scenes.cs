@@ -13,7 +13,8 @@ public static class Scenes
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
     /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent).</summary>
+    /// of that name (a menu whose overlay is its parent). A leading "-" leaves the object inactive (a menu the scene holds
+    /// hidden until the game opens it).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
@@ -21,7 +22,10 @@ public static class Scenes
             "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
+            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls",
+            "ModalMenu", "Fader", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
+            "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image", "-ItemGainedMenu+Image",
+            "-CharacterSkillWindow+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
@@ -75,7 +79,7 @@ public static class Scenes
         var created = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            string[] path = name.Split('/');
+            string[] path = name.TrimStart('-').Split('/');
             string[] parts = path[path.Length - 1].Split('+');
             Type type = game.GetType(parts[0]);
             if (type == null)
@@ -90,7 +94,10 @@ public static class Scenes
                 go.SetActive(true);
                 go = parent;
             }
-            created.Add(go);
+            if (!name.StartsWith("-"))
+            {
+                created.Add(go);
+            }
         }
         foreach (GameObject go in created)
         {

@@ -1,5 +1,5 @@
 // Stand-ins for the Unity engine's assets: Sprite, Texture, Texture2D, Material, AudioClip, TextAsset.
-// Blank placeholders have a 100x100 size; nothing is drawn or played.
+// Blank placeholders: textures are 100x100, a sprite's rect 8x8 (the size of a small tile of the mansion's 2-pixel grid); nothing is drawn or played.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,7 +23,7 @@ namespace UnityEngine
         {
         }
 
-        public Rect rect { get; internal set; } = new Rect(0f, 0f, 100f, 100f);
+        public Rect rect { get; internal set; } = new Rect(0f, 0f, 8f, 8f);
         public Texture2D texture { get; internal set; } = new Texture2D();
     }
 
