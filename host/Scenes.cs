@@ -13,8 +13,8 @@ public static class Scenes
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
     /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent). A leading "-" leaves the object inactive (a menu the scene holds
-    /// hidden until the game opens it).</summary>
+    /// of that name (a menu whose overlay is its parent). A leading "-" hides the object again once the scene is built (a
+    /// menu the scene holds hidden until the game opens it; the stand-in wires its Inspector fields only on activation).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
@@ -22,10 +22,10 @@ public static class Scenes
             "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls",
-            "ModalMenu", "Fader", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
-            "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image", "-ItemGainedMenu+Image",
-            "-CharacterSkillWindow+Image" },
+            "EffectDirector", "ToastPanel", "FactionPanel", "ModalMenu", "Fader", "UILookup", "CarrotMinigameMenu", "UnspentSkillpointDisplay",
+            "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image",
+            "-QuestList+Image", "-LetterDisplay+Image", "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image",
+            "LocalMapScene", "ContainerControls" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
@@ -39,7 +39,13 @@ public static class Scenes
             ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
         },
         ["NavigationScene"] = new Dictionary<string, int>(),
-        ["MapScene"] = new Dictionary<string, int>(),
+        ["MapScene"] = new Dictionary<string, int>
+        {
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["ShipPurchaseMenu.shipSprites"] = 0,
+            ["ShipModuleUpgradeMenu.shipSprites"] = 0,
+        },
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -77,6 +83,7 @@ public static class Scenes
             }
         }
         var created = new List<GameObject>();
+        var hidden = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
             string[] path = name.TrimStart('-').Split('/');
@@ -94,14 +101,19 @@ public static class Scenes
                 go.SetActive(true);
                 go = parent;
             }
-            if (!name.StartsWith("-"))
+            created.Add(go);
+            if (name.StartsWith("-"))
             {
-                created.Add(go);
+                hidden.Add(go);
             }
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+        }
+        foreach (GameObject go in hidden)
+        {
+            go.SetActive(false);
         }
     }
 
