@@ -74,14 +74,17 @@ public abstract class BuildingProcessor
 
         /// <summary>
         /// A multi-step quest moves on by one step; a finished quest is completed and pays its
-        /// gold, guild tickets and experience.
+        /// gold, guild tickets and experience. A multi-step quest's dialogue and reward item follow.
         /// </summary>
         private static void HandIn(QuestGenerator.Quest quest)
         {
             Profile p = Profile.getInstance();
+            QuestGenerator.MultiLayerQuest ml = quest as QuestGenerator.MultiLayerQuest;
             if (quest.CanComplete(p) == QuestGenerator.Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP)
             {
-                (quest as QuestGenerator.MultiLayerQuest).CompleteStep(p);
+                ml.CompleteStep(p);
+                QuestAnimator.AnimateQuestStage(ml);
+                QuestAnimator.OnQuestStepProcessor(ml.specialIndex, ml.currentStep - 1);
             }
             else
             {
@@ -89,6 +92,10 @@ public abstract class BuildingProcessor
                 p.activeSession.resources.ChangeMoneyBy(quest.goldReward);
                 p.activeSession.resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, -quest.ticketReward);
                 p.activeSession.captain.captainExp.GainExp(quest.expReward);
+                if (ml != null)
+                {
+                    QuestAnimator.OnQuestOverProcessor(ml.specialIndex);
+                }
             }
             BuildingInteractionMenu.activeMenu.CloseMenuNoCallback();
         }

@@ -27,7 +27,7 @@ public class UnspentSkillpointDisplay : MonoBehaviour, ObserverEngine.ObserverLi
         }
         else
         {
-            // This branch handles SKILL_LEARNED, but Awake subscribes only to EXP_GAINED.
+            // SKILL_LEARNED comes on the EXP_GAINED channel, from SkillUpgradeButton.
             if (!(message.key == "SKILL_LEARNED"))
                 return;
             this.Refresh();

@@ -23,6 +23,13 @@ public class IslandScreensTests
         return office;
     }
 
+    /// <summary>A screen the scene holds hidden until the game opens it.</summary>
+    static T Hidden<T>() where T : Component
+    {
+        var roots = (List<GameObject>)typeof(EngineLoop).GetField("roots", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        return roots.Select(r => r.GetComponent<T>()).Single(c => c != null);
+    }
+
     static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
 
     /// <summary>Answers the open dialog yes (or no) once it takes input, then lets its action run.</summary>
@@ -167,5 +174,116 @@ public class IslandScreensTests
         left.OnClickSetRoutes();
         EngineLoop.Run(30);
         Assert.True(rc.shipFleetMenu.map.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>The skill window with one skill's button under it, as the scene holds them.</summary>
+    static SkillUpgradeButton SkillButton(CharacterSkillWindow window, string skill)
+    {
+        var go = new GameObject(skill);
+        go.SetActive(false);
+        go.AddComponent<SkillUpgradeButton>().skill_id = skill;
+        go.transform.SetParent(window.transform);
+        go.SetActive(true);
+        return go.GetComponent<SkillUpgradeButton>();
+    }
+
+    [Fact]
+    public void ASparePointLevelsASkillAndTheBadgeCountsTheSparePoints()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        UnspentSkillpointDisplay badge = Object.FindObjectsOfType<UnspentSkillpointDisplay>().Single();
+        Assert.Equal(Vector3.zero, badge.transform.localScale);
+        s.captain.captainExp.GainExp(20);
+        Assert.Equal("1", badge.displayText.text);
+        Assert.Equal(Vector3.one, badge.transform.localScale);
+
+        rc.characterPerkWindow.gameObject.SetActive(true);
+        SkillUpgradeButton button = SkillButton(rc.characterPerkWindow, GameSkills.FARMER_SKILL_ID);
+        rc.characterPerkWindow.Show(true);
+        EngineLoop.Run(15);
+        button.OnPress();
+
+        Assert.Equal(1, s.captain.gameSkills.GetSkillLevel(GameSkills.FARMER_SKILL_ID));
+        Assert.Equal("1/3", button.levelIndicator.text);
+        Assert.Equal(TranslationHandler.Translate("you_feel_stronger"), Toast());
+        Assert.Equal(Vector3.zero, badge.transform.localScale);
+        Assert.Equal(string.Format(TranslationHandler.Translate("talent_points_remaining"), 0), rc.characterPerkWindow.spareKnwoledgePoints.text);
+    }
+
+    [Fact]
+    public void ASkillPointIsRefusedWithNoneSpareOrAwayFromTheGiants()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        rc.characterPerkWindow.gameObject.SetActive(true);
+        SkillUpgradeButton button = SkillButton(rc.characterPerkWindow, GameSkills.FARMER_SKILL_ID);
+        rc.characterPerkWindow.Show(true);
+        button.OnPress();
+        Assert.Equal(TranslationHandler.Translate("get_more_experience"), Toast());
+
+        s.captain.captainExp.GainExp(20);
+        rc.characterPerkWindow.Show(false);
+        button.OnPress();
+        Assert.Equal(TranslationHandler.Translate("seek_knowledge_of_giants"), Toast());
+        Assert.Equal(0, s.captain.gameSkills.GetSkillLevel(GameSkills.FARMER_SKILL_ID));
+        Assert.Equal(1, s.captain.GetSparePoints());
+    }
+
+    [Fact]
+    public void AQuestOfferTakenJoinsTheQuestsAndADeclinedOneDoesNot()
+    {
+        Island(out GameSession s);
+        QuestOfferWindow offer = Hidden<QuestOfferWindow>();
+        QuestGenerator.Quest declined = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        offer.Show(declined);
+        EngineLoop.Run(15);
+        offer.CancelQuest();
+        EngineLoop.Run(30);
+        Assert.DoesNotContain(declined, s.questList);
+        Assert.False(offer.gameObject.activeSelf);
+
+        QuestGenerator.Quest taken = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        offer.Show(taken);
+        Assert.Equal(taken.GetName(), offer.questDisplay.questName.text);
+        EngineLoop.Run(15);
+        offer.TakeQuest();
+        offer.CancelQuest();
+        EngineLoop.Run(30);
+        Assert.Contains(taken, s.questList);
+        Assert.False(offer.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AStoryQuestHandedInPaysItsRewardAndShowsTheItemGainedAfterTheDialogue()
+    {
+        Island(out GameSession s);
+        IslandTileStruct tile = BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        s.currentMap.islands[s.islandId].AddTile(tile);
+        var step = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.RESOURCE_DELIVERY;
+        ResourceContainer wanted = new ResourceContainer(1);
+        wanted.Add("res_wood", 3, 100);
+        var q = new QuestGenerator.MultiLayerQuest("quest_5_name", s.islandId, 0, s.islandId, tile.tileId, 500, 10, 0, step, new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP[] {
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_RESOUCE_DELIVERY("quest_5_name", s.islandId, tile.tileId, wanted) }, "sck");
+        s.AddQuest(q);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Add("res_wood", 3, 100);
+        int gold = Gold(s);
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == q.GetName()).onClick.Invoke();
+
+        Assert.True(q.wasCompleted());
+        Assert.Equal(0, hold.CountAmount("res_wood"));
+        Assert.Equal(gold + 500, Gold(s));
+        Assert.True(s.hasFlag("SB"));
+        IntroDialogMenu dialogue = ResourceGatheringSceneControls.instance.tutorialIntroMenu;
+        Assert.Equal(TranslationHandler.Translate("quest_5_over"), dialogue.dialogText.text);
+        dialogue.Confirm();
+        ItemGainedMenu item = LocalMapScene.instance.itemMenu;
+        Assert.Same(item.scrollBSprite, item.gainedItemImage.sprite);
+        Assert.True(item.gameObject.activeSelf);
+        EngineLoop.Run(45);
+        item.Hide();
+        EngineLoop.Run(15);
+        Assert.False(item.gameObject.activeSelf);
     }
 }
