@@ -23,7 +23,7 @@ public static class Scenes
             "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "ModalMenu", "Fader", "UILookup", "CarrotMinigameMenu", "UnspentSkillpointDisplay",
+            "EffectDirector", "ToastPanel", "FactionPanel", "ModalMenu", "Fader", "UILookup", "AmbientPlayer", "CarrotMinigameMenu", "UnspentSkillpointDisplay",
             "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image",
             "-QuestList+Image", "-LetterDisplay+Image", "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image",
             "LocalMapScene", "ContainerControls" },
@@ -46,6 +46,13 @@ public static class Scenes
             ["UILookup.caravanSprites"] = 6,
             ["ShipPurchaseMenu.shipSprites"] = 0,
             ["ShipModuleUpgradeMenu.shipSprites"] = 0,
+            ["SpellPlaying.colorCodes"] = 5,
+            ["SpellPlaying.notes"] = 5,
+            ["CarrotMinigameMenu.buttons"] = 5,
+            ["CarrotMinigameMenu.noteSprites"] = 5,
+            ["SoundSheet.noteOutlines"] = 5,
+            ["SoundSheet.noteVariations"] = 5,
+            ["QuestList.colorCodes"] = 5,
         },
     };
 

@@ -100,8 +100,14 @@ namespace UnityEngine
             return placeholder ? (T)(object)AddMissing(typeof(T)) : default;
         }
 
+        /// <summary>A placeholder carrying a T whose children carry none gives its first child one first (code reads [1],
+        /// the first child's, of a prefab's images).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
+            if (placeholder && components.Exists(c => c is T) && rect.children.TrueForAll(child => child.go.GetComponentsInChildren<T>(true).Length == 0))
+            {
+                rect.GetChild(0).go.AddMissing(typeof(T));
+            }
             var found = new List<T>();
             foreach (GameObject go in Hierarchy(includeInactive))
             {

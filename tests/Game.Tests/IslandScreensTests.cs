@@ -286,4 +286,43 @@ public class IslandScreensTests
         EngineLoop.Run(15);
         Assert.False(item.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void TheMelodyIsCheckedNoteByNoteThenPlayedBackAndDoneOrCancelled()
+    {
+        Island(out GameSession s);
+        SpellPlaying spell = LocalMapScene.instance.spellPlaying;
+        int[] tune = LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.CARROT);
+        int done = 0, cancelled = 0;
+        spell.StartPlaying(tune, LocalMapScene.instance.carrotSheetSprite, () => done++, () => cancelled++, spell.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
+        CarrotMinigameMenu carrot = CarrotMinigameMenu.carrotMenu;
+        Assert.True(carrot.gameObject.activeSelf);
+        EngineLoop.Run(15);
+
+        // A wrong note starts the tune over: the rest of it then does not finish it (it ends on its first note).
+        foreach (int note in new[] { tune[0], tune[1], (tune[2] + 1) % 5, tune[2], tune[3], tune[4] })
+        {
+            carrot.ButtonPress(note);
+        }
+        EngineLoop.Run(90);
+        Assert.Equal(0, done);
+        Assert.True(spell.sheet.gameObject.activeSelf);
+
+        foreach (int note in tune.Skip(1))
+        {
+            carrot.ButtonPress(note);
+        }
+        Assert.False(spell.sheet.gameObject.activeSelf);
+        carrot.CancelInput();
+        EngineLoop.Run(90);
+        Assert.Equal(1, done);
+        Assert.Equal(0, cancelled);
+        Assert.False(carrot.gameObject.activeSelf);
+
+        spell.StartPlaying(tune, LocalMapScene.instance.carrotSheetSprite, () => done++, () => cancelled++, spell.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
+        EngineLoop.Press("Escape");
+        EngineLoop.Run(30);
+        Assert.Equal(1, cancelled);
+        Assert.False(carrot.gameObject.activeSelf);
+    }
 }
