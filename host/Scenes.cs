@@ -28,7 +28,7 @@ public static class Scenes
             "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
-            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "MapWindow",
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "MapWindow+Image",
             "-PauseMenu+Image", "-SettingsMenu+Image", "-PriceComparer+Image", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
             "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image",
             "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image" },
