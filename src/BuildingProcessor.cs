@@ -74,14 +74,17 @@ public abstract class BuildingProcessor
 
         /// <summary>
         /// A multi-step quest moves on by one step; a finished quest is completed and pays its
-        /// gold, guild tickets and experience.
+        /// gold, guild tickets and experience. A multi-step quest's dialogue and reward item follow.
         /// </summary>
         private static void HandIn(QuestGenerator.Quest quest)
         {
             Profile p = Profile.getInstance();
+            QuestGenerator.MultiLayerQuest ml = quest as QuestGenerator.MultiLayerQuest;
             if (quest.CanComplete(p) == QuestGenerator.Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP)
             {
-                (quest as QuestGenerator.MultiLayerQuest).CompleteStep(p);
+                ml.CompleteStep(p);
+                QuestAnimator.AnimateQuestStage(ml);
+                QuestAnimator.OnQuestStepProcessor(ml.specialIndex, ml.currentStep - 1);
             }
             else
             {
@@ -89,6 +92,10 @@ public abstract class BuildingProcessor
                 p.activeSession.resources.ChangeMoneyBy(quest.goldReward);
                 p.activeSession.resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, -quest.ticketReward);
                 p.activeSession.captain.captainExp.GainExp(quest.expReward);
+                if (ml != null)
+                {
+                    QuestAnimator.OnQuestOverProcessor(ml.specialIndex);
+                }
             }
             BuildingInteractionMenu.activeMenu.CloseMenuNoCallback();
         }
@@ -156,6 +163,39 @@ public abstract class BuildingProcessor
             return Refuse(ol, string.Format(TranslationHandler.Translate("module_missing"), TranslationHandler.Translate(ShipData.MODULE_PURCHASE_REQUIREMENTS[module].name)));
         }
         return true;
+    }
+
+    /// <summary>
+    /// A line offering the quest, while the journal has room for it; a press shows the quest offer window.
+    /// </summary>
+    public static void AddQuestOffer(BuildingOptionList ol, QuestGenerator.Quest quest)
+    {
+        if (quest != null && Profile.getInstance().activeSession.CanAddQuest())
+        {
+            ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.QUEST, quest.GetName(), () => BuildingInteractionMenu.activeMenu.CloseMenu(() => LocalMapScene.instance.questOfferWindow.Show(quest))));
+        }
+    }
+
+    /// <summary>
+    /// A line for the oldest unread letter, if there is one; a press shows it.
+    /// </summary>
+    public static void AddNewMail(BuildingOptionList ol)
+    {
+        Mail mail = Profile.getInstance().activeSession.getNewMail();
+        if (mail != null)
+        {
+            ol.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TALK, TranslationHandler.Translate("read_new_letter"), () => BuildingInteractionMenu.activeMenu.CloseMenu(() => LocalMapScene.instance.letterDisplay.Show(mail))));
+        }
+    }
+
+    /// <summary>
+    /// An info card that only names the building.
+    /// </summary>
+    public static GameObject NamedDescriptor(string name)
+    {
+        GameObject ob = IxnenexPoolManager.Create((GameObject)Resources.Load("buildinginfo/genericBuilding", typeof(GameObject)), Vector3.zero, Quaternion.identity);
+        ob.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = name;
+        return ob;
     }
 
     private static bool Refuse(BuildingOptionList ol, string reason)

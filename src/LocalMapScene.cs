@@ -54,6 +54,8 @@ public class LocalMapScene : MonoBehaviour
     public Sprite carrotSheetSprite;
     public GameObject dockingShip;
     public GameObject sceneCaptain;
+    public QuestOfferWindow questOfferWindow;
+    public LetterDisplay letterDisplay;
 
     /// <summary>True once the ship has docked; the travel menu offers leaving only then.</summary>
     [HideInInspector]
@@ -64,6 +66,7 @@ public class LocalMapScene : MonoBehaviour
     void Awake()
     {
         _instance = this;
+        LoadingIndicator.Hide();
 
         GameSession session = Profile.getInstance().activeSession;
         session.currentScreen = GameSession.CURRENT_SCREEN.ISLAND;
@@ -86,7 +89,10 @@ public class LocalMapScene : MonoBehaviour
             }
         }
 
-        ShipData ship = Profile.getInstance().activeSession.getPlayerShip();
+        GameSession session = Profile.getInstance().activeSession;
+        AmbientPlayer.instance.SetLooping(AmbientPlayer.instance.gameObject.GetComponent<DictionaryHolder>().GetRandomClip(session.currentMap.islands[session.islandId].islandType));
+
+        ShipData ship = session.getPlayerShip();
         if (ship.docked)
         {
             FinishDocking();
