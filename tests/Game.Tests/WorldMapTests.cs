@@ -168,6 +168,87 @@ public class WorldMapTests
         Assert.Equal(36, s.islandId);
     }
 
+    static void SailTo(MapWindow map, Vector2 point)
+    {
+        map.MoveTowardsWithRouteDrawn(point);
+        for (int i = 0; i < 3000 && Vector2.Distance(map.shipImage.rectTransform.anchoredPosition, point) > 1; i++)
+        {
+            EngineLoop.Step();
+        }
+    }
+
+    static T Spawned<T>(MapWindow map, System.Func<T, bool> made) where T : MapRandomEvent
+    {
+        EventFactory f = map.eventFactory;
+        GameObject[] prefabs = f.windEventPrefabs.Concat(f.resourceEventPrefabs).Concat(f.scrapEventPrefabs).Append(f.stormEventPrefab).ToArray();
+        return f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e)).OrderBy(e => Vector2.Distance((e.transform as RectTransform).anchoredPosition, map.shipImage.rectTransform.anchoredPosition)).First();
+    }
+
+    [Fact]
+    public void WindSpeedsUpAStormSlowsAndGivesBatteriesWearingTheModuleGoodsComeOneAtATimeAndScrapRepairs()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        ShipData ship = Profile.getInstance().activeSession.getPlayerShip();
+        ship.maxFuel = ship.currentFuel = 100;
+        ship.InstallAddon(0, ShipData.SHIP_ADDON.SCRAP_MAGNET);
+        // The events' prefab data.
+        WindEvent windPrefab = map.eventFactory.windEventPrefabs[0].GetComponent<WindEvent>();
+        windPrefab.minBoost = windPrefab.maxBoost = 0.5f;
+        StormEvent stormPrefab = map.eventFactory.stormEventPrefab.GetComponent<StormEvent>();
+        stormPrefab.minCharge = stormPrefab.maxCharge = 2;
+        stormPrefab.necessaryAddon = ShipData.SHIP_ADDON.SCRAP_MAGNET;
+        stormPrefab.module_wearoff_per_piece = 0.25f;
+        ResourceGatherEvent cratePrefab = map.eventFactory.resourceEventPrefabs[0].GetComponent<ResourceGatherEvent>();
+        cratePrefab.res_key = "res_wood";
+        cratePrefab.minCharge = cratePrefab.maxCharge = 2;
+        ResourceGatherEvent scrapPrefab = map.eventFactory.scrapEventPrefabs[0].GetComponent<ResourceGatherEvent>();
+        scrapPrefab.res_key = "res_scrap";
+        scrapPrefab.minCharge = scrapPrefab.maxCharge = 1;
+        foreach (MapRandomEvent blank in map.eventFactory.GetComponentsInChildren<MapRandomEvent>())
+        {
+            map.eventFactory.RemoveRequest(blank);
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            map.eventFactory.SpawnAround(map, new Vector2(300, 300), 4);
+        }
+        EventInteractionButton button = map.eventInteractButton.GetComponent<EventInteractionButton>();
+
+        WindEvent wind = Spawned<WindEvent>(map, e => e.maxBoost > 0);
+        SailTo(map, (wind.transform as RectTransform).anchoredPosition);
+        Assert.Equal(0.5f, map.bonusShipSpeedIncreasePercentage);
+        Assert.False(wind.gameObject.activeSelf);
+
+        StormEvent storm = Spawned<StormEvent>(map, e => e.charge == 2);
+        SailTo(map, (storm.transform as RectTransform).anchoredPosition);
+        Assert.Equal(0.25f, map.speedFactor);
+        button.OnBtnDown();
+        EngineLoop.Run(20);
+        Assert.Equal(1, ship.mainShipContainer.CountAmount("res_battery"));
+        Assert.Equal(0.75f, ship.addonSlots[0].durability, 2);
+        EngineLoop.Run(20);
+        Assert.Equal(2, ship.mainShipContainer.CountAmount("res_battery"));
+        Assert.Equal(0.5f, ship.addonSlots[0].durability, 2);
+        Assert.Equal(1f, map.speedFactor);
+        Assert.False(storm.gameObject.activeSelf);
+
+        ResourceGatherEvent crate = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_wood" && e.gameObject.activeSelf);
+        SailTo(map, (crate.transform as RectTransform).anchoredPosition);
+        button.OnBtnDown();
+        EngineLoop.Run(20);
+        Assert.Equal(1, ship.mainShipContainer.CountAmount("res_wood"));
+        EngineLoop.Run(20);
+        Assert.Equal(2, ship.mainShipContainer.CountAmount("res_wood"));
+        Assert.False(crate.gameObject.activeSelf);
+
+        ResourceGatherEvent scrap = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_scrap" && e.gameObject.activeSelf);
+        SailTo(map, (scrap.transform as RectTransform).anchoredPosition);
+        button.OnBtnDown();
+        EngineLoop.Run(20);
+        Assert.True(ship.addonSlots[0].durability > 0.5f);
+        Assert.Equal(0, ship.mainShipContainer.CountAmount("res_scrap"));
+    }
+
     static Vector2 FindClock()
     {
         return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
