@@ -48,6 +48,12 @@ public static class Scenes
         ["NavigationScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["PriceComparer.daySprites"] = InGameTimer.DAYS_IN_WEEK,
+            ["PriceComparer.priceSprites"] = 5,
         },
         ["MapScene"] = new Dictionary<string, int>
         {

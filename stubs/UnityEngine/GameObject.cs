@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): an object in the scene holding components and children.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -104,6 +105,11 @@ namespace UnityEngine
         /// the first child's, of a prefab's images).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
+            if (placeholder && !Hierarchy(true).Any(go => go.components.Exists(c => c is T)))
+            {
+                // A placeholder with none of them in its hierarchy is a prefab part that has one: it adds it.
+                AddMissing(typeof(T));
+            }
             if (placeholder && components.Exists(c => c is T) && rect.children.TrueForAll(child => child.go.GetComponentsInChildren<T>(true).Length == 0))
             {
                 rect.GetChild(0).go.AddMissing(typeof(T));

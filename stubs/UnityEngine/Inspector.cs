@@ -129,7 +129,9 @@ namespace UnityEngine
             }
             if (t.IsValueType)
             {
-                return Activator.CreateInstance(t);
+                object value = Activator.CreateInstance(t);
+                FillArrays(value, owner);
+                return value;
             }
             // Like the engine's deserializer, a class without a parameterless constructor is made without running one.
             object made = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
@@ -138,14 +140,20 @@ namespace UnityEngine
             return made;
         }
 
-        /// <summary>A [Serializable] class's own arrays and lists of engine objects get one blank element, as its Inspector
-        /// fields do (a row of sprites in a list of rows).</summary>
+        /// <summary>A [Serializable] class's or struct's own arrays and lists of engine objects get one blank element, and its
+        /// assets a blank asset, as its Inspector fields do (a row of sprites in a list of rows).</summary>
         static void FillArrays(object made, Component owner)
         {
             foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 Type element = ElementType(f.FieldType);
-                if (element != null && typeof(Object).IsAssignableFrom(element) && f.GetValue(made) == null)
+                if (element == null && typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Component).IsAssignableFrom(f.FieldType)
+                    && f.FieldType != typeof(GameObject) && f.GetValue(made) == null)
+                {
+                    // An asset (a sprite, a clip) in a serializable row is a blank asset too.
+                    f.SetValue(made, Blank(f.FieldType, f.Name, owner, false));
+                }
+                else if (element != null && typeof(Object).IsAssignableFrom(element) && f.GetValue(made) == null)
                 {
                     IList list = f.FieldType.IsArray ? Array.CreateInstance(element, 1) : (IList)Activator.CreateInstance(f.FieldType);
                     object item = Blank(element, f.Name + 0, owner, false);

@@ -6,15 +6,12 @@ using Xunit;
 /// <summary>The world map (NavigationScene): sailing, visits, events, caravans, tables, the week and the endings.</summary>
 public class WorldMapTests
 {
-    /// <summary>A new game on the world map with a full tank, the ship out at sea or at its home island.</summary>
-    static MapWindow Sail(Wincondition goal, bool atSea = true)
+    /// <summary>A new game on the world map with a full tank, the ship out at sea.</summary>
+    static MapWindow Sail(Wincondition goal, float x = 40, float y = 40)
     {
         GameSession s = TestWorld.NewGame(goal);
         s.getPlayerShip().currentFuel = s.getPlayerShip().maxFuel;
-        if (atSea)
-        {
-            s.getPlayerShip().mapPosition = new Vector2(40, 40);
-        }
+        s.getPlayerShip().mapPosition = new Vector2(x, y);
         Scenes.Load("NavigationScene");
         EngineLoop.Run(2);
         return NavigationSceneControls.instance.mapWindow;
@@ -162,6 +159,10 @@ public class WorldMapTests
         Assert.Equal(gold - 10 - gold / 10, Gold());
         for (int i = 0; i < 120 && TestWorld.loadedScene != "MapScene"; i++)
         {
+            if (NavigationSceneControls.instance.newWeekDisplay.gameObject.activeSelf)
+            {
+                NavigationSceneControls.instance.newWeekDisplay.Close();
+            }
             EngineLoop.Run(30);
         }
         Assert.Equal("MapScene", TestWorld.loadedScene);
@@ -177,17 +178,25 @@ public class WorldMapTests
         }
     }
 
+    /// <summary>The nearest event of that kind and data around the ship, spawned by the factory as sailing does.</summary>
     static T Spawned<T>(MapWindow map, System.Func<T, bool> made) where T : MapRandomEvent
     {
         EventFactory f = map.eventFactory;
         GameObject[] prefabs = f.windEventPrefabs.Concat(f.resourceEventPrefabs).Concat(f.scrapEventPrefabs).Append(f.stormEventPrefab).ToArray();
-        return f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e)).OrderBy(e => Vector2.Distance((e.transform as RectTransform).anchoredPosition, map.shipImage.rectTransform.anchoredPosition)).First();
+        Vector2 ship = map.shipImage.rectTransform.anchoredPosition;
+        T[] found;
+        while ((found = f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e)
+            && Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship) < 270).ToArray()).Length == 0)
+        {
+            f.SpawnAround(map, ship, 4);
+        }
+        return found.OrderBy(e => Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship)).First();
     }
 
     [Fact]
     public void WindSpeedsUpAStormSlowsAndGivesBatteriesWearingTheModuleGoodsComeOneAtATimeAndScrapRepairs()
     {
-        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 300, 300);
         ShipData ship = Profile.getInstance().activeSession.getPlayerShip();
         ship.maxFuel = ship.currentFuel = 100;
         ship.InstallAddon(0, ShipData.SHIP_ADDON.SCRAP_MAGNET);
@@ -207,10 +216,6 @@ public class WorldMapTests
         foreach (MapRandomEvent blank in map.eventFactory.GetComponentsInChildren<MapRandomEvent>())
         {
             map.eventFactory.RemoveRequest(blank);
-        }
-        for (int i = 0; i < 4; i++)
-        {
-            map.eventFactory.SpawnAround(map, new Vector2(300, 300), 4);
         }
         EventInteractionButton button = map.eventInteractButton.GetComponent<EventInteractionButton>();
 
@@ -232,7 +237,7 @@ public class WorldMapTests
         Assert.Equal(1f, map.speedFactor);
         Assert.False(storm.gameObject.activeSelf);
 
-        ResourceGatherEvent crate = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_wood" && e.gameObject.activeSelf);
+        ResourceGatherEvent crate = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_wood");
         SailTo(map, (crate.transform as RectTransform).anchoredPosition);
         button.OnBtnDown();
         EngineLoop.Run(20);
@@ -241,12 +246,87 @@ public class WorldMapTests
         Assert.Equal(2, ship.mainShipContainer.CountAmount("res_wood"));
         Assert.False(crate.gameObject.activeSelf);
 
-        ResourceGatherEvent scrap = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_scrap" && e.gameObject.activeSelf);
+        ResourceGatherEvent scrap = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_scrap");
         SailTo(map, (scrap.transform as RectTransform).anchoredPosition);
         button.OnBtnDown();
         EngineLoop.Run(20);
         Assert.True(ship.addonSlots[0].durability > 0.5f);
         Assert.Equal(0, ship.mainShipContainer.CountAmount("res_scrap"));
+    }
+
+    /// <summary>The names on a list's rows, top row first.</summary>
+    static string[] Rows(Transform list)
+    {
+        string[] islands = Profile.getInstance().activeSession.currentMap.islands.Select(i => i.name).ToArray();
+        return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i) as RectTransform).Where(r => r.gameObject.activeSelf)
+            .OrderByDescending(r => r.anchoredPosition.y).Select(r => r.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).FirstOrDefault(islands.Contains))
+            .Where(n => n != null).ToArray();
+    }
+
+    [Fact]
+    public void HoveringAnIslandListsItsBuildingsAndQuickNavigationFiltersVisitedIslandsAndSetsARoute()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 800, 820);
+        GameSession s = Profile.getInstance().activeSession;
+        IslandMapStruct home = s.currentMap.islands[s.islandId];
+
+        map.islands[s.islandId].GetComponent<MapIcon>().OnPointerEnter(null);
+        EngineLoop.Run(10);
+        Assert.Equal(home.name, map.islandInfoDisplay.islandNameText.text);
+        Assert.Equal(home.tiles.Count, Enumerable.Range(0, map.islandInfoDisplay.rowHolder.childCount).Count(i => map.islandInfoDisplay.rowHolder.GetChild(i).gameObject.activeSelf));
+        map.islands[s.islandId].GetComponent<MapIcon>().OnPointerExit(null);
+
+        map.ShowQuickNavMenu();
+        EngineLoop.Run(15);
+        map.mapNavMenu.SelectFilter();
+        EngineLoop.Run(15);
+        map.mapNavMenu.mapFilter.SelectFilterYours();
+        Assert.Empty(Rows(map.mapNavMenu.listContainer));
+        Assert.Equal(TranslationHandler.Translate("no_visited_islands_found"), ToastPanel.activeToastPanel.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        map.mapNavMenu.mapFilter.SelectFilterCities();
+        EngineLoop.Run(15);
+        Assert.Equal(new[] { home.name }, Rows(map.mapNavMenu.listContainer));
+
+        map.mapNavMenu.listContainer.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == home.name).onClick.Invoke();
+        EngineLoop.Run(30);
+        Assert.True(map.playerPathRenderer.gameObject.activeSelf);
+        Assert.True(Vector2.Distance(s.getPlayerShip().mapPosition, home.mapPos) < Vector2.Distance(new Vector2(800, 820), home.mapPos));
+    }
+
+    [Fact]
+    public void ThePriceTableSortsTownsByDistanceOrPriceAndATownChosenThereIsSailedToAndVisited()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 800, 820);
+        GameSession s = Profile.getInstance().activeSession;
+        int[] towns = s.currentMap.getIslandsWithBuilding("ixnenex_tradepost").OrderBy(i => Vector2.Distance(i.mapPos, new Vector2(800, 820))).Take(3).Select(i => i.islandId).ToArray();
+        foreach (int town in towns.Reverse())
+        {
+            s.priceDiscovery.Discover(s.currentMap.islands[town].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct);
+        }
+        string Name(int i) => s.currentMap.islands[towns[i]].name;
+
+        NavigationSceneControls.instance.OpenPriceComparer();
+        EngineLoop.Run(15);
+        PriceComparer table = NavigationSceneControls.instance.priceComparer;
+        table.sortByDistance();
+        Assert.Equal(new[] { Name(0), Name(1), Name(2) }, Rows(table.overlay));
+        table.sortByDistance();
+        Assert.Equal(new[] { Name(2), Name(1), Name(0) }, Rows(table.overlay));
+        string item = s.priceDiscovery.discoveredPrices.Keys.First();
+        table.sortButtons[1].onClick.Invoke();
+        int[] prices = Rows(table.overlay).Select(n => (s.currentMap.islands.First(i => i.name == n).GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct).GetPriceIndex(item)).ToArray();
+        Assert.Equal(prices.OrderByDescending(p => p), prices);
+
+        table.overlay.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == Name(0)).onClick.Invoke();
+        for (int i = 0; i < 30 && !map.visitButton.gameObject.activeSelf; i++)
+        {
+            EngineLoop.Run(30);
+        }
+        map.ConfirmVisit();
+        EngineLoop.Run(60);
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+        Assert.Equal(towns[0], s.islandId);
+        Assert.True(s.currentMap.islands[towns[0]].visited);
     }
 
     static Vector2 FindClock()
