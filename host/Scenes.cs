@@ -31,7 +31,7 @@ public static class Scenes
             "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "MapWindow+Image",
             "-PauseMenu+Image", "-SettingsMenu+Image", "-PriceComparer+Image", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
             "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image",
-            "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image" },
+            "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image", "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
