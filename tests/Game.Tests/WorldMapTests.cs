@@ -217,7 +217,6 @@ public class WorldMapTests
         {
             map.eventFactory.RemoveRequest(blank);
         }
-        EventInteractionButton button = map.eventInteractButton.GetComponent<EventInteractionButton>();
 
         WindEvent wind = Spawned<WindEvent>(map, e => e.maxBoost > 0);
         SailTo(map, (wind.transform as RectTransform).anchoredPosition);
@@ -227,7 +226,8 @@ public class WorldMapTests
         StormEvent storm = Spawned<StormEvent>(map, e => e.charge == 2);
         SailTo(map, (storm.transform as RectTransform).anchoredPosition);
         Assert.Equal(0.25f, map.speedFactor);
-        button.OnBtnDown();
+        Assert.True(map.eventInteractButton.gameObject.activeSelf);
+        storm.OnMouseDown();
         EngineLoop.Run(20);
         Assert.Equal(1, ship.mainShipContainer.CountAmount("res_battery"));
         Assert.Equal(0.75f, ship.addonSlots[0].durability, 2);
@@ -239,7 +239,7 @@ public class WorldMapTests
 
         ResourceGatherEvent crate = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_wood");
         SailTo(map, (crate.transform as RectTransform).anchoredPosition);
-        button.OnBtnDown();
+        crate.OnMouseDown();
         EngineLoop.Run(20);
         Assert.Equal(1, ship.mainShipContainer.CountAmount("res_wood"));
         EngineLoop.Run(20);
@@ -248,7 +248,7 @@ public class WorldMapTests
 
         ResourceGatherEvent scrap = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_scrap");
         SailTo(map, (scrap.transform as RectTransform).anchoredPosition);
-        button.OnBtnDown();
+        scrap.OnMouseDown();
         EngineLoop.Run(20);
         Assert.True(ship.addonSlots[0].durability > 0.5f);
         Assert.Equal(0, ship.mainShipContainer.CountAmount("res_scrap"));
