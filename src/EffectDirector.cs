@@ -141,6 +141,7 @@ public class EffectDirector : MonoBehaviour
     public void TakeWater(int amount, Vector3 from, Vector3 to, ShipData ship)
     {
         ship.waterStored += amount;
+        SingletonTemplate<ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("water_added"));
         Fly(flyingIconPrefab, uiEffectHolder.transform, from, to, null, Vector3.one);
     }
 

@@ -329,6 +329,44 @@ public class WorldMapTests
         Assert.True(s.currentMap.islands[towns[0]].visited);
     }
 
+    [Fact]
+    public void TheShipPanelShowsFuelAndConsumptionTheWaterGaugeFollowsTheTankAndTheBadgeCountsIdleCaravans()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
+        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        office.availableShipList.Add(ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY));
+        s.currentMap.islands[s.islandId].AddTile(office);
+        ShipData ship = s.getPlayerShip();
+        ship.currentFuel = 1.5f;
+        ship.InstallAddon(0, ShipData.SHIP_ADDON.WATER_BARREL);
+        ship.waterStored = 4;
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        UnusedCaravanDisplay badge = UnityEngine.Object.FindObjectsOfType<UnusedCaravanDisplay>()[0];
+        Assert.Equal("1", badge.displayText.text);
+        Assert.Equal(Vector3.one, badge.transform.localScale);
+
+        EngineLoop.Press(PlayerInputAxes.GetR1SpecialName());
+        EngineLoop.Run(15);
+        ShipInfoMenu panel = NavigationSceneControls.instance.shipInfoMenu;
+        Assert.True(panel.isOpen);
+        Assert.Equal(ship.currentFuel.ToString("F1") + "/" + ship.maxFuel.ToString("F1"), panel.fuelIndicatorExplanation.text);
+        Assert.Equal(ship.getFuelConsumptionPerSecond(Profile.getInstance()).ToString("F1"), panel.fuelConsumptionExplanation.text);
+        if (panel.storage.isActiveAndEnabled)
+        {
+            panel.ToggleStorage();
+        }
+        panel.ToggleStorage();
+        Assert.True(panel.storage.isActiveAndEnabled);
+        Assert.True(panel.waterBarrel.isActiveAndEnabled);
+        Assert.Equal("4", panel.waterBarrel.waterStorageText.text);
+        float empty = panel.waterBarrel.fill.anchoredPosition.y;
+        EffectDirector.activeDirector.TakeWater(6, Vector3.zero, Vector3.zero, ship);
+        EngineLoop.Run(15);
+        Assert.Equal("10", panel.waterBarrel.waterStorageText.text);
+        Assert.True(panel.waterBarrel.fill.anchoredPosition.y > empty);
+    }
+
     static Vector2 FindClock()
     {
         return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
