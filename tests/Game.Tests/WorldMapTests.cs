@@ -178,19 +178,25 @@ public class WorldMapTests
         }
     }
 
-    /// <summary>The nearest event of that kind and data around the ship, spawned by the factory as sailing does.</summary>
+    /// <summary>The nearest event of that kind and data around the ship, spawned by the factory as sailing does; events
+    /// next to it are cleared away so that only it touches the ship there.</summary>
     static T Spawned<T>(MapWindow map, System.Func<T, bool> made) where T : MapRandomEvent
     {
         EventFactory f = map.eventFactory;
         GameObject[] prefabs = f.windEventPrefabs.Concat(f.resourceEventPrefabs).Concat(f.scrapEventPrefabs).Append(f.stormEventPrefab).ToArray();
         Vector2 ship = map.shipImage.rectTransform.anchoredPosition;
+        Vector2 At(MapRandomEvent e) => (e.transform as RectTransform).anchoredPosition;
         T[] found;
-        while ((found = f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e)
-            && Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship) < 270).ToArray()).Length == 0)
+        while ((found = f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e) && Vector2.Distance(At(e), ship) < 270).ToArray()).Length == 0)
         {
             f.SpawnAround(map, ship, 4);
         }
-        return found.OrderBy(e => Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship)).First();
+        T chosen = found.OrderBy(e => Vector2.Distance(At(e), ship)).First();
+        foreach (MapRandomEvent other in f.GetComponentsInChildren<MapRandomEvent>().Where(o => o != chosen && !prefabs.Contains(o.gameObject) && Vector2.Distance(At(o), At(chosen)) < 100))
+        {
+            f.RemoveRequest(other);
+        }
+        return chosen;
     }
 
     [Fact]
@@ -365,6 +371,77 @@ public class WorldMapTests
         EngineLoop.Run(15);
         Assert.Equal("10", panel.waterBarrel.waterStorageText.text);
         Assert.True(panel.waterBarrel.fill.anchoredPosition.y > empty);
+    }
+
+    /// <summary>The newest line of that text (the lines of earlier steps stay under the blank menu object here).</summary>
+    static void ClickCaravanLine(MapWindow map, string text)
+    {
+        map.caravanMenu.menu.GetComponentsInChildren<UnityEngine.UI.Button>().Last(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).onClick.Invoke();
+    }
+
+    /// <summary>Picks an island on the map for the caravan's next stop, then that stop's action (and its goods: all offered).</summary>
+    static void AddStop(MapWindow map, int island, string action)
+    {
+        map.caravanMenu.AddNewActionAtTheEnd();
+        map.OnIslandClick(island);
+        ClickCaravanLine(map, TranslationHandler.Translate(action));
+        NavigationSceneControls.instance.containerControls.MoveIfPossibleIslandToShip();
+        NavigationSceneControls.instance.containerControls.CloseCaravanExchange();
+    }
+
+    [Fact]
+    public void AnIdleCaravanIsSelectedGivenARouteOfUpToSixStopsAndBuysThenSellsAsPlanned()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(100000, true));
+        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
+        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        office.availableShipList.Add(caravan);
+        s.currentMap.islands[s.islandId].AddTile(office);
+        s.resources.ChangeMoneyBy(5000);
+        int buyAt = s.islandId;
+        TradePostTileStruct post = s.currentMap.islands[buyAt].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+        string item = post.tradeableItems.First(t => post.tileItems.CountAmount(t.key) > 0).key;
+        IslandMapStruct sellIsland = s.currentMap.getIslandsWithBuilding("ixnenex_tradepost")
+            .Where(i => i.islandId != buyAt && (i.GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct).GetPriceIndex(item) != -1)
+            .OrderBy(i => Vector2.Distance(i.mapPos, s.currentMap.islands[buyAt].mapPos)).First();
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        MapWindow map = NavigationSceneControls.instance.mapWindow;
+
+        map.StartUnusedCaravan();
+        EngineLoop.Run(2);
+        Assert.Same(caravan, map.selectedCaravan);
+        Assert.True(map.caravanMenu.gameObject.activeSelf);
+        AddStop(map, buyAt, "action_buy");
+        AddStop(map, sellIsland.islandId, "action_sell");
+        Assert.Equal(2, caravan.activeCaravanRoute.routePoints.Count);
+        for (int i = 0; i < 4; i++)
+        {
+            AddStop(map, buyAt, "action_buy");
+        }
+        map.caravanMenu.AddNewActionAtTheEnd();
+        Assert.Equal(6, caravan.activeCaravanRoute.routePoints.Count);
+        Assert.Equal(TranslationHandler.Translate("max_amount_of_actions_reached"), ToastPanel.activeToastPanel.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        caravan.activeCaravanRoute.routePoints.RemoveRange(2, 4);
+        ClickCaravanLine(map, TranslationHandler.Translate("button_close"));
+        map.UpdateCaravanInfo(true);
+        Assert.Equal(0, map.CountUnusedCaravans());
+
+        int gold = Gold();
+        int stock = post.tileItems.CountAmount(item);
+        map.AdvanceMoveTime(0.1f);
+        Assert.True(caravan.mainShipContainer.CountAmount(item) > 0);
+        Assert.True(Gold() < gold);
+        Assert.True(post.tileItems.CountAmount(item) < stock);
+        int bought = caravan.mainShipContainer.CountAmount(item);
+        gold = Gold();
+        for (int i = 0; i < 600 && caravan.mainShipContainer.CountAmount(item) == bought; i++)
+        {
+            map.AdvanceMoveTime(0.5f);
+        }
+        Assert.True(caravan.mainShipContainer.CountAmount(item) < bought);
+        Assert.True(Gold() > gold);
+        Assert.True(s.caravanFuelConsumed > 0);
     }
 
     static Vector2 FindClock()
