@@ -29,6 +29,13 @@ public static class Scenes
             "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image" },
     };
 
+    /// <summary>Per scene, the Inspector parts ("TypeName.fieldName") the scene holds inactive until the game shows them
+    /// (a panel's sub-panels that it toggles).</summary>
+    static readonly Dictionary<string, string[]> hiddenParts = new Dictionary<string, string[]>
+    {
+        ["MapScene"] = new string[] { "ShipInfoMenu.storage", "ShipInfoMenu.waterBarrel", "ShipInfoMenu.humanDisplay" },
+    };
+
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
     static readonly Dictionary<string, Dictionary<string, int>> counts = new Dictionary<string, Dictionary<string, int>>
     {
@@ -108,6 +115,17 @@ public static class Scenes
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+        }
+        foreach (string part in hiddenParts.TryGetValue(scene, out string[] parts) ? parts : new string[0])
+        {
+            FieldInfo field = game.GetType(part.Split('.')[0]).GetField(part.Split('.')[1]);
+            foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                if (field.DeclaringType.IsInstanceOfType(c))
+                {
+                    ((Component)field.GetValue(c)).gameObject.SetActive(false);
+                }
+            }
         }
         foreach (GameObject go in hiddenObjects)
         {

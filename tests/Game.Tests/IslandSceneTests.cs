@@ -186,9 +186,14 @@ public class IslandSceneTests
         Assert.True(rg.shipInfoMenu.isOpen);
         Assert.True(s.preferences.bottomShipMenuOpen);
         Assert.Equal(s.getPlayerShip().currentFuel.ToString("F1") + "/" + s.getPlayerShip().maxFuel.ToString("F1"), rg.shipInfoMenu.fuelIndicatorExplanation.text);
+        Assert.False(rg.shipInfoMenu.storage.gameObject.activeSelf);
+        rg.shipInfoMenu.ToggleStorage();
+        Assert.Same(s.getPlayerShip().mainShipContainer, rg.shipInfoMenu.storage.currentContainer);
+        Assert.True(rg.shipInfoMenu.storage.gameObject.activeSelf);
         rg.shipInfoMenu.Toggle();
         EngineLoop.Run(30);
         Assert.False(rg.shipInfoMenu.isOpen);
+        Assert.False(rg.shipInfoMenu.storage.gameObject.activeSelf);
 
         rg.bottomActionMenu.ShowPurchaseManageHint();
         Assert.Contains(rg.bottomActionMenu.manageIslandButton.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text == TranslationHandler.Translate("purchase_island_desc"));
