@@ -58,6 +58,7 @@ public class IslandSceneTests
         }
         Assert.Equal(rg.rightBorder + ResourceGatheringSceneControls.BORDER_TRESHOLD, Camera.main.transform.position.x);
         Assert.False(rg.selectedBuildingDisplay.gameObject.activeSelf);
+        Assert.True(LocalMapScene.instance.sceneCaptain.transform.position.x > island.islandList[0].transform.position.x);
 
         // Quick navigation goes back to the last building, which the plate then names.
         rg.ShowQuickNavMenu();
@@ -176,9 +177,10 @@ public class IslandSceneTests
     public void FastForwardWhileDockedShipInfoAndBottomBarHints()
     {
         ResourceGatheringSceneControls rg = Docked(out GameSession s);
-        rg.OnFFDown();
+        EngineLoop.Press(PlayerInputAxes.GetCancelButtonName());
+        EngineLoop.Step();
         Assert.Equal(5f, Time.timeScale);
-        rg.ONFFUp();
+        EngineLoop.Step();
         Assert.Equal(1f, Time.timeScale);
 
         rg.shipInfoMenu.Toggle();
