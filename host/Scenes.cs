@@ -12,7 +12,7 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
+    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
     /// of that name (a menu whose overlay is its parent). A leading "-" makes an object the scene holds hidden until the game
     /// opens it (a menu): it wakes with the others, then is set inactive.</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
@@ -21,7 +21,11 @@ public static class Scenes
         ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
             "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "GameSettingsMenu+Image",
             "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
-        ["NavigationScene"] = new string[] { },
+        ["NavigationScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader",
+            "EffectDirector", "AmbientPlayer+DictionaryHolder", "ControllerEngine", "UILookup", "ContainerControls", "BottomMenu/BottomActionMenu",
+            "ResourceHolder/ResourceInfoDisplay", "ShipInfoMenu", "-PriceComparer+Image", "-CaravanMenu", "-NewWeekDisplay+Image", "-PauseMenu+Image",
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image", "MapWindow+Image", "WeekClockIndicator", "UnusedCaravanDisplay",
+            "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
             "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow", "-PauseMenu+Image", "-SettingsMenu+Image",
@@ -46,7 +50,10 @@ public static class Scenes
             ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
             ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
         },
-        ["NavigationScene"] = new Dictionary<string, int>(),
+        ["NavigationScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+        },
         ["MapScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
@@ -141,10 +148,11 @@ public static class Scenes
         go.SetActive(false);
         for (int i = 1; i < parts.Length; i++)
         {
-            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]) ?? game.GetType(parts[i]));
+            Assembly ui = typeof(UnityEngine.UI.Image).Assembly;
+            go.AddComponent(ui.GetType("UnityEngine.UI." + parts[i]) ?? ui.GetType("UnityEngine.EventSystems." + parts[i]) ?? game.GetType(parts[i]));
         }
         Type type = game.GetType(parts[0]);
-        if (type != null)
+        if (type != null && typeof(Component).IsAssignableFrom(type))
         {
             go.AddComponent(type);
         }
