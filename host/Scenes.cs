@@ -28,9 +28,11 @@ public static class Scenes
             "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
-            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow", "-PauseMenu+Image", "-SettingsMenu+Image",
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow+Image", "-PauseMenu+Image", "-SettingsMenu+Image",
             "-PriceComparer+Image", "-QuestList+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image",
-            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image" },
+            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image",
+            "UnspentSkillpointDisplay", "-MansionTileSelector+Image", "-QuestOfferWindow+Image", "-LetterDisplay+Image",
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
     /// <summary>Per scene, the Inspector parts ("TypeName.fieldName") the scene holds inactive until the game shows them
