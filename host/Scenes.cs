@@ -55,10 +55,14 @@ public static class Scenes
         ["NavigationScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
         },
         ["MapScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
         },
     };
 

@@ -69,6 +69,48 @@ public class IslandSceneTests
     }
 
     [Fact]
+    public void EachBuildingsInfoCardIsFilledFromItsTile()
+    {
+        Docked(out GameSession s);
+        foreach (string name in new[] { "ixnenex_inn", "ixnenex_watertower", "ixnenex_windmill", "ixnenex_storage" })
+        {
+            Island(s).AddTile(BuildingProcessorFactory.CreateTileStruct(name, 1, s.islandId));
+        }
+        InnTileStruct inn = (InnTileStruct)Island(s).GetFirstTileWithType("ixnenex_inn");
+        inn.breadStored = 3;
+        WaterTowerTileStruct tower = (WaterTowerTileStruct)Island(s).GetFirstTileWithType("ixnenex_watertower");
+        tower.waterLeft = 4;
+        WindmillTileStruct mill = (WindmillTileStruct)Island(s).GetFirstTileWithType("ixnenex_windmill");
+        mill.peopleAssigned = mill.peopleToOperate;
+        mill.flourProductionTurnedOn = true;
+        mill.dyeProductionTurnedOn = false;
+
+        foreach (IslandTileStruct tile in Island(s).tiles)
+        {
+            string[] texts = BuildingProcessorFactory.GetTileProcessor(tile).getDescriptor().GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).ToArray();
+            Assert.Contains(texts, t => t.StartsWith(TranslationHandler.Translate(tile.buildingType)));
+            switch (tile)
+            {
+                case InnTileStruct i:
+                    Assert.Contains(string.Format(TranslationHandler.Translate("inn_bread_left"), 3, 20, 2), texts);
+                    break;
+                case WaterTowerTileStruct w:
+                    Assert.Contains(texts, t => t.StartsWith("4/" + w.getMaxWater()));
+                    break;
+                case FuelDepotTileStruct f:
+                    Assert.Contains(f.costPerFuel.ToString(), texts);
+                    break;
+                case WindmillTileStruct m:
+                    Assert.Contains(texts, t => t.StartsWith(BuildingProcessor.FormatTitle(m)));
+                    Assert.True(m.getGoodsProduced()[0].amount > 0);
+                    Assert.Contains(string.Format(TranslationHandler.Translate("per_day_counter"), m.getGoodsProduced()[0].amount), texts);
+                    Assert.Contains(TranslationHandler.Translate("off"), texts);
+                    break;
+            }
+        }
+    }
+
+    [Fact]
     public void BuyingTheIslandPaysItsPriceOwnsItAndReportsTheAchievement()
     {
         ResourceGatheringSceneControls rg = Docked(out GameSession s);
