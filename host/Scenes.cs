@@ -13,8 +13,8 @@ public static class Scenes
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
     /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent). A leading "-" makes an object the scene holds hidden until the game
-    /// opens it (a menu): it wakes with the others, then is set inactive.</summary>
+    /// of that name (a menu whose overlay is its parent). A leading "-" hides the object again right after its activation (a
+    /// menu the scene holds hidden until the game opens it; the stand-in wires its Inspector fields only on activation).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
@@ -28,11 +28,10 @@ public static class Scenes
             "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
             "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
-            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "MapWindow+Image", "-PauseMenu+Image", "-SettingsMenu+Image",
-            "-PriceComparer+Image", "-QuestList+Image", "-ShipPurchaseMenu+Image", "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image",
-            "-CharacterSkillWindow+Image", "-ItemGainedMenu+Image",
-            "UnspentSkillpointDisplay", "-MansionTileSelector+Image", "-QuestOfferWindow+Image", "-LetterDisplay+Image",
-            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "MapWindow+Image",
+            "-PauseMenu+Image", "-SettingsMenu+Image", "-PriceComparer+Image", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
+            "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image",
+            "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image", "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
     /// <summary>Per scene, the Inspector parts ("TypeName.fieldName") the scene holds inactive until the game shows them
@@ -63,6 +62,17 @@ public static class Scenes
             ["MapWindow.tilePrefabs"] = 12,
             ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
             ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["ShipPurchaseMenu.shipSprites"] = 0,
+            ["ShipModuleUpgradeMenu.shipSprites"] = 0,
+            ["SpellPlaying.colorCodes"] = 5,
+            ["SpellPlaying.notes"] = 5,
+            ["CarrotMinigameMenu.buttons"] = 5,
+            ["CarrotMinigameMenu.noteSprites"] = 5,
+            ["SoundSheet.noteOutlines"] = 5,
+            ["SoundSheet.noteVariations"] = 5,
+            ["QuestList.colorCodes"] = 5,
         },
     };
 
@@ -101,7 +111,7 @@ public static class Scenes
             }
         }
         var created = new List<GameObject>();
-        var hiddenObjects = new List<GameObject>();
+        var hidden = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
             string[] path = name.TrimStart('-').Split('/');
@@ -122,12 +132,16 @@ public static class Scenes
             created.Add(go);
             if (name.StartsWith("-"))
             {
-                hiddenObjects.Add(go);
+                hidden.Add(go);
             }
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+            if (hidden.Contains(go))
+            {
+                go.SetActive(false);
+            }
         }
         foreach (string part in hiddenParts.TryGetValue(scene, out string[] parts) ? parts : new string[0])
         {
@@ -139,10 +153,6 @@ public static class Scenes
                     ((Component)field.GetValue(c)).gameObject.SetActive(false);
                 }
             }
-        }
-        foreach (GameObject go in hiddenObjects)
-        {
-            go.SetActive(false);
         }
     }
 

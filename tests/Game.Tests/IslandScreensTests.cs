@@ -1,0 +1,328 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The island's screens opened as its buildings open them: ships, modules, the caravan office, quests and the
+/// journal, skills, the mansion and the melody minigames.</summary>
+public class IslandScreensTests
+{
+    static ResourceGatheringSceneControls Island(out GameSession session, int gold = 0)
+    {
+        session = TestWorld.NewGame(new GatherGoldWincondition(1000000, true));
+        session.resources.ChangeMoneyBy(gold);
+        Scenes.Load("MapScene");
+        return ResourceGatheringSceneControls.instance;
+    }
+
+    static ShippingOfficeTileStruct Office(GameSession s)
+    {
+        var office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        s.currentMap.islands[s.islandId].AddTile(office);
+        return office;
+    }
+
+    /// <summary>A screen the scene holds hidden until the game opens it.</summary>
+    static T Hidden<T>() where T : Component
+    {
+        var roots = (List<GameObject>)typeof(EngineLoop).GetField("roots", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        return roots.Select(r => r.GetComponent<T>()).Single(c => c != null);
+    }
+
+    static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+    /// <summary>Answers the open dialog yes (or no) once it takes input, then lets its action run.</summary>
+    static void Answer(bool yes = true)
+    {
+        EngineLoop.Run(15);
+        if (yes)
+        {
+            ModalMenu.currentMenu.Confirm();
+        }
+        else
+        {
+            ModalMenu.currentMenu.Cancel();
+        }
+        EngineLoop.Run(30);
+    }
+
+    static string Toast() => ToastPanel.activeToastPanel.toastText.text;
+
+    [Fact]
+    public void ABoughtShipIsPaidAndTheOldOneSoldForFortyPercentOfItsPrice()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s, 100000);
+        Office(s);
+        ShipData old = s.getPlayerShip();
+        ShipData sold = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM);
+        int gold = Gold(s);
+
+        rc.shipPurchaseMenu.Show(old, new[] { sold });
+        rc.shipPurchaseMenu.ConfirmPurchase();
+        Answer();
+        ShipPurchasedMenu bought = rc.shipPurchaseMenu.purchasedShipMenu;
+        Assert.True(bought.gameObject.activeSelf);
+        Assert.Equal(string.Format(TranslationHandler.Translate("sell_old_ship"), Mathf.RoundToInt(old.shipPrice * 0.4f)), bought.sellOldShipLabel.text);
+        bought.SellOldShip();
+        EngineLoop.Run(60);
+
+        Assert.Equal(gold - sold.shipPrice + Mathf.RoundToInt(old.shipPrice * 0.4f), Gold(s));
+        Assert.Equal(ShipData.SHIP_TYPE.MEDIUM, Profile.getInstance().activeSession.getPlayerShip().shipType);
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+    }
+
+    [Fact]
+    public void AShipIsRefusedWithoutTheGoldAndTheNewOrOldOneCanBeParkedAtACaravanOffice()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        ShipData old = s.getPlayerShip();
+        ShipData[] ships = { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM) };
+        rc.shipPurchaseMenu.Show(old, ships);
+        s.resources.ChangeMoneyBy(-Gold(s));
+        rc.shipPurchaseMenu.ConfirmPurchase();
+        Assert.Equal(TranslationHandler.Translate("cant_afford_ship"), Toast());
+        Assert.Same(old, s.getPlayerShip());
+
+        s.resources.ChangeMoneyBy(100000);
+        ShippingOfficeTileStruct office = Office(s);
+        rc.shipPurchaseMenu.ConfirmPurchase();
+        Answer();
+        rc.shipPurchaseMenu.purchasedShipMenu.CaravanNewShip();
+        Assert.Same(old, s.getPlayerShip());
+        Assert.Equal(ShipData.SHIP_TYPE.MEDIUM, office.availableShipList.Single().shipType);
+        Assert.Equal(100000 - ships[0].shipPrice, Gold(s));
+
+        rc.shipPurchaseMenu.Show(old, ships);
+        rc.shipPurchaseMenu.ConfirmPurchase();
+        Answer();
+        rc.shipPurchaseMenu.purchasedShipMenu.CaravanOldShip();
+        Assert.Equal(ShipData.SHIP_TYPE.MEDIUM, s.getPlayerShip().shipType);
+        Assert.Same(old, office.availableShipList[1]);
+    }
+
+    static void Install(ShipModuleUpgradeMenu menu, ShipData.SHIP_ADDON addon)
+    {
+        menu.ChooseModule(0, 0);
+        menu.moduleMenu.GetComponentsInChildren<UpgradePartButton>().Single(b => b.upgrade_key == addon).OnPress();
+        Answer();
+    }
+
+    [Fact]
+    public void AModuleFittedAtTheWorkshopTakesItsCostFromTheHold()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_lumber", 10, 100);
+        hold.Add("res_dyes", 2, 100);
+
+        rc.shipUpgradeMenu.Show(s.getPlayerShip(), new List<ShipData.SHIP_ADDON> { ShipData.SHIP_ADDON.NONE, ShipData.SHIP_ADDON.SAILS });
+        EngineLoop.Run(15);
+        Install(rc.shipUpgradeMenu, ShipData.SHIP_ADDON.SAILS);
+
+        Assert.Equal(ShipData.SHIP_ADDON.SAILS, s.getPlayerShip().addonSlots[0].addon);
+        Assert.Equal(2, hold.CountAmount("res_lumber"));
+        Assert.Equal(0, hold.CountAmount("res_dyes"));
+        Assert.Equal(TranslationHandler.Translate("module_sails"), rc.shipUpgradeMenu.slotMenu.rows[0][0].GetComponent<ExistingPartButton>().partName.text);
+    }
+
+    [Fact]
+    public void AModuleIsRefusedWithoutItsGoodsOrWhenAUniqueOneIsFittedAndTheFreeModuleFlagPaysOnce()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        s.getPlayerShip().mainShipContainer.Clear();
+        rc.shipUpgradeMenu.Show(s.getPlayerShip(), new List<ShipData.SHIP_ADDON> { ShipData.SHIP_ADDON.SAILS });
+        EngineLoop.Run(15);
+        Install(rc.shipUpgradeMenu, ShipData.SHIP_ADDON.SAILS);
+        Assert.Equal(TranslationHandler.Translate("cant_afford_upgrades"), Toast());
+        Assert.Equal(ShipData.SHIP_ADDON.NONE, s.getPlayerShip().addonSlots[0].addon);
+
+        s.flagList.Add("FM");
+        Install(rc.shipUpgradeMenu, ShipData.SHIP_ADDON.SAILS);
+        Assert.Equal(ShipData.SHIP_ADDON.SAILS, s.getPlayerShip().addonSlots[0].addon);
+        Assert.False(s.hasFlag("FM"));
+
+        s.flagList.Add("FM");
+        Install(rc.shipUpgradeMenu, ShipData.SHIP_ADDON.SAILS);
+        Assert.Equal(TranslationHandler.Translate("only_one_module_of_that_type_allowed"), Toast());
+        Assert.True(s.hasFlag("FM"));
+    }
+
+    [Fact]
+    public void TheCaravanOfficeSellsAShipForFortyPercentShowsItsStorageAndPlotsItsRoute()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        ShippingOfficeTileStruct office = Office(s);
+        office.AddShip(ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM));
+        office.AddShip(ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.SMOL));
+        ShipData kept = office.availableShipList[1];
+        int gold = Gold(s);
+
+        rc.shipFleetMenu.Show(office);
+        EngineLoop.Run(15);
+        ShipFleetMenuButton[] buttons = Object.FindObjectsOfType<ShipFleetMenuButton>();
+        Assert.Equal(2, buttons.Length);
+        buttons[0].OnClickSell();
+        Answer();
+        Assert.Equal(gold + Mathf.RoundToInt(ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM).shipPrice * 0.4f), Gold(s));
+        Assert.Same(kept, office.availableShipList.Single());
+        ShipFleetMenuButton left = Object.FindObjectsOfType<ShipFleetMenuButton>().Single();
+
+        left.OnClickStorage();
+        Assert.Contains(Object.FindObjectsOfType<ResourceContainerUI>(), ui => ui.currentContainer == kept.mainShipContainer);
+        left.OnClickSetRoutes();
+        EngineLoop.Run(30);
+        Assert.True(rc.shipFleetMenu.map.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>The skill window with one skill's button under it, as the scene holds them.</summary>
+    static SkillUpgradeButton SkillButton(CharacterSkillWindow window, string skill)
+    {
+        var go = new GameObject(skill);
+        go.SetActive(false);
+        go.AddComponent<SkillUpgradeButton>().skill_id = skill;
+        go.transform.SetParent(window.transform);
+        go.SetActive(true);
+        return go.GetComponent<SkillUpgradeButton>();
+    }
+
+    [Fact]
+    public void ASparePointLevelsASkillAndTheBadgeCountsTheSparePoints()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        UnspentSkillpointDisplay badge = Object.FindObjectsOfType<UnspentSkillpointDisplay>().Single();
+        Assert.Equal(Vector3.zero, badge.transform.localScale);
+        s.captain.captainExp.GainExp(20);
+        Assert.Equal("1", badge.displayText.text);
+        Assert.Equal(Vector3.one, badge.transform.localScale);
+
+        rc.characterPerkWindow.gameObject.SetActive(true);
+        SkillUpgradeButton button = SkillButton(rc.characterPerkWindow, GameSkills.FARMER_SKILL_ID);
+        rc.characterPerkWindow.Show(true);
+        EngineLoop.Run(15);
+        button.OnPress();
+
+        Assert.Equal(1, s.captain.gameSkills.GetSkillLevel(GameSkills.FARMER_SKILL_ID));
+        Assert.Equal("1/3", button.levelIndicator.text);
+        Assert.Equal(TranslationHandler.Translate("you_feel_stronger"), Toast());
+        Assert.Equal(Vector3.zero, badge.transform.localScale);
+        Assert.Equal(string.Format(TranslationHandler.Translate("talent_points_remaining"), 0), rc.characterPerkWindow.spareKnwoledgePoints.text);
+    }
+
+    [Fact]
+    public void ASkillPointIsRefusedWithNoneSpareOrAwayFromTheGiants()
+    {
+        ResourceGatheringSceneControls rc = Island(out GameSession s);
+        rc.characterPerkWindow.gameObject.SetActive(true);
+        SkillUpgradeButton button = SkillButton(rc.characterPerkWindow, GameSkills.FARMER_SKILL_ID);
+        rc.characterPerkWindow.Show(true);
+        button.OnPress();
+        Assert.Equal(TranslationHandler.Translate("get_more_experience"), Toast());
+
+        s.captain.captainExp.GainExp(20);
+        rc.characterPerkWindow.Show(false);
+        button.OnPress();
+        Assert.Equal(TranslationHandler.Translate("seek_knowledge_of_giants"), Toast());
+        Assert.Equal(0, s.captain.gameSkills.GetSkillLevel(GameSkills.FARMER_SKILL_ID));
+        Assert.Equal(1, s.captain.GetSparePoints());
+    }
+
+    [Fact]
+    public void AQuestOfferTakenJoinsTheQuestsAndADeclinedOneDoesNot()
+    {
+        Island(out GameSession s);
+        QuestOfferWindow offer = Hidden<QuestOfferWindow>();
+        QuestGenerator.Quest declined = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        offer.Show(declined);
+        EngineLoop.Run(15);
+        offer.CancelQuest();
+        EngineLoop.Run(30);
+        Assert.DoesNotContain(declined, s.questList);
+        Assert.False(offer.gameObject.activeSelf);
+
+        QuestGenerator.Quest taken = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        offer.Show(taken);
+        Assert.Equal(taken.GetName(), offer.questDisplay.questName.text);
+        EngineLoop.Run(15);
+        offer.TakeQuest();
+        offer.CancelQuest();
+        EngineLoop.Run(30);
+        Assert.Contains(taken, s.questList);
+        Assert.False(offer.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AStoryQuestHandedInPaysItsRewardAndShowsTheItemGainedAfterTheDialogue()
+    {
+        Island(out GameSession s);
+        IslandTileStruct tile = BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        s.currentMap.islands[s.islandId].AddTile(tile);
+        var step = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.RESOURCE_DELIVERY;
+        ResourceContainer wanted = new ResourceContainer(1);
+        wanted.Add("res_wood", 3, 100);
+        var q = new QuestGenerator.MultiLayerQuest("quest_5_name", s.islandId, 0, s.islandId, tile.tileId, 500, 10, 0, step, new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP[] {
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_RESOUCE_DELIVERY("quest_5_name", s.islandId, tile.tileId, wanted) }, "sck");
+        s.AddQuest(q);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Add("res_wood", 3, 100);
+        int gold = Gold(s);
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == q.GetName()).onClick.Invoke();
+
+        Assert.True(q.wasCompleted());
+        Assert.Equal(0, hold.CountAmount("res_wood"));
+        Assert.Equal(gold + 500, Gold(s));
+        Assert.True(s.hasFlag("SB"));
+        IntroDialogMenu dialogue = ResourceGatheringSceneControls.instance.tutorialIntroMenu;
+        Assert.Equal(TranslationHandler.Translate("quest_5_over"), dialogue.dialogText.text);
+        dialogue.Confirm();
+        ItemGainedMenu item = LocalMapScene.instance.itemMenu;
+        Assert.Same(item.scrollBSprite, item.gainedItemImage.sprite);
+        Assert.True(item.gameObject.activeSelf);
+        EngineLoop.Run(45);
+        item.Hide();
+        EngineLoop.Run(15);
+        Assert.False(item.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheMelodyIsCheckedNoteByNoteThenPlayedBackAndDoneOrCancelled()
+    {
+        Island(out GameSession s);
+        SpellPlaying spell = LocalMapScene.instance.spellPlaying;
+        int[] tune = LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.CARROT);
+        int done = 0, cancelled = 0;
+        spell.StartPlaying(tune, LocalMapScene.instance.carrotSheetSprite, () => done++, () => cancelled++, spell.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
+        CarrotMinigameMenu carrot = CarrotMinigameMenu.carrotMenu;
+        Assert.True(carrot.gameObject.activeSelf);
+        EngineLoop.Run(15);
+
+        // A wrong note starts the tune over: the rest of it then does not finish it (it ends on its first note).
+        foreach (int note in new[] { tune[0], tune[1], (tune[2] + 1) % 5, tune[2], tune[3], tune[4] })
+        {
+            carrot.ButtonPress(note);
+        }
+        EngineLoop.Run(90);
+        Assert.Equal(0, done);
+        Assert.True(spell.sheet.gameObject.activeSelf);
+
+        foreach (int note in tune.Skip(1))
+        {
+            carrot.ButtonPress(note);
+        }
+        Assert.False(spell.sheet.gameObject.activeSelf);
+        carrot.CancelInput();
+        EngineLoop.Run(90);
+        Assert.Equal(1, done);
+        Assert.Equal(0, cancelled);
+        Assert.False(carrot.gameObject.activeSelf);
+
+        spell.StartPlaying(tune, LocalMapScene.instance.carrotSheetSprite, () => done++, () => cancelled++, spell.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
+        EngineLoop.Press("Escape");
+        EngineLoop.Run(30);
+        Assert.Equal(1, cancelled);
+        Assert.False(carrot.gameObject.activeSelf);
+    }
+}
