@@ -24,19 +24,41 @@ public class IslandSceneTests
 
     static string Toast() => ToastPanel.activeToastPanel.toastText.text;
 
+    /// <summary>What the game logs (and the errors it throws in its frames) while running.</summary>
+    static string Logged(Action run)
+    {
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     [Fact]
     public void DockingLaysOutTheSessionsIslandAndScrollingNamesTheBuildingInFront()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
-        Scenes.Load("MapScene");
-        ResourceGatheringSceneControls rg = ResourceGatheringSceneControls.instance;
-        IslandRenderer island = LocalMapScene.instance.islandRenderer;
-        Assert.Equal(Island(s).tiles.Select(t => t.buildingType), island.islandList.Select(b => b.name));
-        Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
-
-        EngineLoop.Run(100);
+        ResourceGatheringSceneControls rg = null;
+        IslandRenderer island = null;
+        string log = Logged(() =>
+        {
+            Scenes.Load("MapScene");
+            rg = ResourceGatheringSceneControls.instance;
+            island = LocalMapScene.instance.islandRenderer;
+            Assert.Equal(Island(s).tiles.Select(t => t.buildingType), island.islandList.Select(b => b.name));
+            Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
+            EngineLoop.Run(100);
+        });
+        Assert.DoesNotContain("Exception", log);
         Assert.True(s.getPlayerShip().docked);
         Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
         Assert.True(rg.bottomActionMenu.travelButton.gameObject.activeSelf);
@@ -117,24 +139,17 @@ public class IslandSceneTests
         s.resources.ChangeMoneyBy(1000);
         int gold = Gold(s);
         TestWorld.Messages messages = TestWorld.Listen(string.Empty);
-        var log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = Logged(() =>
         {
             rg.OpenIslandManagement();
             EngineLoop.Run(30);
             Assert.Equal(string.Format(TranslationHandler.Translate("purchase_island_message"), 200.0), ModalMenu.currentMenu.desc.text);
             ModalMenu.currentMenu.Confirm();
             EngineLoop.Run(30);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
         Assert.Equal(gold - 200, Gold(s));
         Assert.Equal(IslandMapStruct.Ownership.ByPlayer, Island(s).ownership);
-        Assert.Contains("Achievement completed: BOUGHT_AN_ISLAND", log.ToString());
+        Assert.Contains("Achievement completed: BOUGHT_AN_ISLAND", log);
         Assert.Contains(messages.got, m => m.key == "ISLAND_PURCHASED_KEY");
         Assert.True(rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
 
@@ -244,12 +259,16 @@ public class IslandSceneTests
     }
 
     [Fact]
-    public void WhileTheShipIsStillDockingFastForwardOnlyEndsTheDocking()
+    public void ArrivingHidesTheLoadingTextAndFastForwardWhileStillDockingOnlyEndsTheDocking()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
         Scenes.Load("MapScene");
+        LoadingIndicator.Show(TranslationHandler.Translate("loading"));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MapScene");
+        EngineLoop.Step();
+        Assert.Null(GameObject.Find("LoadingIndicator"));
         EngineLoop.Step();
         Assert.False(s.getPlayerShip().docked);
         ResourceGatheringSceneControls.instance.OnFFDown();
