@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,10 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
     {
         BuildingProcessor.BuildingOptionList ol = new BuildingProcessor.BuildingOptionList(FormatTitle(this.tile), this.tile);
         Profile p = Profile.getInstance();
+        if (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT)
+        {
+            AddQuestOffer(ol, TutorialQuest(p.activeSession));
+        }
         if (MailQuestAvailable(p))
         {
             AddQuestOffer(ol, QuestGenerator.GenerateMailboxQuest(tile.islandId, tile.tileId));
@@ -36,6 +41,21 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
         }
         AddNewMail(ol);
         return ol;
+    }
+
+    /// <summary>
+    /// The tutorial's task: bring wood to the nearest other trade post that sells wood, where the tutorial has the
+    /// captain buy it; null when no post sells wood.
+    /// </summary>
+    private QuestGenerator.Quest TutorialQuest(GameSession session)
+    {
+        Vector2 here = session.currentMap.islands[tile.islandId].mapPos;
+        TradePostTileStruct post = session.currentMap.islands.Where(i => i.islandId != tile.islandId)
+            .OrderBy(i => Vector2.Distance(here, i.mapPos))
+            .Select(i => i.GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct)
+            .FirstOrDefault(t => t != null && t.tradeableItems.Any(item => item.key == "res_wood"));
+        return post == null ? null : QuestGenerator.GenerateFetchQuest(tile.islandId, tile.tileId, post.islandId, post.tileId, QuestGenerator.COMPLEXITY.BASIC,
+            new[] { new ResourceContainer.StoredItem("res_wood", 5) });
     }
 
     /// <summary>

@@ -265,6 +265,11 @@ public class BuildingTests
         Open(post);
         Assert.Equal(T("abandoned_tradepost"), BuildingInteractionMenu.activeMenu.title.text);
         Assert.Null(Line(T("trade")));
+        IslandRenderer renderer = LocalMapScene.instance.islandRenderer;
+        renderer.AddTile(post, false);
+        EngineLoop.Run(1);
+        AbandonedProcessor look = renderer.islandList.Last().GetComponent<AbandonedProcessor>();
+        Assert.Same(look.abandonedSprite, look.GetComponent<SpriteRenderer>().sprite);
     }
 
     [Fact]
@@ -299,7 +304,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndMovesTheTutorialOn()
+    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndTheTutorialMovesOnToThePostOfficesTask()
     {
         GameSession s = Docked(new GatherGoldWincondition(10000, true));
         FuelDepotTileStruct depot = new FuelDepotTileStruct("ixnenex_fueldepot", 0, s.islandId, 4);
@@ -318,6 +323,17 @@ public class BuildingTests
         Press(T("refuel_ship", 4));
         Assert.Equal((ship.maxFuel - 5, 2), (ship.currentFuel, Gold(s)));
         Assert.Equal(GameSession.TUTORIAL_STEP.GET_GUILD_TASK, s.tutorialStep);
+
+        s.tutorialStep = GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT;
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_postoffice", 0, s.islandId);
+        Place(s, office);
+        Open(office);
+        BuildingInteractionMenu.activeMenu.optionHolder.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        LocalMapScene.instance.questOfferWindow.TakeQuest();
+        EngineLoop.Run(30);
+        QuestGenerator.Quest task = s.questList.Single();
+        Assert.Equal("ixnenex_tradepost", s.currentMap.islands[task.targetIslandId].tiles[task.targetTileId].buildingType);
+        Assert.Equal(GameSession.TUTORIAL_STEP.GOT_GUILD_TASK, s.tutorialStep);
     }
 
     [Fact]
