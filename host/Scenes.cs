@@ -12,17 +12,26 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent).</summary>
+    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
+    /// of that name (a menu whose overlay is its parent). A leading "-" hides the object again right after its activation (a
+    /// menu the scene holds hidden until the game opens it; the stand-in wires its Inspector fields only on activation).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
         ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
             "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "GameSettingsMenu+Image",
             "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
-        ["NavigationScene"] = new string[] { },
+        ["NavigationScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader",
+            "EffectDirector", "AmbientPlayer+DictionaryHolder", "ControllerEngine", "UILookup", "ContainerControls", "BottomMenu/BottomActionMenu",
+            "ResourceHolder/ResourceInfoDisplay", "ShipInfoMenu", "-PriceComparer+Image", "-CaravanMenu", "-NewWeekDisplay+Image", "-PauseMenu+Image",
+            "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image", "MapWindow+Image", "WeekClockIndicator", "UnusedCaravanDisplay",
+            "NavigationSceneControls+EventSystem" },
         ["MapScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "MusicHandler", "MusicHolder", "BuildingInteractionMenu",
-            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ContainerControls" },
+            "EffectDirector", "ToastPanel", "FactionPanel", "LocalMapScene", "ResourceGatheringSceneControls", "ContainerControls",
+            "ModalMenu", "Fader", "UILookup", "AmbientPlayer+DictionaryHolder", "CarrotMinigameMenu", "UnspentSkillpointDisplay", "MapWindow",
+            "-PauseMenu+Image", "-SettingsMenu+Image", "-PriceComparer+Image", "-MansionTileSelector+Image", "-ShipPurchaseMenu+Image",
+            "-ShipModuleUpgradeMenu+Image", "-ShipFleetMenu+Image", "-QuestOfferWindow+Image", "-QuestList+Image", "-LetterDisplay+Image",
+            "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image" },
     };
 
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
@@ -35,8 +44,25 @@ public static class Scenes
             ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
             ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
         },
-        ["NavigationScene"] = new Dictionary<string, int>(),
-        ["MapScene"] = new Dictionary<string, int>(),
+        ["NavigationScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+        },
+        ["MapScene"] = new Dictionary<string, int>
+        {
+            ["MapWindow.tilePrefabs"] = 12,
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["ShipPurchaseMenu.shipSprites"] = 0,
+            ["ShipModuleUpgradeMenu.shipSprites"] = 0,
+            ["SpellPlaying.colorCodes"] = 5,
+            ["SpellPlaying.notes"] = 5,
+            ["CarrotMinigameMenu.buttons"] = 5,
+            ["CarrotMinigameMenu.noteSprites"] = 5,
+            ["SoundSheet.noteOutlines"] = 5,
+            ["SoundSheet.noteVariations"] = 5,
+            ["QuestList.colorCodes"] = 5,
+        },
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -74,9 +100,10 @@ public static class Scenes
             }
         }
         var created = new List<GameObject>();
+        var hidden = new List<GameObject>();
         foreach (string name in roots.TryGetValue(scene, out string[] names) ? names : new string[0])
         {
-            string[] path = name.Split('/');
+            string[] path = name.TrimStart('-').Split('/');
             string[] parts = path[path.Length - 1].Split('+');
             Type type = game.GetType(parts[0]);
             if (type == null)
@@ -92,10 +119,18 @@ public static class Scenes
                 go = parent;
             }
             created.Add(go);
+            if (name.StartsWith("-"))
+            {
+                hidden.Add(go);
+            }
         }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
+            if (hidden.Contains(go))
+            {
+                go.SetActive(false);
+            }
         }
     }
 
@@ -107,10 +142,11 @@ public static class Scenes
         go.SetActive(false);
         for (int i = 1; i < parts.Length; i++)
         {
-            go.AddComponent(typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + parts[i]));
+            Assembly ui = typeof(UnityEngine.UI.Image).Assembly;
+            go.AddComponent(ui.GetType("UnityEngine.UI." + parts[i]) ?? ui.GetType("UnityEngine.EventSystems." + parts[i]) ?? game.GetType(parts[i]));
         }
         Type type = game.GetType(parts[0]);
-        if (type != null)
+        if (type != null && typeof(Component).IsAssignableFrom(type))
         {
             go.AddComponent(type);
         }
