@@ -369,4 +369,52 @@ public class BuildingTests
         wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
         Assert.False(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
     }
+
+    [Fact]
+    public void InnAndChickenTakeDeliveriesFromTheHoldUpToWhatTheyStore()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_bread", 25, ResourceLoader.GetMaxStackSize("res_bread"));
+        hold.Add("res_wheat", 20, ResourceLoader.GetMaxStackSize("res_wheat"));
+        InnTileStruct inn = (InnTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_inn", 0, s.islandId);
+        Place(s, inn);
+        Open(inn);
+        Assert.Null(Line(T("deliver_juice")));
+        Press(T("deliver_bread"));
+        Assert.Equal((InnTileStruct.MAX_BREAD, 25 - InnTileStruct.MAX_BREAD), (inn.breadStored, hold.CountAmount("res_bread")));
+        Assert.Null(Line(T("deliver_bread")));
+        Assert.NotNull(Line(T("inn_bread_left", InnTileStruct.MAX_BREAD, InnTileStruct.MAX_BREAD, InnTileStruct.BREAD_CONSUMPTION)));
+
+        ShipWreckChickenTileStruct wreck = new ShipWreckChickenTileStruct("ixnenex_shipwreck", 0, s.islandId) { status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN };
+        Place(s, wreck);
+        Open(wreck);
+        Assert.Null(Line(T("unload_wheat")));
+        wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN;
+        wreck.wheatStored = 10;
+        Open(wreck);
+        Press(T("unload_wheat"));
+        Assert.Equal((ShipWreckChickenTileStruct.MAX_WHEAT, 15), (wreck.wheatStored, hold.CountAmount("res_wheat")));
+    }
+
+    [Fact]
+    public void BankKeepsTheDepositedGoldWithItsInterestUntilWithdrawn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        BankTileStruct bank = (BankTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_bank", 0, s.islandId);
+        Place(s, bank);
+        s.resources.ChangeMoneyBy(1000 - Gold(s));
+        Open(bank);
+        Press(T("bank_deposit", 1000));
+        Assert.Equal((0, 1000.0), (Gold(s), bank.investment));
+        Assert.Null(Line(T("bank_deposit", 0)));
+        bank.NewDay(3);
+        int saved = (int)System.Math.Floor(bank.investment);
+        Assert.True(saved > 1000);
+        Open(bank);
+        Press(T("bank_withdraw", saved));
+        Assert.Equal(saved, Gold(s));
+        Assert.True(bank.investment < 1);
+    }
 }
