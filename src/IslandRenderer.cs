@@ -39,10 +39,6 @@ public class IslandRenderer : MonoBehaviour
         {
             icon.Init(tile);
         }
-        if (tile is ShipVendorTileStruct || tile is TradePostTileStruct || tile is HouseTileStruct)
-        {
-            building.GetComponent<AbandonedProcessor>().targetLookupIcon = icon;
-        }
 
         if (animate)
         {

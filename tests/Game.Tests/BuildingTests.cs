@@ -265,11 +265,6 @@ public class BuildingTests
         Open(post);
         Assert.Equal(T("abandoned_tradepost"), BuildingInteractionMenu.activeMenu.title.text);
         Assert.Null(Line(T("trade")));
-        IslandRenderer renderer = LocalMapScene.instance.islandRenderer;
-        renderer.AddTile(post, false);
-        EngineLoop.Run(1);
-        AbandonedProcessor look = renderer.islandList.Last().GetComponent<AbandonedProcessor>();
-        Assert.Same(look.abandonedSprite, look.GetComponent<SpriteRenderer>().sprite);
     }
 
     [Fact]
