@@ -412,4 +412,40 @@ public class BuildingTests
         Assert.Equal(saved, Gold(s));
         Assert.True(bank.investment < 1);
     }
+
+    [Fact]
+    public void BuildingsOpenTheirScreensAndLetters()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ResourceGatheringSceneControls rc = LocalMapScene.instance.sceneControls;
+        IslandTileStruct workshop = new IslandTileStruct("ixnenex_ship_workshop", 0, s.islandId);
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        IslandTileStruct mansion = BuildingProcessorFactory.CreateTileStruct("ixnenex_mansion", 0, s.islandId);
+        IslandTileStruct carrot = BuildingProcessorFactory.CreateTileStruct("ixnenex_carrot", 0, s.islandId);
+        IslandTileStruct shop = s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_shipshop");
+        foreach (IslandTileStruct tile in new[] { workshop, office, mansion, carrot })
+        {
+            Place(s, tile);
+        }
+        (string line, IslandTileStruct tile, MonoBehaviour screen)[] screens = {
+            ("install_modules", workshop, rc.shipUpgradeMenu), ("buy_ship", shop, rc.shipPurchaseMenu), ("manage_caravans", office, rc.shipFleetMenu),
+            ("redesign_mansion", mansion, rc.mansionTileSelector), ("play_for_carrots", carrot, CarrotMinigameMenu.carrotMenu) };
+        foreach (var (line, tile, screen) in screens)
+        {
+            Assert.False(screen.gameObject.activeInHierarchy, line);
+            Open(tile);
+            Press(T(line));
+            EngineLoop.Run(3);
+            Assert.True(screen.gameObject.activeInHierarchy, line);
+        }
+        Assert.Equal(CarrotTileStruct.RELOAD_TIME, ((CarrotTileStruct)carrot).daysLeft);
+
+        Mail.LETTER_VARIANTS["test_letter"] = new Mail.LetterVariant("ixnenex_bank", "sam_name");
+        s.playerMail.Add(new Mail("test_letter"));
+        Open(s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_postoffice"));
+        Press(T("read_new_letter"));
+        Assert.Equal(T("ixnenex_bank"), LocalMapScene.instance.letterDisplay.letterText.text);
+        LocalMapScene.instance.letterDisplay.Hide();
+        Assert.Null(s.getNewMail());
+    }
 }
