@@ -50,19 +50,19 @@ public static class BuildingProcessorFactory
         {
             case "ixnenex_windmill": return new WindmillProcessor(tile);
             case "ixnenex_wheat_farm":
-            case "ixnenex_lumbermill":
             case "ixnenex_lumberjack":
             case "ixnenex_apple_garden":
-            case "ixnenex_oven":
-            case "ixnenex_forge":
-            case "ixnenex_alchemist":
-            case "ixnenex_tool_workshop":
             case "ixnenex_iron_quarry":
             case "ixnenex_stone_quarry":
             case "ixnenex_gem_quarry":
             case "ixnenex_sand_digging":
             case "ixnenex_tea_gatherer":
             case "ixnenex_spice_gatherer": return new WheatFarmProcessor(tile);
+            case "ixnenex_lumbermill":
+            case "ixnenex_oven":
+            case "ixnenex_forge":
+            case "ixnenex_alchemist":
+            case "ixnenex_tool_workshop": return new CraftingProcessor(tile);
             case "ixnenex_watertower": return new WaterTowerProcessor(tile);
             case "ixnenex_wheat_field": return new WheatFieldProcessor(tile);
             case "ixnenex_wisemen": return new WisemenProcessor(tile);

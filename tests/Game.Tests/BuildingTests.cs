@@ -448,4 +448,24 @@ public class BuildingTests
         LocalMapScene.instance.letterDisplay.Hide();
         Assert.Null(s.getNewMail());
     }
+
+    [Fact]
+    public void CraftingBuildingSwitchesItsGoodsAndMakesOnlyThoseSwitchedOn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        StorageTileStruct storage = (StorageTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_storage", 0, s.islandId);
+        OvenTileStruct oven = (OvenTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_oven", 0, s.islandId);
+        Place(s, storage);
+        Place(s, oven);
+        oven.peopleAssigned = oven.peopleToOperate;
+        storage.inventory.Add("res_flour", 2, ResourceLoader.GetMaxStackSize("res_flour"));
+        storage.inventory.Add("res_stone", 1, ResourceLoader.GetMaxStackSize("res_stone"));
+        storage.inventory.Add("res_sand", 1, ResourceLoader.GetMaxStackSize("res_sand"));
+        Open(oven);
+        Press(T("production_status", T("res_bread"), T("on")));
+        Assert.False(oven.breadProductionOn);
+        Assert.NotNull(Line(T("production_status", T("res_bread"), T("off"))));
+        oven.NewDay(1);
+        Assert.Equal((1, 0, 2), (storage.inventory.CountAmount("res_brick"), storage.inventory.CountAmount("res_bread"), storage.inventory.CountAmount("res_flour")));
+    }
 }
