@@ -47,6 +47,9 @@ public static class Scenes
         ["NavigationScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
         },
         ["MapScene"] = new Dictionary<string, int>
         {
@@ -62,6 +65,9 @@ public static class Scenes
             ["SoundSheet.noteOutlines"] = 5,
             ["SoundSheet.noteVariations"] = 5,
             ["QuestList.colorCodes"] = 5,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
         },
     };
 

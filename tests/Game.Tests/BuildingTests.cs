@@ -66,7 +66,9 @@ public class BuildingTests
 
         foreach (IslandTileStruct tile in s.currentMap.islands.SelectMany(i => i.tiles).Concat(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.Select(k => BuildingProcessorFactory.CreateTileStruct(k, 0, s.islandId))))
         {
-            Assert.False(string.IsNullOrEmpty(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions().title));
+            BuildingProcessor.BuildingInteractor processor = BuildingProcessorFactory.GetTileProcessor(tile);
+            Assert.False(string.IsNullOrEmpty(processor.getBuildingOptions().title));
+            Assert.NotNull(processor.getDescriptor());
         }
     }
 
