@@ -54,14 +54,13 @@ public static class Scenes
         ["NavigationScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
-            ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
             ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
         },
         ["MapScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
-            ["TradePostMapSceneInfoDisplay.priceSprites"] = 5,
-            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
             ["UILookup.caravanColors"] = 6,
             ["UILookup.caravanSprites"] = 6,
             ["ShipPurchaseMenu.shipSprites"] = 0,
@@ -73,6 +72,9 @@ public static class Scenes
             ["SoundSheet.noteOutlines"] = 5,
             ["SoundSheet.noteVariations"] = 5,
             ["QuestList.colorCodes"] = 5,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
         },
     };
 
