@@ -1,0 +1,356 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The island's buildings: each one's menu, as its icon opens it, and what its lines do to the session.</summary>
+public class BuildingTests
+{
+    static GameSession Docked(Wincondition condition)
+    {
+        GameSession s = TestWorld.NewGame(condition);
+        Scenes.Load("MapScene");
+        s.tutorialStep = GameSession.TUTORIAL_STEP.END;
+        return s;
+    }
+
+    /// <summary>The tile, added to the docked island and its scene, and its icon.</summary>
+    static BuildingInteractionIcon Place(GameSession s, IslandTileStruct tile)
+    {
+        s.currentMap.islands[s.islandId].AddTile(tile);
+        LocalMapScene.instance.islandRenderer.AddTile(tile, false);
+        return LocalMapScene.instance.islandRenderer.islandList.Last().GetComponentInChildren<BuildingInteractionIcon>();
+    }
+
+    static Button Line(string text)
+    {
+        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
+        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).SingleOrDefault(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text)?.GetComponent<Button>();
+    }
+
+    static void Press(string text)
+    {
+        Line(text).onClick.Invoke();
+    }
+
+    static ResourceContainerUI Panel(ResourceContainer container)
+    {
+        return Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.currentContainer == container);
+    }
+
+    static string T(string key, params object[] values) => string.Format(TranslationHandler.Translate(key), values);
+
+    static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+    [Fact]
+    public void IconOpensTheBuildingsMenuOnlyPastTheTutorialGateAndAfterTheWiseMensGreeting()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        BuildingInteractionIcon icon = Place(s, new WisemenTileStruct("ixnenex_wisemen", 0, s.islandId, new ResourceContainer(6), 0, Vector2.zero, Vector2.one));
+        s.tutorialStep = GameSession.TUTORIAL_STEP.START_SHOW_INTRO;
+        icon.ShowMenu();
+        Assert.Equal(T("fuel_the_ship_first"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+
+        s.tutorialStep = GameSession.TUTORIAL_STEP.END;
+        icon.ShowMenu();
+        IntroDialogMenu intro = LocalMapScene.instance.sceneControls.tutorialIntroMenu;
+        Assert.Equal(T("wiseman_intro_1"), intro.dialogText.text);
+        intro.Confirm();
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+        intro.Confirm();
+        EngineLoop.Run(5);
+        Assert.True(s.hasFlag("1"));
+        Assert.Equal(T("ixnenex_wisemen"), BuildingInteractionMenu.activeMenu.title.text);
+        Assert.NotNull(Line(T("start_item_purchase")));
+
+        foreach (IslandTileStruct tile in s.currentMap.islands.SelectMany(i => i.tiles).Concat(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.Select(k => BuildingProcessorFactory.CreateTileStruct(k, 0, s.islandId))))
+        {
+            Assert.False(string.IsNullOrEmpty(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions().title));
+        }
+    }
+
+    [Fact]
+    public void TradePostMenuTradesWithThatPostAndRefusesADealBeyondTheGold()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        TradePostTileStruct post = (TradePostTileStruct)s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_tradepost");
+        string bought = post.tradeableItems[0].key, sold = post.tradeableItems[1].key;
+        post.tileItems.Clear();
+        post.tileItems.Add(bought, 5, ResourceLoader.GetMaxStackSize(bought));
+        post.moneyleft = 100000;
+        post.tradeMoneySpent = post.GetMoneyToNextLevel();
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add(sold, 20, ResourceLoader.GetMaxStackSize(sold));
+        s.resources.ChangeMoneyBy(-Gold(s));
+        int exp = s.captain.captainExp.exp;
+
+        LocalMapScene.instance.islandRenderer.islandList[post.tileId].GetComponentInChildren<BuildingInteractionIcon>().ShowMenu();
+        EngineLoop.Run(5);
+        Press(T("trade"));
+        ContainerControls cc = LocalMapScene.instance.sceneControls.containerControls;
+        Assert.Same(post, cc.activeStorage.tile);
+        Panel(post.tileItems).GetSlot(0).onClick.Invoke();
+        Panel(hold).confirmButton.onClick.Invoke();
+        Assert.Equal(T("cant_afford_to_buy_items"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.Equal((0, 20, 0), (Gold(s), hold.CountAmount(sold), hold.CountAmount(bought)));
+
+        Panel(hold).moveButton.onClick.Invoke();
+        Panel(hold).confirmButton.onClick.Invoke();
+        int earned = Mathf.RoundToInt(20 * post.getPrice(sold) * (1f - post.getTaxRatio(s))) - 5 * post.getPrice(bought);
+        Assert.Equal((earned, 0, 5), (Gold(s), hold.CountAmount(sold), hold.CountAmount(bought)));
+        Assert.Equal((20, 0), (post.tileItems.CountAmount(sold), post.tileItems.CountAmount(bought)));
+        Assert.Equal(2, post.tradePostLevel);
+        Assert.True(s.captain.captainExp.exp > exp);
+    }
+
+    [Fact]
+    public void BazaarStallSellsToTheDaysVisitorsAtTheChosenPriceAndCancelReturnsTheGoods()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        IslandTileStruct bazaar = BuildingProcessorFactory.CreateTileStruct("ixnenex_market", 0, s.islandId);
+        Place(s, bazaar);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_wood", 10, ResourceLoader.GetMaxStackSize("res_wood"));
+        int gold = Gold(s);
+        ContainerControls cc = LocalMapScene.instance.sceneControls.containerControls;
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(bazaar).getBuildingOptions());
+        Press(T("sell_order"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        PriceSetter setter = cc.priceSetter.GetComponent<PriceSetter>();
+        setter.priceSlider.value = 1f;
+        setter.ValueConfirmed();
+        int price = Mathf.RoundToInt(ResourceLoader.activeLoader.resourceDictionary["res_wood"].basePriceBronzeCoins * 2 * s.economy.GetDemandRatio("res_wood"));
+        ResourceContainerUI stall = Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("items_to_sell"));
+        stall.confirmButton.onClick.Invoke();
+        int left = hold.CountAmount("res_wood");
+        Assert.True(left < 10);
+        Assert.Equal(gold + (10 - left) * price, Gold(s));
+
+        hold.Clear();
+        hold.Add("res_stone", 3, ResourceLoader.GetMaxStackSize("res_stone"));
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(bazaar).getBuildingOptions());
+        Press(T("sell_order"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        setter.ValueConfirmed();
+        Assert.Equal(0, hold.CountAmount("res_stone"));
+        Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("items_to_sell")).cancelButton.onClick.Invoke();
+        Assert.Equal((3, gold + (10 - left) * price), (hold.CountAmount("res_stone"), Gold(s)));
+    }
+
+    [Fact]
+    public void StorageMenuMovesGoodsBetweenTheHoldAndTheIslandsStorage()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        StorageTileStruct storage = (StorageTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_storage", 0, s.islandId);
+        Place(s, storage);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_stone", 6, ResourceLoader.GetMaxStackSize("res_stone"));
+        storage.inventory.Add("res_wood", 4, ResourceLoader.GetMaxStackSize("res_wood"));
+
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(storage).getBuildingOptions());
+        Press(T("storage_tooltip"));
+        Panel(hold).GetSlot(0).onClick.Invoke();
+        Panel(storage.inventory).GetSlot(0).onClick.Invoke();
+        Panel(storage.inventory).cancelButton.onClick.Invoke();
+        Assert.Equal((0, 4), (hold.CountAmount("res_stone"), hold.CountAmount("res_wood")));
+        Assert.Equal((6, 0), (storage.inventory.CountAmount("res_stone"), storage.inventory.CountAmount("res_wood")));
+        Assert.False(MenuManager.currentManager.hasMenuOpen());
+    }
+
+    static void Open(IslandTileStruct tile)
+    {
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+    }
+
+    [Fact]
+    public void WaterTowerAndWheatFieldWorkWithTheShipsModules()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ShipData ship = s.getPlayerShip();
+        ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.WATER_BARREL, 1f);
+        WaterTowerTileStruct tower = (WaterTowerTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_watertower", 0, s.islandId);
+        Place(s, tower);
+        tower.waterLeft = 5;
+        ship.waterStored = 0;
+        Open(tower);
+        Press(T("take_water"));
+        Assert.Equal((0, 5), (tower.waterLeft, ship.waterStored));
+        Open(tower);
+        Assert.Null(Line(T("take_water")));
+        Press(T("store_water"));
+        Assert.Equal((5, 0), (tower.waterLeft, ship.waterStored));
+
+        IslandTileStruct field = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_field", 0, s.islandId);
+        Place(s, field);
+        s.currentMap.islands[s.islandId].ownership = IslandMapStruct.Ownership.ByPlayer;
+        ResourceContainer hold = ship.mainShipContainer;
+        hold.Clear();
+        ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.SCYTHES, 1f);
+        Open(field);
+        Press(T("start_harvesting"));
+        Assert.InRange(hold.CountAmount("res_wheat"), 3, 4);
+        Assert.True(ship.addonSlots[0].durability < 1f);
+        Open(field);
+        Assert.Null(Line(T("start_harvesting")));
+        Assert.NotNull(Line(T("daily_action_taken")));
+    }
+
+    [Fact]
+    public void FeedingTheFishAndRestoringTheLighthouseWinTheirGoals()
+    {
+        GameSession s = Docked(new FeedTheMonsterCondition(10, true));
+        TestWorld.Messages state = TestWorld.Listen("GAME_STATE");
+        IslandTileStruct fish = BuildingProcessorFactory.CreateTileStruct("ixnenex_hugefish", 0, s.islandId);
+        Place(s, fish);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_apple", 12, ResourceLoader.GetMaxStackSize("res_apple"));
+        Open(fish);
+        Press(T("feed_fish", 12));
+        Assert.Equal((0, 12), (hold.CountAmount("res_apple"), s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER).progress));
+        Assert.Single(state.got, m => m.key == "GAME_VICTORY");
+
+        s = Docked(new BuildLighthouseWincondition(2, true));
+        state = TestWorld.Listen("GAME_STATE");
+        IslandTileStruct lighthouse = BuildingProcessorFactory.CreateTileStruct("ixnenex_lighthouse", 0, s.islandId);
+        Place(s, lighthouse);
+        hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        foreach (ResourceCostHint.ResourceCostRecord cost in LighthouseProcessor.STEP_COSTS)
+        {
+            hold.Add(cost.id, cost.amount * 3, ResourceLoader.GetMaxStackSize(cost.id));
+        }
+        Open(lighthouse);
+        Press(T("donate_goods"));
+        ResourceContainerUI donation = Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("donate_goods"));
+        for (int i = 0; i < 6 && !hold.IsEmpty(); i++)
+        {
+            Panel(hold).GetSlot(hold.currentItems.FindIndex(item => item != null)).onClick.Invoke();
+        }
+        Assert.True(hold.IsEmpty());
+        donation.confirmButton.onClick.Invoke();
+        Assert.Equal(2, s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE).progress);
+        Assert.Single(state.got, m => m.key == "GAME_VICTORY");
+        Assert.All(LighthouseProcessor.STEP_COSTS, cost => Assert.Equal(cost.amount, hold.CountAmount(cost.id)));
+    }
+
+    [Fact]
+    public void WiseMenTradeAndTellTheirTalesAndAnAbandonedPostHasNoTrade()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        s.flagList.Add("1");
+        WisemenTileStruct wise = new WisemenTileStruct("ixnenex_wisemen", 0, s.islandId, new ResourceContainer(6), 0, Vector2.zero, Vector2.one);
+        Place(s, wise);
+        Assert.Equal(5, wise.ownedItems.CountAmount("res_gem"));
+        Open(wise);
+        Press(T("ask_about_duduk"));
+        IntroDialogMenu intro = LocalMapScene.instance.sceneControls.tutorialIntroMenu;
+        Assert.Equal(T("wisemen_duduk_1"), intro.dialogText.text);
+        intro.Confirm();
+        intro.Confirm();
+        Assert.True(s.hasFlag("3"));
+        Open(wise);
+        Assert.Null(Line(T("ask_about_duduk")));
+        Press(T("start_item_purchase"));
+        Assert.Same(WisemenTileStruct.COSTS, LocalMapScene.instance.sceneControls.containerControls.activePriceLookup);
+        Assert.True(Panel(wise.ownedItems).gameObject.activeInHierarchy);
+        LocalMapScene.instance.sceneControls.containerControls.CancelBuy();
+
+        TradePostTileStruct post = (TradePostTileStruct)s.currentMap.islands.Select(i => i.GetFirstTileWithType("ixnenex_tradepost", true)).First(t => t != null && (t as TradePostTileStruct).abandoned);
+        Open(post);
+        Assert.Equal(T("abandoned_tradepost"), BuildingInteractionMenu.activeMenu.title.text);
+        Assert.Null(Line(T("trade")));
+    }
+
+    [Fact]
+    public void HouseHiresItsPeopleForTheUnstaffedBuildingsWhileTheGoldLasts()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        s.currentMap.islands[s.islandId].ownership = IslandMapStruct.Ownership.ByPlayer;
+        foreach (IslandTileStruct t in s.currentMap.islands[s.islandId].tiles)
+        {
+            t.peopleAssigned = t.peopleToOperate;
+        }
+        IslandTileStruct farm = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_farm", 0, s.islandId);
+        Place(s, farm);
+        HouseTileStruct house = new HouseTileStruct("ixnenex_house", 0, s.islandId, 10, 0, false) { peoplePresent = 8 };
+        Place(s, house);
+        s.resources.ChangeMoneyBy(30 - Gold(s));
+
+        Open(house);
+        Press(T("hire_workers", 8, 10));
+        Assert.Equal((3, 5, 0), (farm.peopleAssigned, house.peoplePresent, Gold(s)));
+        Assert.False(farm.canOperate());
+        s.resources.ChangeMoneyBy(100);
+        Press(T("hire_workers", 5, 10));
+        Assert.Equal((5, 3, 80), (farm.peopleAssigned, house.peoplePresent, Gold(s)));
+        Assert.True(farm.canOperate());
+        Assert.Null(Line(T("hire_workers", 3, 10)));
+
+        house.abandoned = true;
+        farm.peopleAssigned = 0;
+        Open(house);
+        Assert.Null(Line(T("hire_workers", 3, 10)));
+    }
+
+    [Fact]
+    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndMovesTheTutorialOn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        FuelDepotTileStruct depot = new FuelDepotTileStruct("ixnenex_fueldepot", 0, s.islandId, 4);
+        Place(s, depot);
+        ShipData ship = s.getPlayerShip();
+        ship.currentFuel = ship.maxFuel - 10;
+        s.resources.ChangeMoneyBy(-Gold(s));
+        Open(depot);
+        Press(T("refuel_ship", 4));
+        Assert.Equal(T("cant_afford_to_buy_items"), ToastPanel.activeToastPanel.toastText.text);
+        Assert.Equal(ship.maxFuel - 10, ship.currentFuel);
+
+        s.resources.ChangeMoneyBy(22);
+        s.tutorialStep = GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT;
+        Open(depot);
+        Press(T("refuel_ship", 4));
+        Assert.Equal((ship.maxFuel - 5, 2), (ship.currentFuel, Gold(s)));
+        Assert.Equal(GameSession.TUTORIAL_STEP.GET_GUILD_TASK, s.tutorialStep);
+    }
+
+    [Fact]
+    public void StoryBuildingsOfferTheirQuestsUntilTakenAndTheGuildPutsUpAMailbox()
+    {
+        GameSession s = Docked(new MultipleConditions(4));
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_postoffice", 0, s.islandId);
+        Place(s, office);
+        Open(office);
+        string name = T("quest_13_name_menu");
+        Press(name);
+        QuestOfferWindow offer = LocalMapScene.instance.questOfferWindow;
+        Assert.Equal("mbx", (offer.proposedQuest as QuestGenerator.MultiLayerQuest).specialIndex);
+        offer.TakeQuest();
+        EngineLoop.Run(30);
+        QuestGenerator.MultiLayerQuest mbx = s.GetQuest("mbx");
+        Assert.NotNull(mbx);
+        Open(office);
+        Assert.Null(Line(name));
+
+        var step = (QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING)mbx.GetCurrentStep();
+        TradeGuildTileStruct guild = new TradeGuildTileStruct("ixnenex_tradeguild", 0, s.islandId, step.targetBiome);
+        guild.hasMailbox = false;
+        Place(s, guild);
+        s.currentMap.islands[s.islandId].tiles[0].biome = step.targetBiome;
+        Open(guild);
+        Press(T("install_mailbox"));
+        Assert.True(guild.hasMailbox);
+        Assert.Equal(1, step.mailboxesBuilt);
+
+        ShipWreckChickenTileStruct wreck = new ShipWreckChickenTileStruct("ixnenex_shipwreck", 0, s.islandId);
+        Assert.True(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
+        wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
+        Assert.False(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
+    }
+}
