@@ -214,6 +214,7 @@ public class QuestList : MonoBehaviour
         // RefreshSpecialItems turn it back on.
         soundSheet.gameObject.SetActive(false);
         menu.ClearButtons();
+        Util.ReturnAllChildren(questListContainer);
         ResetButtonStates();
         switch (currentMode)
         {

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): an object in the scene holding components and children.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -100,12 +101,16 @@ namespace UnityEngine
             return placeholder ? (T)(object)AddMissing(typeof(T)) : default;
         }
 
-        /// <summary>A placeholder carrying a T whose children carry none gives its first child one first (code reads [1],
-        /// the first child's, of a prefab's images).</summary>
+        /// <summary>A placeholder lacking a T adds one, and when its children carry none its first child gets one (code reads
+        /// [1], the first child's, of a prefab's images).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            if (placeholder && components.Exists(c => c is T) && rect.children.TrueForAll(child => child.go.GetComponentsInChildren<T>(true).Length == 0))
+            if (placeholder && !rect.children.Exists(child => child.go.Hierarchy(true).Any(go => go.components.Exists(c => c is T))))
             {
+                if (!components.Exists(c => c is T))
+                {
+                    AddMissing(typeof(T));
+                }
                 rect.GetChild(0).go.AddMissing(typeof(T));
             }
             var found = new List<T>();
