@@ -325,4 +325,57 @@ public class IslandScreensTests
         Assert.Equal(1, cancelled);
         Assert.False(carrot.gameObject.activeSelf);
     }
+
+    static string[] Lines(QuestList journal) => journal.menu.rows.Select(r => r[0].GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
+
+    [Fact]
+    public void TheJournalListsQuestsGoalsLettersNotesAndItemsAndChoosesTheGoalToTrack()
+    {
+        GameSession s = TestWorld.NewGame(new MultipleConditions(4), 10);
+        Scenes.Load("MapScene");
+        QuestGenerator.Quest quest = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        s.AddQuest(quest);
+        Mail.LETTER_VARIANTS["test_letter"] = new Mail.LetterVariant("quest_5_over", "ash_name");
+        Mail letter = new Mail("test_letter");
+        s.playerMail.Add(letter);
+        s.flagList.Add("SA");
+        var mc = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
+        mc.allConditions[0].revealed = true;
+
+        LetterDisplay display = LocalMapScene.instance.letterDisplay;
+        display.Show(letter);
+        Assert.Equal(TranslationHandler.Translate("quest_5_over"), display.letterText.text);
+        EngineLoop.Run(15);
+        display.Hide();
+        Assert.True(letter.wasRead);
+
+        ResourceGatheringSceneControls.instance.OpenQuestList();
+        QuestList journal = ResourceGatheringSceneControls.instance.questList;
+        Assert.Equal(new[] { quest.GetName(), TranslationHandler.Translate("cancel_interaction") }, Lines(journal));
+        Assert.Equal(quest.GetDescription(), journal.questInfo.description.text);
+
+        journal.SwitchToGoals();
+        Assert.Equal(new[] { mc.allConditions[0].GetName(), mc.allConditions[3].GetName(), TranslationHandler.Translate("cancel_interaction") }, Lines(journal));
+        Assert.Equal(3, journal.questListContainer.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Length);
+        journal.OnClickGoal(0, 0);
+        Assert.Equal(0, mc.currentlySelectedConditionIndex);
+        Assert.Equal(mc.allConditions[0].getProgress(s), journal.goalDesc.text);
+
+        journal.SwitchToLetters();
+        journal.OnClickLetter(0, 0);
+        Assert.Equal(TranslationHandler.Translate("ash_name"), journal.plainInfoHeader.text);
+
+        journal.SwitchToNotes();
+        journal.OnClickLetter(1, 0);
+        Assert.Equal(TranslationHandler.Translate("res_sand"), journal.plainInfoHeader.text);
+
+        journal.SwitchToItems();
+        journal.OnClickLetter(0, 0);
+        Assert.Equal(TranslationHandler.Translate("SA"), journal.plainInfoHeader.text);
+        Assert.True(journal.soundSheet.gameObject.activeSelf);
+        Assert.Equal(TranslationHandler.Translate("scroll_a_header"), journal.soundSheet.header.text);
+        journal.CloseMenu(0, 0);
+        EngineLoop.Run(15);
+        Assert.False(journal.gameObject.activeSelf);
+    }
 }
