@@ -378,4 +378,62 @@ public class IslandScreensTests
         EngineLoop.Run(15);
         Assert.False(journal.gameObject.activeSelf);
     }
+
+    /// <summary>Points the mouse (at the screen's centre) at the mansion's bottom-left cell, then clicks there.</summary>
+    static void ClickFirstCell(MansionDisplay display)
+    {
+        Vector3 grid = display.emptyTileUIContainer.transform.position;
+        Camera.main.transform.position = new Vector3(grid.x + display.GetTileZeroX() + 1f, grid.y + display.GetTileZeroY() + 1f, Camera.main.transform.position.z);
+        EngineLoop.Press("Mouse0");
+        EngineLoop.Run(3);
+    }
+
+    [Fact]
+    public void TheMansionRedesignPlacesAndRemovesTilesShowsTheCostAndIsPaidOrDiscarded()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000000, true));
+        IslandMapStruct island = s.currentMap.islands[s.islandId];
+        island.tiles.Clear();
+        var mansion = (MansionTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_mansion", 0, s.islandId);
+        island.AddTile(mansion);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_lumber", 1, 50);
+        Scenes.Load("MapScene");
+        MansionTileSelector picker = ResourceGatheringSceneControls.instance.mansionTileSelector;
+        void Redesign()
+        {
+            BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mansion).getBuildingOptions());
+            BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == TranslationHandler.Translate("redesign_mansion")).onClick.Invoke();
+            EngineLoop.Run(30);
+        }
+        Redesign();
+        MansionDisplay display = LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<MansionDisplay>();
+        Assert.True(picker.gameObject.activeSelf);
+
+        picker.menu.rows[0][0].onClick.Invoke();
+        ClickFirstCell(display);
+        Assert.Equal(1, display.mansionCosts["res_lumber"].amount);
+        Assert.Equal("1 " + TranslationHandler.Translate("res_lumber") + " (1)", picker.mansionCostWindow.costText.text);
+        picker.Close();
+        Answer(false);
+        Assert.Empty(mansion.layerTiles[0]);
+        Assert.Equal(1, hold.CountAmount("res_lumber"));
+
+        Redesign();
+        picker.menu.rows[0][0].onClick.Invoke();
+        ClickFirstCell(display);
+        picker.Close();
+        Answer();
+        Assert.Equal(new Dictionary<int, int> { [0] = 1 }, mansion.layerTiles[0]);
+        Assert.Equal(0, hold.CountAmount("res_lumber"));
+
+        Redesign();
+        picker.EnableDeleteMode();
+        ClickFirstCell(display);
+        picker.Close();
+        Answer();
+        Assert.Empty(mansion.layerTiles[0]);
+        Assert.False(picker.gameObject.activeSelf);
+    }
 }
