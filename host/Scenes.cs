@@ -57,6 +57,10 @@ public static class Scenes
             ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
             ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
             ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["PriceComparer.daySprites"] = InGameTimer.DAYS_IN_WEEK,
+            ["PriceComparer.priceSprites"] = 5,
         },
         ["MapScene"] = new Dictionary<string, int>
         {

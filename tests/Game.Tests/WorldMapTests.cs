@@ -1,0 +1,336 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>The world map (NavigationScene): sailing, visits, events, caravans, tables, the week and the endings.</summary>
+public class WorldMapTests
+{
+    /// <summary>A new game on the world map with a full tank, the ship out at sea.</summary>
+    static MapWindow Sail(Wincondition goal, float x = 40, float y = 40)
+    {
+        GameSession s = TestWorld.NewGame(goal);
+        s.getPlayerShip().currentFuel = s.getPlayerShip().maxFuel;
+        s.getPlayerShip().mapPosition = new Vector2(x, y);
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        return NavigationSceneControls.instance.mapWindow;
+    }
+
+    static int Gold()
+    {
+        return Profile.getInstance().activeSession.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+    }
+
+    [Fact]
+    public void GoldGainsReachTheGoldGoalShowTheVictoryOnceThenTheMainMenu()
+    {
+        Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        TestWorld.Messages states = TestWorld.Listen("GAME_STATE");
+        NavigationSceneControls nav = NavigationSceneControls.instance;
+
+        s.resources.ChangeMoneyBy(600);
+        s.resources.ChangeMoneyBy(-500);
+        Assert.Equal(600, s.currentMap.gamemodeSettings.wincondition.progress);
+        Assert.False(nav.victoryMenu.gameObject.activeSelf);
+        s.resources.ChangeMoneyBy(400);
+        s.resources.ChangeMoneyBy(100);
+        EngineLoop.Run(30);
+
+        Assert.True(nav.victoryMenu.gameObject.activeSelf);
+        Assert.Single(states.got);
+        Assert.True(s.currentMap.gamemodeSettings.wincondition.triggered);
+        nav.victoryMenu.BackToMenu();
+        EngineLoop.Run(60);
+        Assert.Equal("MainMenuScene", TestWorld.loadedScene);
+    }
+
+    [Fact]
+    public void TheCampaignsGoldGoalShowsTheCampaignEndingThenTheMainMenu()
+    {
+        Sail(new MultipleConditions(0));
+        GameSession s = Profile.getInstance().activeSession;
+        MultipleConditions campaign = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
+
+        s.resources.ChangeMoneyBy(15000);
+        EngineLoop.Run(30);
+        Assert.True(NavigationSceneControls.instance.campaignVictoryMenu.gameObject.activeSelf);
+        Assert.True(campaign.allConditions[3].triggered);
+        Assert.False(NavigationSceneControls.instance.victoryMenu.gameObject.activeSelf);
+        EngineLoop.Run(30 * 20);
+
+        Assert.Equal("MainMenuScene", TestWorld.loadedScene);
+        Assert.True(campaign.triggered);
+    }
+
+    [Fact]
+    public void AWeekChargesCrewUpkeepAndCaravanFuelThenALossShowsTheDefeat()
+    {
+        Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        NavigationSceneControls nav = NavigationSceneControls.instance;
+        s.caravanFuelConsumed = 10;
+        int crew = (int)(s.getCrewSalary() * s.getPlayerShip().crew);
+        int upkeep = (int)(s.getPlayerShip().maintenanceCost * s.sessionSettings.maintenanceCostMultiplier);
+        int caravans = Mathf.RoundToInt(s.getCaravanMaintenance());
+        int gold = Gold();
+        Vector2 clock = FindClock();
+
+        for (int day = 0; day < InGameTimer.DAYS_IN_WEEK - 1; day++)
+        {
+            s.timer.AdvanceByDay();
+        }
+        EngineLoop.Run(1);
+        Assert.NotEqual(clock, FindClock());
+        Assert.False(nav.newWeekDisplay.gameObject.activeSelf);
+        s.timer.AdvanceByDay();
+        EngineLoop.Run(30);
+
+        Assert.True(nav.newWeekDisplay.gameObject.activeSelf);
+        Assert.Equal(crew.ToString(), nav.newWeekDisplay.crewSalaryText.text);
+        Assert.Equal((crew + upkeep + caravans).ToString(), nav.newWeekDisplay.totalText.text);
+        Assert.True(caravans > 0);
+        Assert.Equal(gold - crew - upkeep - caravans, Gold());
+        Assert.Equal(0, s.caravanFuelConsumed);
+
+        s.resources.ChangeMoneyBy(-Gold() - 1);
+        nav.newWeekDisplay.Close();
+        EngineLoop.Run(30);
+        Assert.True(nav.defeatMenu.gameObject.activeSelf);
+        Assert.Equal(TranslationHandler.Translate("defeat_message"), nav.defeatMenu.defeatMessage.text);
+        nav.defeatMenu.BackToMenu();
+        EngineLoop.Run(60);
+        Assert.Equal("MainMenuScene", TestWorld.loadedScene);
+        Assert.False(s.gameStarted);
+    }
+
+    [Fact]
+    public void AClickOrTheStickSailsTheShipBurningFuelPassingTimeAndLiftingTheFog()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        ShipData ship = s.getPlayerShip();
+        map.shipImage.GetComponent<Revealer>();
+        Assert.DoesNotContain(true, s.currentMap.revealMap.revealed);
+
+        for (int i = 0; i < 15; i++)
+        {
+            EngineLoop.Press(PlayerInputAxes.GetVMovementAxis());
+            EngineLoop.Step();
+        }
+        Assert.True(ship.mapPosition.y > 45);
+        Assert.Equal(40, ship.mapPosition.x, 1);
+
+        Vector2 before = ship.mapPosition;
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = new Vector2(Screen.width / 2, Screen.height / 2) });
+        EngineLoop.Run(90);
+        Assert.True(Vector2.Distance(before, ship.mapPosition) > 50);
+        Assert.Equal(ship.maxFuel - ship.getFuelConsumptionPerSecond(Profile.getInstance()) * 3.5f, ship.currentFuel, 1);
+        Assert.Equal(3.5f, s.timer.WeekPercentageComplete() * InGameTimer.DAYS_IN_WEEK * InGameTimer.DAY_LENGTH, 1);
+        Assert.Contains(true, s.currentMap.revealMap.revealed);
+    }
+
+    [Fact]
+    public void FastForwardRunsTimeFourTimesAsFastAndAnEmptyTankIsTowedToPortForAFee()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        GameSession s = Profile.getInstance().activeSession;
+        ShipData ship = s.getPlayerShip();
+        map.FFEnable();
+        EngineLoop.Run(30);
+        map.FFDisable();
+        Assert.Equal(4, s.timer.WeekPercentageComplete() * InGameTimer.DAYS_IN_WEEK * InGameTimer.DAY_LENGTH, 1);
+        Assert.Equal(ship.maxFuel - ship.getFuelConsumptionPerSecond(Profile.getInstance()) * 4, ship.currentFuel, 1);
+
+        // Sailing on burns the last fuel; the click that follows goes nowhere and the tow is offered.
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = new Vector2(Screen.width, Screen.height) });
+        EngineLoop.Run(30 * 15);
+        Assert.Equal(0, ship.currentFuel);
+        Assert.True(map.towButton.gameObject.activeSelf);
+        Vector2 stranded = ship.mapPosition;
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = Vector2.zero });
+        EngineLoop.Run(30);
+        Assert.Equal(stranded, ship.mapPosition);
+
+        int gold = Gold();
+        Assert.Equal(string.Format(TranslationHandler.Translate("button_tow_back"), 10 + gold / 10), map.towButtonText.text);
+        map.TowToPort();
+        Assert.Equal(gold - 10 - gold / 10, Gold());
+        for (int i = 0; i < 120 && TestWorld.loadedScene != "MapScene"; i++)
+        {
+            if (NavigationSceneControls.instance.newWeekDisplay.gameObject.activeSelf)
+            {
+                NavigationSceneControls.instance.newWeekDisplay.Close();
+            }
+            EngineLoop.Run(30);
+        }
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+        Assert.Equal(36, s.islandId);
+    }
+
+    static void SailTo(MapWindow map, Vector2 point)
+    {
+        map.MoveTowardsWithRouteDrawn(point);
+        for (int i = 0; i < 3000 && Vector2.Distance(map.shipImage.rectTransform.anchoredPosition, point) > 1; i++)
+        {
+            EngineLoop.Step();
+        }
+    }
+
+    /// <summary>The nearest event of that kind and data around the ship, spawned by the factory as sailing does.</summary>
+    static T Spawned<T>(MapWindow map, System.Func<T, bool> made) where T : MapRandomEvent
+    {
+        EventFactory f = map.eventFactory;
+        GameObject[] prefabs = f.windEventPrefabs.Concat(f.resourceEventPrefabs).Concat(f.scrapEventPrefabs).Append(f.stormEventPrefab).ToArray();
+        Vector2 ship = map.shipImage.rectTransform.anchoredPosition;
+        T[] found;
+        while ((found = f.GetComponentsInChildren<T>().Where(e => !prefabs.Contains(e.gameObject) && made(e)
+            && Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship) < 270).ToArray()).Length == 0)
+        {
+            f.SpawnAround(map, ship, 4);
+        }
+        return found.OrderBy(e => Vector2.Distance((e.transform as RectTransform).anchoredPosition, ship)).First();
+    }
+
+    [Fact]
+    public void WindSpeedsUpAStormSlowsAndGivesBatteriesWearingTheModuleGoodsComeOneAtATimeAndScrapRepairs()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 300, 300);
+        ShipData ship = Profile.getInstance().activeSession.getPlayerShip();
+        ship.maxFuel = ship.currentFuel = 100;
+        ship.InstallAddon(0, ShipData.SHIP_ADDON.SCRAP_MAGNET);
+        // The events' prefab data.
+        WindEvent windPrefab = map.eventFactory.windEventPrefabs[0].GetComponent<WindEvent>();
+        windPrefab.minBoost = windPrefab.maxBoost = 0.5f;
+        StormEvent stormPrefab = map.eventFactory.stormEventPrefab.GetComponent<StormEvent>();
+        stormPrefab.minCharge = stormPrefab.maxCharge = 2;
+        stormPrefab.necessaryAddon = ShipData.SHIP_ADDON.SCRAP_MAGNET;
+        stormPrefab.module_wearoff_per_piece = 0.25f;
+        ResourceGatherEvent cratePrefab = map.eventFactory.resourceEventPrefabs[0].GetComponent<ResourceGatherEvent>();
+        cratePrefab.res_key = "res_wood";
+        cratePrefab.minCharge = cratePrefab.maxCharge = 2;
+        ResourceGatherEvent scrapPrefab = map.eventFactory.scrapEventPrefabs[0].GetComponent<ResourceGatherEvent>();
+        scrapPrefab.res_key = "res_scrap";
+        scrapPrefab.minCharge = scrapPrefab.maxCharge = 1;
+        foreach (MapRandomEvent blank in map.eventFactory.GetComponentsInChildren<MapRandomEvent>())
+        {
+            map.eventFactory.RemoveRequest(blank);
+        }
+
+        WindEvent wind = Spawned<WindEvent>(map, e => e.maxBoost > 0);
+        SailTo(map, (wind.transform as RectTransform).anchoredPosition);
+        Assert.Equal(0.5f, map.bonusShipSpeedIncreasePercentage);
+        Assert.False(wind.gameObject.activeSelf);
+
+        StormEvent storm = Spawned<StormEvent>(map, e => e.charge == 2);
+        SailTo(map, (storm.transform as RectTransform).anchoredPosition);
+        Assert.Equal(0.25f, map.speedFactor);
+        Assert.True(map.eventInteractButton.gameObject.activeSelf);
+        storm.OnMouseDown();
+        EngineLoop.Run(20);
+        Assert.Equal(1, ship.mainShipContainer.CountAmount("res_battery"));
+        Assert.Equal(0.75f, ship.addonSlots[0].durability, 2);
+        EngineLoop.Run(20);
+        Assert.Equal(2, ship.mainShipContainer.CountAmount("res_battery"));
+        Assert.Equal(0.5f, ship.addonSlots[0].durability, 2);
+        Assert.Equal(1f, map.speedFactor);
+        Assert.False(storm.gameObject.activeSelf);
+
+        ResourceGatherEvent crate = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_wood");
+        SailTo(map, (crate.transform as RectTransform).anchoredPosition);
+        crate.OnMouseDown();
+        EngineLoop.Run(20);
+        Assert.Equal(1, ship.mainShipContainer.CountAmount("res_wood"));
+        EngineLoop.Run(20);
+        Assert.Equal(2, ship.mainShipContainer.CountAmount("res_wood"));
+        Assert.False(crate.gameObject.activeSelf);
+
+        ResourceGatherEvent scrap = Spawned<ResourceGatherEvent>(map, e => e.res_key == "res_scrap");
+        SailTo(map, (scrap.transform as RectTransform).anchoredPosition);
+        scrap.OnMouseDown();
+        EngineLoop.Run(20);
+        Assert.True(ship.addonSlots[0].durability > 0.5f);
+        Assert.Equal(0, ship.mainShipContainer.CountAmount("res_scrap"));
+    }
+
+    /// <summary>The names on a list's rows, top row first.</summary>
+    static string[] Rows(Transform list)
+    {
+        string[] islands = Profile.getInstance().activeSession.currentMap.islands.Select(i => i.name).ToArray();
+        return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i) as RectTransform).Where(r => r.gameObject.activeSelf)
+            .OrderByDescending(r => r.anchoredPosition.y).Select(r => r.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).FirstOrDefault(islands.Contains))
+            .Where(n => n != null).ToArray();
+    }
+
+    [Fact]
+    public void HoveringAnIslandListsItsBuildingsAndQuickNavigationFiltersVisitedIslandsAndSetsARoute()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 800, 820);
+        GameSession s = Profile.getInstance().activeSession;
+        IslandMapStruct home = s.currentMap.islands[s.islandId];
+
+        map.islands[s.islandId].GetComponent<MapIcon>().OnPointerEnter(null);
+        EngineLoop.Run(10);
+        Assert.Equal(home.name, map.islandInfoDisplay.islandNameText.text);
+        Assert.Equal(home.tiles.Count, Enumerable.Range(0, map.islandInfoDisplay.rowHolder.childCount).Count(i => map.islandInfoDisplay.rowHolder.GetChild(i).gameObject.activeSelf));
+        map.islands[s.islandId].GetComponent<MapIcon>().OnPointerExit(null);
+
+        map.ShowQuickNavMenu();
+        EngineLoop.Run(15);
+        map.mapNavMenu.SelectFilter();
+        EngineLoop.Run(15);
+        map.mapNavMenu.mapFilter.SelectFilterYours();
+        Assert.Empty(Rows(map.mapNavMenu.listContainer));
+        Assert.Equal(TranslationHandler.Translate("no_visited_islands_found"), ToastPanel.activeToastPanel.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        map.mapNavMenu.mapFilter.SelectFilterCities();
+        EngineLoop.Run(15);
+        Assert.Equal(new[] { home.name }, Rows(map.mapNavMenu.listContainer));
+
+        map.mapNavMenu.listContainer.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == home.name).onClick.Invoke();
+        EngineLoop.Run(30);
+        Assert.True(map.playerPathRenderer.gameObject.activeSelf);
+        Assert.True(Vector2.Distance(s.getPlayerShip().mapPosition, home.mapPos) < Vector2.Distance(new Vector2(800, 820), home.mapPos));
+    }
+
+    [Fact]
+    public void ThePriceTableSortsTownsByDistanceOrPriceAndATownChosenThereIsSailedToAndVisited()
+    {
+        MapWindow map = Sail(new GatherGoldWincondition(1000, true), 800, 820);
+        GameSession s = Profile.getInstance().activeSession;
+        int[] towns = s.currentMap.getIslandsWithBuilding("ixnenex_tradepost").OrderBy(i => Vector2.Distance(i.mapPos, new Vector2(800, 820))).Take(3).Select(i => i.islandId).ToArray();
+        foreach (int town in towns.Reverse())
+        {
+            s.priceDiscovery.Discover(s.currentMap.islands[town].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct);
+        }
+        string Name(int i) => s.currentMap.islands[towns[i]].name;
+
+        NavigationSceneControls.instance.OpenPriceComparer();
+        EngineLoop.Run(15);
+        PriceComparer table = NavigationSceneControls.instance.priceComparer;
+        table.sortByDistance();
+        Assert.Equal(new[] { Name(0), Name(1), Name(2) }, Rows(table.overlay));
+        table.sortByDistance();
+        Assert.Equal(new[] { Name(2), Name(1), Name(0) }, Rows(table.overlay));
+        string item = s.priceDiscovery.discoveredPrices.Keys.First();
+        table.sortButtons[1].onClick.Invoke();
+        int[] prices = Rows(table.overlay).Select(n => (s.currentMap.islands.First(i => i.name == n).GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct).GetPriceIndex(item)).ToArray();
+        Assert.Equal(prices.OrderByDescending(p => p), prices);
+
+        table.overlay.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == Name(0)).onClick.Invoke();
+        for (int i = 0; i < 30 && !map.visitButton.gameObject.activeSelf; i++)
+        {
+            EngineLoop.Run(30);
+        }
+        map.ConfirmVisit();
+        EngineLoop.Run(60);
+        Assert.Equal("MapScene", TestWorld.loadedScene);
+        Assert.Equal(towns[0], s.islandId);
+        Assert.True(s.currentMap.islands[towns[0]].visited);
+    }
+
+    static Vector2 FindClock()
+    {
+        return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
+    }
+}
