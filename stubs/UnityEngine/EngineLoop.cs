@@ -115,7 +115,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>For tests: every object goes (no callbacks), time, input and scene start over.</summary>
+        /// <summary>For tests: every object goes (no callbacks), time, input, random numbers and scene start over.</summary>
         public static void Reset()
         {
             foreach (GameObject go in roots.ToArray())
@@ -129,6 +129,7 @@ namespace UnityEngine
             pressed.Clear();
             pressedBefore.Clear();
             Time.Reset();
+            Random.Reset();
             SceneManager.Reset();
             Resources.Reset();
             Resetting?.Invoke();

@@ -3,7 +3,14 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random generator = new System.Random(12345);
+        const int SEED = 12345;
+        static System.Random generator = new System.Random(SEED);
+
+        /// <summary>Starts the sequence over, with the engine (each test's fresh engine draws the same numbers).</summary>
+        internal static void Reset()
+        {
+            generator = new System.Random(SEED);
+        }
 
         /// <summary>A float in [min, max], both ends included.</summary>
         public static float Range(float min, float max)
