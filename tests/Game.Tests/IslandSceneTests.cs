@@ -24,19 +24,41 @@ public class IslandSceneTests
 
     static string Toast() => ToastPanel.activeToastPanel.toastText.text;
 
+    /// <summary>What the game logs (and the errors it throws in its frames) while running.</summary>
+    static string Logged(Action run)
+    {
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     [Fact]
     public void DockingLaysOutTheSessionsIslandAndScrollingNamesTheBuildingInFront()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
-        Scenes.Load("MapScene");
-        ResourceGatheringSceneControls rg = ResourceGatheringSceneControls.instance;
-        IslandRenderer island = LocalMapScene.instance.islandRenderer;
-        Assert.Equal(Island(s).tiles.Select(t => t.buildingType), island.islandList.Select(b => b.name));
-        Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
-
-        EngineLoop.Run(100);
+        ResourceGatheringSceneControls rg = null;
+        IslandRenderer island = null;
+        string log = Logged(() =>
+        {
+            Scenes.Load("MapScene");
+            rg = ResourceGatheringSceneControls.instance;
+            island = LocalMapScene.instance.islandRenderer;
+            Assert.Equal(Island(s).tiles.Select(t => t.buildingType), island.islandList.Select(b => b.name));
+            Assert.False(rg.bottomActionMenu.gameObject.activeSelf);
+            EngineLoop.Run(100);
+        });
+        Assert.DoesNotContain("Exception", log);
         Assert.True(s.getPlayerShip().docked);
         Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
         Assert.True(rg.bottomActionMenu.travelButton.gameObject.activeSelf);
@@ -58,6 +80,7 @@ public class IslandSceneTests
         }
         Assert.Equal(rg.rightBorder + ResourceGatheringSceneControls.BORDER_TRESHOLD, Camera.main.transform.position.x);
         Assert.False(rg.selectedBuildingDisplay.gameObject.activeSelf);
+        Assert.True(LocalMapScene.instance.sceneCaptain.transform.position.x > island.islandList[0].transform.position.x);
 
         // Quick navigation goes back to the last building, which the plate then names.
         rg.ShowQuickNavMenu();
@@ -68,30 +91,65 @@ public class IslandSceneTests
     }
 
     [Fact]
+    public void EachBuildingsInfoCardIsFilledFromItsTile()
+    {
+        Docked(out GameSession s);
+        foreach (string name in new[] { "ixnenex_inn", "ixnenex_watertower", "ixnenex_windmill", "ixnenex_storage" })
+        {
+            Island(s).AddTile(BuildingProcessorFactory.CreateTileStruct(name, 1, s.islandId));
+        }
+        InnTileStruct inn = (InnTileStruct)Island(s).GetFirstTileWithType("ixnenex_inn");
+        inn.breadStored = 3;
+        WaterTowerTileStruct tower = (WaterTowerTileStruct)Island(s).GetFirstTileWithType("ixnenex_watertower");
+        tower.waterLeft = 4;
+        WindmillTileStruct mill = (WindmillTileStruct)Island(s).GetFirstTileWithType("ixnenex_windmill");
+        mill.peopleAssigned = mill.peopleToOperate;
+        mill.flourProductionTurnedOn = true;
+        mill.dyeProductionTurnedOn = false;
+
+        foreach (IslandTileStruct tile in Island(s).tiles)
+        {
+            string[] texts = BuildingProcessorFactory.GetTileProcessor(tile).getDescriptor().GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).ToArray();
+            Assert.Contains(texts, t => t.StartsWith(TranslationHandler.Translate(tile.buildingType)));
+            switch (tile)
+            {
+                case InnTileStruct i:
+                    Assert.Contains(string.Format(TranslationHandler.Translate("inn_bread_left"), 3, 20, 2), texts);
+                    break;
+                case WaterTowerTileStruct w:
+                    Assert.Contains(texts, t => t.StartsWith("4/" + w.getMaxWater()));
+                    break;
+                case FuelDepotTileStruct f:
+                    Assert.Contains(f.costPerFuel.ToString(), texts);
+                    break;
+                case WindmillTileStruct m:
+                    Assert.Contains(texts, t => t.StartsWith(BuildingProcessor.FormatTitle(m)));
+                    Assert.True(m.getGoodsProduced()[0].amount > 0);
+                    Assert.Contains(string.Format(TranslationHandler.Translate("per_day_counter"), m.getGoodsProduced()[0].amount), texts);
+                    Assert.Contains(TranslationHandler.Translate("off"), texts);
+                    break;
+            }
+        }
+    }
+
+    [Fact]
     public void BuyingTheIslandPaysItsPriceOwnsItAndReportsTheAchievement()
     {
         ResourceGatheringSceneControls rg = Docked(out GameSession s);
         s.resources.ChangeMoneyBy(1000);
         int gold = Gold(s);
         TestWorld.Messages messages = TestWorld.Listen(string.Empty);
-        var log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = Logged(() =>
         {
             rg.OpenIslandManagement();
             EngineLoop.Run(30);
             Assert.Equal(string.Format(TranslationHandler.Translate("purchase_island_message"), 200.0), ModalMenu.currentMenu.desc.text);
             ModalMenu.currentMenu.Confirm();
             EngineLoop.Run(30);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
         Assert.Equal(gold - 200, Gold(s));
         Assert.Equal(IslandMapStruct.Ownership.ByPlayer, Island(s).ownership);
-        Assert.Contains("Achievement completed: BOUGHT_AN_ISLAND", log.ToString());
+        Assert.Contains("Achievement completed: BOUGHT_AN_ISLAND", log);
         Assert.Contains(messages.got, m => m.key == "ISLAND_PURCHASED_KEY");
         Assert.True(rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
 
@@ -176,9 +234,10 @@ public class IslandSceneTests
     public void FastForwardWhileDockedShipInfoAndBottomBarHints()
     {
         ResourceGatheringSceneControls rg = Docked(out GameSession s);
-        rg.OnFFDown();
+        EngineLoop.Press(PlayerInputAxes.GetCancelButtonName());
+        EngineLoop.Step();
         Assert.Equal(5f, Time.timeScale);
-        rg.ONFFUp();
+        EngineLoop.Step();
         Assert.Equal(1f, Time.timeScale);
 
         rg.shipInfoMenu.Toggle();
@@ -186,21 +245,30 @@ public class IslandSceneTests
         Assert.True(rg.shipInfoMenu.isOpen);
         Assert.True(s.preferences.bottomShipMenuOpen);
         Assert.Equal(s.getPlayerShip().currentFuel.ToString("F1") + "/" + s.getPlayerShip().maxFuel.ToString("F1"), rg.shipInfoMenu.fuelIndicatorExplanation.text);
+        Assert.False(rg.shipInfoMenu.storage.gameObject.activeSelf);
+        rg.shipInfoMenu.ToggleStorage();
+        Assert.Same(s.getPlayerShip().mainShipContainer, rg.shipInfoMenu.storage.currentContainer);
+        Assert.True(rg.shipInfoMenu.storage.gameObject.activeSelf);
         rg.shipInfoMenu.Toggle();
         EngineLoop.Run(30);
         Assert.False(rg.shipInfoMenu.isOpen);
+        Assert.False(rg.shipInfoMenu.storage.gameObject.activeSelf);
 
         rg.bottomActionMenu.ShowPurchaseManageHint();
         Assert.Contains(rg.bottomActionMenu.manageIslandButton.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text == TranslationHandler.Translate("purchase_island_desc"));
     }
 
     [Fact]
-    public void WhileTheShipIsStillDockingFastForwardOnlyEndsTheDocking()
+    public void ArrivingHidesTheLoadingTextAndFastForwardWhileStillDockingOnlyEndsTheDocking()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
         Scenes.Load("MapScene");
+        LoadingIndicator.Show(TranslationHandler.Translate("loading"));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MapScene");
+        EngineLoop.Step();
+        Assert.Null(GameObject.Find("LoadingIndicator"));
         EngineLoop.Step();
         Assert.False(s.getPlayerShip().docked);
         ResourceGatheringSceneControls.instance.OnFFDown();

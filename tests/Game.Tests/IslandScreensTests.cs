@@ -325,4 +325,115 @@ public class IslandScreensTests
         Assert.Equal(1, cancelled);
         Assert.False(carrot.gameObject.activeSelf);
     }
+
+    static string[] Lines(QuestList journal) => journal.menu.rows.Select(r => r[0].GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
+
+    [Fact]
+    public void TheJournalListsQuestsGoalsLettersNotesAndItemsAndChoosesTheGoalToTrack()
+    {
+        GameSession s = TestWorld.NewGame(new MultipleConditions(4), 10);
+        Scenes.Load("MapScene");
+        QuestGenerator.Quest quest = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        s.AddQuest(quest);
+        Mail.LETTER_VARIANTS["test_letter"] = new Mail.LetterVariant("quest_5_over", "ash_name");
+        Mail letter = new Mail("test_letter");
+        s.playerMail.Add(letter);
+        s.flagList.Add("SA");
+        var mc = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
+        mc.allConditions[0].revealed = true;
+
+        LetterDisplay display = LocalMapScene.instance.letterDisplay;
+        display.Show(letter);
+        Assert.Equal(TranslationHandler.Translate("quest_5_over"), display.letterText.text);
+        EngineLoop.Run(15);
+        display.Hide();
+        Assert.True(letter.wasRead);
+
+        ResourceGatheringSceneControls.instance.OpenQuestList();
+        QuestList journal = ResourceGatheringSceneControls.instance.questList;
+        Assert.Equal(new[] { quest.GetName(), TranslationHandler.Translate("cancel_interaction") }, Lines(journal));
+        Assert.Equal(quest.GetDescription(), journal.questInfo.description.text);
+
+        journal.SwitchToGoals();
+        Assert.Equal(new[] { mc.allConditions[0].GetName(), mc.allConditions[3].GetName(), TranslationHandler.Translate("cancel_interaction") }, Lines(journal));
+        Assert.Equal(3, journal.questListContainer.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Length);
+        journal.OnClickGoal(0, 0);
+        Assert.Equal(0, mc.currentlySelectedConditionIndex);
+        Assert.Equal(mc.allConditions[0].getProgress(s), journal.goalDesc.text);
+
+        journal.SwitchToLetters();
+        journal.OnClickLetter(0, 0);
+        Assert.Equal(TranslationHandler.Translate("ash_name"), journal.plainInfoHeader.text);
+
+        journal.SwitchToNotes();
+        journal.OnClickLetter(1, 0);
+        Assert.Equal(TranslationHandler.Translate("res_sand"), journal.plainInfoHeader.text);
+
+        journal.SwitchToItems();
+        journal.OnClickLetter(0, 0);
+        Assert.Equal(TranslationHandler.Translate("SA"), journal.plainInfoHeader.text);
+        Assert.True(journal.soundSheet.gameObject.activeSelf);
+        Assert.Equal(TranslationHandler.Translate("scroll_a_header"), journal.soundSheet.header.text);
+        journal.CloseMenu(0, 0);
+        EngineLoop.Run(15);
+        Assert.False(journal.gameObject.activeSelf);
+    }
+
+    /// <summary>Points the mouse (at the screen's centre) at the mansion's bottom-left cell, then clicks there.</summary>
+    static void ClickFirstCell(MansionDisplay display)
+    {
+        Vector3 grid = display.emptyTileUIContainer.transform.position;
+        Camera.main.transform.position = new Vector3(grid.x + display.GetTileZeroX() + 1f, grid.y + display.GetTileZeroY() + 1f, Camera.main.transform.position.z);
+        EngineLoop.Press("Mouse0");
+        EngineLoop.Run(3);
+    }
+
+    [Fact]
+    public void TheMansionRedesignPlacesAndRemovesTilesShowsTheCostAndIsPaidOrDiscarded()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000000, true));
+        IslandMapStruct island = s.currentMap.islands[s.islandId];
+        island.tiles.Clear();
+        var mansion = (MansionTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_mansion", 0, s.islandId);
+        island.AddTile(mansion);
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_lumber", 1, 50);
+        Scenes.Load("MapScene");
+        MansionTileSelector picker = ResourceGatheringSceneControls.instance.mansionTileSelector;
+        void Redesign()
+        {
+            BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mansion).getBuildingOptions());
+            BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == TranslationHandler.Translate("redesign_mansion")).onClick.Invoke();
+            EngineLoop.Run(30);
+        }
+        Redesign();
+        MansionDisplay display = LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<MansionDisplay>();
+        Assert.True(picker.gameObject.activeSelf);
+
+        picker.menu.rows[0][0].onClick.Invoke();
+        ClickFirstCell(display);
+        Assert.Equal(1, display.mansionCosts["res_lumber"].amount);
+        Assert.Equal("1 " + TranslationHandler.Translate("res_lumber") + " (1)", picker.mansionCostWindow.costText.text);
+        picker.Close();
+        Answer(false);
+        Assert.Empty(mansion.layerTiles[0]);
+        Assert.Equal(1, hold.CountAmount("res_lumber"));
+
+        Redesign();
+        picker.menu.rows[0][0].onClick.Invoke();
+        ClickFirstCell(display);
+        picker.Close();
+        Answer();
+        Assert.Equal(new Dictionary<int, int> { [0] = 1 }, mansion.layerTiles[0]);
+        Assert.Equal(0, hold.CountAmount("res_lumber"));
+
+        Redesign();
+        picker.EnableDeleteMode();
+        ClickFirstCell(display);
+        picker.Close();
+        Answer();
+        Assert.Empty(mansion.layerTiles[0]);
+        Assert.False(picker.gameObject.activeSelf);
+    }
 }
