@@ -220,20 +220,20 @@ public class IslandMapStruct
                 case "ixnenex_tradepost":
                     returnActions.Add(ShipRoute.PointType.SELL);
                     returnActions.Add(ShipRoute.PointType.BUY);
-                    returnActions.Add(ShipRoute.PointType.REFILL);
+                    returnActions.Add(ShipRoute.PointType.WAIT);
                     break;
                 case "ixnenex_storage":
                     returnActions.Add(ShipRoute.PointType.LOAD);
                     returnActions.Add(ShipRoute.PointType.UNLOAD);
-                    returnActions.Add(ShipRoute.PointType.REFILL);
+                    returnActions.Add(ShipRoute.PointType.WAIT);
                     break;
                 case "ixnenex_inn":
-                    returnActions.Add(ShipRoute.PointType.SLEEP);
-                    returnActions.Add(ShipRoute.PointType.REFILL);
+                    returnActions.Add(ShipRoute.PointType.UNLOAD_BREAD_AND_JUICE);
+                    returnActions.Add(ShipRoute.PointType.WAIT);
                     break;
                 case "ixnenex_market":
-                    returnActions.Add(ShipRoute.PointType.PORTION);
-                    returnActions.Add(ShipRoute.PointType.REFILL);
+                    returnActions.Add(ShipRoute.PointType.BAZAAR_SELL);
+                    returnActions.Add(ShipRoute.PointType.WAIT);
                     break;
                 case "ixnenex_mansion":
                     returnActions.Add(ShipRoute.PointType.LOAD);
@@ -241,15 +241,15 @@ public class IslandMapStruct
                 case "ixnenex_shipwreck":
                     if ((tiles[i] as ShipWreckChickenTileStruct).status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN)
                     {
-                        returnActions.Add(ShipRoute.PointType.CHICKEN);
+                        returnActions.Add(ShipRoute.PointType.UNLOAD_WHEAT);
                     }
                     break;
                 case "ixnenex_lake_island":
-                    returnActions.Add(ShipRoute.PointType.RAFT);
+                    returnActions.Add(ShipRoute.PointType.TAKE_WATER);
                     break;
                 case "ixnenex_watertower":
-                    returnActions.Add(ShipRoute.PointType.RAFT);
-                    returnActions.Add(ShipRoute.PointType.WATER);
+                    returnActions.Add(ShipRoute.PointType.TAKE_WATER);
+                    returnActions.Add(ShipRoute.PointType.DELIVER_WATER);
                     break;
             }
         }

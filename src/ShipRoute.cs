@@ -8,14 +8,12 @@ using System.IO;
 public class ShipRoute
 {
     /// <summary>
-    /// Stop actions. The caravan menu plots BUY, SELL, LOAD, UNLOAD, UNLOAD_BREAD_AND_JUICE,
-    /// BAZAAR_SELL, UNLOAD_WHEAT, TAKE_WATER, DELIVER_WATER and WAIT; the rest are what an island's
-    /// buildings report as possible (IslandMapStruct.getPossibleActions).
+    /// Stop actions the caravan menu plots; an island's buildings report which are possible there
+    /// (IslandMapStruct.getPossibleActions).
     /// </summary>
     public enum PointType
     {
-        BUY, SELL, LOAD, UNLOAD, UNLOAD_BREAD_AND_JUICE, BAZAAR_SELL, UNLOAD_WHEAT, TAKE_WATER, DELIVER_WATER, WAIT,
-        REFILL, SLEEP, PORTION, CHICKEN, RAFT, WATER
+        BUY, SELL, LOAD, UNLOAD, UNLOAD_BREAD_AND_JUICE, BAZAAR_SELL, UNLOAD_WHEAT, TAKE_WATER, DELIVER_WATER, WAIT
     }
 
     /// <summary>

@@ -444,6 +444,37 @@ public class WorldMapTests
         Assert.True(s.caravanFuelConsumed > 0);
     }
 
+    [Fact]
+    public void AnInnOffersTheSupplyStopWhereTheCaravanHandsOverItsBreadAndJuice()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
+        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
+        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        office.availableShipList.Add(caravan);
+        s.currentMap.islands[s.islandId].AddTile(office);
+        caravan.mainShipContainer.Add("res_bread", 3, 10);
+        caravan.mainShipContainer.Add("res_apple_juice", 2, 10);
+        IslandMapStruct innIsland = s.currentMap.getIslandsWithBuilding("ixnenex_inn").First();
+        InnTileStruct inn = innIsland.GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        MapWindow map = NavigationSceneControls.instance.mapWindow;
+
+        map.StartUnusedCaravan();
+        map.caravanMenu.AddNewActionAtTheEnd();
+        map.OnIslandClick(innIsland.islandId);
+        ClickCaravanLine(map, TranslationHandler.Translate("action_deliver_inn_supplies"));
+        Assert.Equal(ShipRoute.PointType.UNLOAD_BREAD_AND_JUICE, caravan.activeCaravanRoute.routePoints.Single().pointType);
+
+        int bread = inn.breadStored;
+        for (int i = 0; i < 600 && caravan.mainShipContainer.CountAmount("res_bread") > 0; i++)
+        {
+            map.AdvanceMoveTime(0.5f);
+        }
+        Assert.Equal(bread + 3, inn.breadStored);
+        Assert.Equal(0, caravan.mainShipContainer.CountAmount("res_apple_juice"));
+    }
+
     static Vector2 FindClock()
     {
         return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
