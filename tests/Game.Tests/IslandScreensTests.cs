@@ -62,7 +62,7 @@ public class IslandScreensTests
         rc.shipPurchaseMenu.ConfirmPurchase();
         Answer();
         ShipPurchasedMenu bought = rc.shipPurchaseMenu.purchasedShipMenu;
-        Assert.True(bought.gameObject.activeSelf);
+        Assert.True(bought.gameObject.activeInHierarchy);
         Assert.Equal(string.Format(TranslationHandler.Translate("sell_old_ship"), Mathf.RoundToInt(old.shipPrice * 0.4f)), bought.sellOldShipLabel.text);
         bought.SellOldShip();
         EngineLoop.Run(60);
