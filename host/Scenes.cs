@@ -34,6 +34,13 @@ public static class Scenes
             "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image", "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
+    /// <summary>Per scene, the Inspector parts ("TypeName.fieldName") the scene holds inactive until the game shows them
+    /// (a panel's sub-panels that it toggles).</summary>
+    static readonly Dictionary<string, string[]> hiddenParts = new Dictionary<string, string[]>
+    {
+        ["MapScene"] = new string[] { "ShipInfoMenu.storage", "ShipInfoMenu.waterBarrel", "ShipInfoMenu.humanDisplay" },
+    };
+
     /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
     static readonly Dictionary<string, Dictionary<string, int>> counts = new Dictionary<string, Dictionary<string, int>>
     {
@@ -47,6 +54,13 @@ public static class Scenes
         ["NavigationScene"] = new Dictionary<string, int>
         {
             ["MapWindow.tilePrefabs"] = 12,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
+            ["UILookup.caravanColors"] = 6,
+            ["UILookup.caravanSprites"] = 6,
+            ["PriceComparer.daySprites"] = InGameTimer.DAYS_IN_WEEK,
+            ["PriceComparer.priceSprites"] = 5,
         },
         ["MapScene"] = new Dictionary<string, int>
         {
@@ -64,6 +78,9 @@ public static class Scenes
             ["SoundSheet.noteOutlines"] = 5,
             ["SoundSheet.noteVariations"] = 5,
             ["QuestList.colorCodes"] = 5,
+            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
         },
     };
 
@@ -132,6 +149,17 @@ public static class Scenes
             if (hidden.Contains(go))
             {
                 go.SetActive(false);
+            }
+        }
+        foreach (string part in hiddenParts.TryGetValue(scene, out string[] parts) ? parts : new string[0])
+        {
+            FieldInfo field = game.GetType(part.Split('.')[0]).GetField(part.Split('.')[1]);
+            foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                if (field.DeclaringType.IsInstanceOfType(c))
+                {
+                    ((Component)field.GetValue(c)).gameObject.SetActive(false);
+                }
             }
         }
     }

@@ -66,7 +66,9 @@ public class BuildingTests
 
         foreach (IslandTileStruct tile in s.currentMap.islands.SelectMany(i => i.tiles).Concat(BuildingRequirements.POSSIBLE_BUILDINGS.Keys.Select(k => BuildingProcessorFactory.CreateTileStruct(k, 0, s.islandId))))
         {
-            Assert.False(string.IsNullOrEmpty(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions().title));
+            BuildingProcessor.BuildingInteractor processor = BuildingProcessorFactory.GetTileProcessor(tile);
+            Assert.False(string.IsNullOrEmpty(processor.getBuildingOptions().title));
+            Assert.NotNull(processor.getDescriptor());
         }
     }
 
@@ -299,7 +301,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndMovesTheTutorialOn()
+    public void FuelDepotFillsTheTankAsFarAsTheGoldGoesAndTheTutorialMovesOnToThePostOfficesTask()
     {
         GameSession s = Docked(new GatherGoldWincondition(10000, true));
         FuelDepotTileStruct depot = new FuelDepotTileStruct("ixnenex_fueldepot", 0, s.islandId, 4);
@@ -318,6 +320,17 @@ public class BuildingTests
         Press(T("refuel_ship", 4));
         Assert.Equal((ship.maxFuel - 5, 2), (ship.currentFuel, Gold(s)));
         Assert.Equal(GameSession.TUTORIAL_STEP.GET_GUILD_TASK, s.tutorialStep);
+
+        s.tutorialStep = GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT;
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_postoffice", 0, s.islandId);
+        Place(s, office);
+        Open(office);
+        BuildingInteractionMenu.activeMenu.optionHolder.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        LocalMapScene.instance.questOfferWindow.TakeQuest();
+        EngineLoop.Run(30);
+        QuestGenerator.Quest task = s.questList.Single();
+        Assert.Equal("ixnenex_tradepost", s.currentMap.islands[task.targetIslandId].tiles[task.targetTileId].buildingType);
+        Assert.Equal(GameSession.TUTORIAL_STEP.GOT_GUILD_TASK, s.tutorialStep);
     }
 
     [Fact]
@@ -352,5 +365,109 @@ public class BuildingTests
         Assert.True(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
         wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
         Assert.False(ShipWreckProcessor.isShipwreckQuestAvailable(s, wreck));
+    }
+
+    [Fact]
+    public void InnAndChickenTakeDeliveriesFromTheHoldUpToWhatTheyStore()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ResourceContainer hold = s.getPlayerShip().mainShipContainer;
+        hold.Clear();
+        hold.Add("res_bread", 25, ResourceLoader.GetMaxStackSize("res_bread"));
+        hold.Add("res_wheat", 20, ResourceLoader.GetMaxStackSize("res_wheat"));
+        InnTileStruct inn = (InnTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_inn", 0, s.islandId);
+        Place(s, inn);
+        Open(inn);
+        Assert.Null(Line(T("deliver_juice")));
+        Press(T("deliver_bread"));
+        Assert.Equal((InnTileStruct.MAX_BREAD, 25 - InnTileStruct.MAX_BREAD), (inn.breadStored, hold.CountAmount("res_bread")));
+        Assert.Null(Line(T("deliver_bread")));
+        Assert.NotNull(Line(T("inn_bread_left", InnTileStruct.MAX_BREAD, InnTileStruct.MAX_BREAD, InnTileStruct.BREAD_CONSUMPTION)));
+
+        ShipWreckChickenTileStruct wreck = new ShipWreckChickenTileStruct("ixnenex_shipwreck", 0, s.islandId) { status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN };
+        Place(s, wreck);
+        Open(wreck);
+        Assert.Null(Line(T("unload_wheat")));
+        wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN;
+        wreck.wheatStored = 10;
+        Open(wreck);
+        Press(T("unload_wheat"));
+        Assert.Equal((ShipWreckChickenTileStruct.MAX_WHEAT, 15), (wreck.wheatStored, hold.CountAmount("res_wheat")));
+    }
+
+    [Fact]
+    public void BankKeepsTheDepositedGoldWithItsInterestUntilWithdrawn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        BankTileStruct bank = (BankTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_bank", 0, s.islandId);
+        Place(s, bank);
+        s.resources.ChangeMoneyBy(1000 - Gold(s));
+        Open(bank);
+        Press(T("bank_deposit", 1000));
+        Assert.Equal((0, 1000.0), (Gold(s), bank.investment));
+        Assert.Null(Line(T("bank_deposit", 0)));
+        bank.NewDay(3);
+        int saved = (int)System.Math.Floor(bank.investment);
+        Assert.True(saved > 1000);
+        Open(bank);
+        Press(T("bank_withdraw", saved));
+        Assert.Equal(saved, Gold(s));
+        Assert.True(bank.investment < 1);
+    }
+
+    [Fact]
+    public void BuildingsOpenTheirScreensAndLetters()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        ResourceGatheringSceneControls rc = LocalMapScene.instance.sceneControls;
+        IslandTileStruct workshop = new IslandTileStruct("ixnenex_ship_workshop", 0, s.islandId);
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        IslandTileStruct mansion = BuildingProcessorFactory.CreateTileStruct("ixnenex_mansion", 0, s.islandId);
+        IslandTileStruct carrot = BuildingProcessorFactory.CreateTileStruct("ixnenex_carrot", 0, s.islandId);
+        IslandTileStruct shop = s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_shipshop");
+        foreach (IslandTileStruct tile in new[] { workshop, office, mansion, carrot })
+        {
+            Place(s, tile);
+        }
+        (string line, IslandTileStruct tile, MonoBehaviour screen)[] screens = {
+            ("install_modules", workshop, rc.shipUpgradeMenu), ("buy_ship", shop, rc.shipPurchaseMenu), ("manage_caravans", office, rc.shipFleetMenu),
+            ("redesign_mansion", mansion, rc.mansionTileSelector), ("play_for_carrots", carrot, CarrotMinigameMenu.carrotMenu) };
+        foreach (var (line, tile, screen) in screens)
+        {
+            Assert.False(screen.gameObject.activeInHierarchy, line);
+            Open(tile);
+            Press(T(line));
+            EngineLoop.Run(3);
+            Assert.True(screen.gameObject.activeInHierarchy, line);
+        }
+        Assert.Equal(CarrotTileStruct.RELOAD_TIME, ((CarrotTileStruct)carrot).daysLeft);
+
+        Mail.LETTER_VARIANTS["test_letter"] = new Mail.LetterVariant("ixnenex_bank", "sam_name");
+        s.playerMail.Add(new Mail("test_letter"));
+        Open(s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_postoffice"));
+        Press(T("read_new_letter"));
+        Assert.Equal(T("ixnenex_bank"), LocalMapScene.instance.letterDisplay.letterText.text);
+        LocalMapScene.instance.letterDisplay.Hide();
+        Assert.Null(s.getNewMail());
+    }
+
+    [Fact]
+    public void CraftingBuildingSwitchesItsGoodsAndMakesOnlyThoseSwitchedOn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        StorageTileStruct storage = (StorageTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_storage", 0, s.islandId);
+        OvenTileStruct oven = (OvenTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_oven", 0, s.islandId);
+        Place(s, storage);
+        Place(s, oven);
+        oven.peopleAssigned = oven.peopleToOperate;
+        storage.inventory.Add("res_flour", 2, ResourceLoader.GetMaxStackSize("res_flour"));
+        storage.inventory.Add("res_stone", 1, ResourceLoader.GetMaxStackSize("res_stone"));
+        storage.inventory.Add("res_sand", 1, ResourceLoader.GetMaxStackSize("res_sand"));
+        Open(oven);
+        Press(T("production_status", T("res_bread"), T("on")));
+        Assert.False(oven.breadProductionOn);
+        Assert.NotNull(Line(T("production_status", T("res_bread"), T("off"))));
+        oven.NewDay(1);
+        Assert.Equal((1, 0, 2), (storage.inventory.CountAmount("res_brick"), storage.inventory.CountAmount("res_bread"), storage.inventory.CountAmount("res_flour")));
     }
 }
