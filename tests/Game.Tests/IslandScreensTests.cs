@@ -229,7 +229,7 @@ public class IslandScreensTests
     }
 
     [Fact]
-    public void AQuestOfferTakenJoinsTheQuestsAndADeclinedOneDoesNot()
+    public void AQuestOfferTakenJoinsTheQuestsAndSendsItsPassengerToTheShipAndADeclinedOneDoesNot()
     {
         Island(out GameSession s);
         QuestOfferWindow offer = Hidden<QuestOfferWindow>();
@@ -241,7 +241,10 @@ public class IslandScreensTests
         Assert.DoesNotContain(declined, s.questList);
         Assert.False(offer.gameObject.activeSelf);
 
-        QuestGenerator.Quest taken = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        // A passenger's quest: taking it sends the passenger walking from the building to the ship.
+        var passenger = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.TAKE_PASSENGER;
+        var taken = new QuestGenerator.MultiLayerQuest("letter_delivery_quest_name", s.islandId, 1, s.islandId, 0, 100, 10, 0, passenger,
+            new[] { new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("letter_delivery_quest_text", s.islandId, 0, passenger) }, "");
         offer.Show(taken);
         Assert.Equal(taken.GetName(), offer.questDisplay.questName.text);
         EngineLoop.Run(15);
@@ -250,6 +253,10 @@ public class IslandScreensTests
         EngineLoop.Run(30);
         Assert.Contains(taken, s.questList);
         Assert.False(offer.gameObject.activeSelf);
+        WaypointFollower walker = LocalMapScene.instance.crewRenderer.GetComponentsInChildren<WaypointFollower>().Single();
+        EngineLoop.Run(900);
+        Assert.Equal(LocalMapScene.instance.dockingShip.transform.position, walker.transform.position);
+        Assert.False(walker.gameObject.activeSelf);
     }
 
     [Fact]
