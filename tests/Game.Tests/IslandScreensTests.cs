@@ -23,11 +23,12 @@ public class IslandScreensTests
         return office;
     }
 
-    /// <summary>A screen the scene holds hidden until the game opens it.</summary>
-    static T Hidden<T>() where T : Component
+    /// <summary>Opens the building's menu and clicks its line with that text, then lets the menu close.</summary>
+    static void Option(IslandTileStruct tile, string text)
     {
-        var roots = (List<GameObject>)typeof(EngineLoop).GetField("roots", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        return roots.Select(r => r.GetComponent<T>()).Single(c => c != null);
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).onClick.Invoke();
+        EngineLoop.Run(30);
     }
 
     static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
@@ -55,10 +56,13 @@ public class IslandScreensTests
         ResourceGatheringSceneControls rc = Island(out GameSession s, 100000);
         Office(s);
         ShipData old = s.getPlayerShip();
-        ShipData sold = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM);
+        var shipyard = (ShipVendorTileStruct)s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_shipshop");
         int gold = Gold(s);
 
-        rc.shipPurchaseMenu.Show(old, new[] { sold });
+        Option(shipyard, TranslationHandler.Translate("buy_ship"));
+        rc.shipPurchaseMenu.GoRight();
+        ShipData sold = shipyard.availableShipList[1];
+        Assert.Equal(TranslationHandler.Translate(ShipData.ShipTypeToSizeString(sold.shipType)), rc.shipPurchaseMenu.shipStatsDisplay.shipSize.text);
         rc.shipPurchaseMenu.ConfirmPurchase();
         Answer();
         ShipPurchasedMenu bought = rc.shipPurchaseMenu.purchasedShipMenu;
@@ -68,7 +72,7 @@ public class IslandScreensTests
         EngineLoop.Run(60);
 
         Assert.Equal(gold - sold.shipPrice + Mathf.RoundToInt(old.shipPrice * 0.4f), Gold(s));
-        Assert.Equal(ShipData.SHIP_TYPE.MEDIUM, Profile.getInstance().activeSession.getPlayerShip().shipType);
+        Assert.Equal(sold.shipType, Profile.getInstance().activeSession.getPlayerShip().shipType);
         Assert.Equal("MapScene", TestWorld.loadedScene);
     }
 
@@ -232,7 +236,7 @@ public class IslandScreensTests
     public void AQuestOfferTakenJoinsTheQuestsAndSendsItsPassengerToTheShipAndADeclinedOneDoesNot()
     {
         Island(out GameSession s);
-        QuestOfferWindow offer = Hidden<QuestOfferWindow>();
+        QuestOfferWindow offer = LocalMapScene.instance.questOfferWindow;
         QuestGenerator.Quest declined = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
         offer.Show(declined);
         EngineLoop.Run(15);
@@ -275,8 +279,7 @@ public class IslandScreensTests
         hold.Add("res_wood", 3, 100);
         int gold = Gold(s);
 
-        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
-        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == q.GetName()).onClick.Invoke();
+        Option(tile, q.GetName());
 
         Assert.True(q.wasCompleted());
         Assert.Equal(0, hold.CountAmount("res_wood"));
@@ -408,12 +411,7 @@ public class IslandScreensTests
         hold.Add("res_lumber", 1, 50);
         Scenes.Load("MapScene");
         MansionTileSelector picker = ResourceGatheringSceneControls.instance.mansionTileSelector;
-        void Redesign()
-        {
-            BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mansion).getBuildingOptions());
-            BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == TranslationHandler.Translate("redesign_mansion")).onClick.Invoke();
-            EngineLoop.Run(30);
-        }
+        void Redesign() => Option(mansion, TranslationHandler.Translate("redesign_mansion"));
         Redesign();
         MansionDisplay display = LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<MansionDisplay>();
         Assert.True(picker.gameObject.activeSelf);
