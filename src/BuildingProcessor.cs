@@ -74,16 +74,17 @@ public abstract class BuildingProcessor
 
         /// <summary>
         /// A multi-step quest moves on by one step; a finished quest is completed and pays its
-        /// gold, guild tickets and experience. A multi-step quest's dialogue and reward item follow.
+        /// gold, guild tickets and experience. A multi-step quest's step is animated here first;
+        /// its dialogue and reward item follow.
         /// </summary>
         private static void HandIn(QuestGenerator.Quest quest)
         {
             Profile p = Profile.getInstance();
             QuestGenerator.MultiLayerQuest ml = quest as QuestGenerator.MultiLayerQuest;
+            QuestAnimator.AnimateQuestStage(quest);
             if (quest.CanComplete(p) == QuestGenerator.Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP)
             {
                 ml.CompleteStep(p);
-                QuestAnimator.AnimateQuestStage(ml);
                 QuestAnimator.OnQuestStepProcessor(ml.specialIndex, ml.currentStep - 1);
             }
             else

@@ -264,6 +264,34 @@ public class IslandScreensTests
     }
 
     [Fact]
+    public void APassengersVisitHandedInWalksThePassengerToTheBuildingAndBackToTheShip()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000000, true));
+        IslandTileStruct mill = BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        s.currentMap.islands[s.islandId].AddTile(mill);
+        Scenes.Load("MapScene");
+        var visits = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.PASSENGER_VISITS;
+        var q = new QuestGenerator.MultiLayerQuest("quest_11_name", s.islandId, 0, s.islandId, 0, 100, 10, 0, visits, new[] {
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("statue_visit_quest_step", s.islandId, mill.tileId, visits),
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("statue_visit_quest_step", 0, 0, visits) }, "");
+        s.AddQuest(q);
+        Option(mill, q.GetName());
+        Assert.Equal(1, q.currentStep);
+
+        WaypointFollower walker = LocalMapScene.instance.crewRenderer.GetComponentsInChildren<WaypointFollower>().Single();
+        Vector3 ship = LocalMapScene.instance.dockingShip.transform.position, building = LocalMapScene.instance.islandRenderer.islandList[mill.tileId].transform.position;
+        float far = 0;
+        for (int i = 0; i < 900 && walker.gameObject.activeSelf; i++)
+        {
+            EngineLoop.Step();
+            far = Mathf.Max(far, Mathf.Abs(walker.transform.position.x - ship.x));
+        }
+        Assert.Equal(Mathf.Abs(building.x - ship.x), far, 1);
+        Assert.Equal(ship, walker.transform.position);
+        Assert.False(walker.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void AStoryQuestHandedInPaysItsRewardAndShowsTheItemGainedAfterTheDialogue()
     {
         Island(out GameSession s);
