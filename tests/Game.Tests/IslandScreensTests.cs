@@ -23,11 +23,12 @@ public class IslandScreensTests
         return office;
     }
 
-    /// <summary>A screen the scene holds hidden until the game opens it.</summary>
-    static T Hidden<T>() where T : Component
+    /// <summary>Opens the building's menu and clicks its line with that text, then lets the menu close.</summary>
+    static void Option(IslandTileStruct tile, string text)
     {
-        var roots = (List<GameObject>)typeof(EngineLoop).GetField("roots", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        return roots.Select(r => r.GetComponent<T>()).Single(c => c != null);
+        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
+        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).onClick.Invoke();
+        EngineLoop.Run(30);
     }
 
     static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
@@ -55,20 +56,23 @@ public class IslandScreensTests
         ResourceGatheringSceneControls rc = Island(out GameSession s, 100000);
         Office(s);
         ShipData old = s.getPlayerShip();
-        ShipData sold = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM);
+        var shipyard = (ShipVendorTileStruct)s.currentMap.islands[s.islandId].GetFirstTileWithType("ixnenex_shipshop");
         int gold = Gold(s);
 
-        rc.shipPurchaseMenu.Show(old, new[] { sold });
+        Option(shipyard, TranslationHandler.Translate("buy_ship"));
+        rc.shipPurchaseMenu.GoRight();
+        ShipData sold = shipyard.availableShipList[1];
+        Assert.Equal(TranslationHandler.Translate(ShipData.ShipTypeToSizeString(sold.shipType)), rc.shipPurchaseMenu.shipStatsDisplay.shipSize.text);
         rc.shipPurchaseMenu.ConfirmPurchase();
         Answer();
         ShipPurchasedMenu bought = rc.shipPurchaseMenu.purchasedShipMenu;
-        Assert.True(bought.gameObject.activeSelf);
+        Assert.True(bought.gameObject.activeInHierarchy);
         Assert.Equal(string.Format(TranslationHandler.Translate("sell_old_ship"), Mathf.RoundToInt(old.shipPrice * 0.4f)), bought.sellOldShipLabel.text);
         bought.SellOldShip();
         EngineLoop.Run(60);
 
         Assert.Equal(gold - sold.shipPrice + Mathf.RoundToInt(old.shipPrice * 0.4f), Gold(s));
-        Assert.Equal(ShipData.SHIP_TYPE.MEDIUM, Profile.getInstance().activeSession.getPlayerShip().shipType);
+        Assert.Equal(sold.shipType, Profile.getInstance().activeSession.getPlayerShip().shipType);
         Assert.Equal("MapScene", TestWorld.loadedScene);
     }
 
@@ -229,10 +233,10 @@ public class IslandScreensTests
     }
 
     [Fact]
-    public void AQuestOfferTakenJoinsTheQuestsAndADeclinedOneDoesNot()
+    public void AQuestOfferTakenJoinsTheQuestsAndSendsItsPassengerToTheShipAndADeclinedOneDoesNot()
     {
         Island(out GameSession s);
-        QuestOfferWindow offer = Hidden<QuestOfferWindow>();
+        QuestOfferWindow offer = LocalMapScene.instance.questOfferWindow;
         QuestGenerator.Quest declined = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
         offer.Show(declined);
         EngineLoop.Run(15);
@@ -241,7 +245,10 @@ public class IslandScreensTests
         Assert.DoesNotContain(declined, s.questList);
         Assert.False(offer.gameObject.activeSelf);
 
-        QuestGenerator.Quest taken = QuestGenerator.GenerateLetterQuest(s.islandId, 0, s.islandId, 0);
+        // A passenger's quest: taking it sends the passenger walking from the building to the ship.
+        var passenger = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.TAKE_PASSENGER;
+        var taken = new QuestGenerator.MultiLayerQuest("letter_delivery_quest_name", s.islandId, 1, s.islandId, 0, 100, 10, 0, passenger,
+            new[] { new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("letter_delivery_quest_text", s.islandId, 0, passenger) }, "");
         offer.Show(taken);
         Assert.Equal(taken.GetName(), offer.questDisplay.questName.text);
         EngineLoop.Run(15);
@@ -250,6 +257,38 @@ public class IslandScreensTests
         EngineLoop.Run(30);
         Assert.Contains(taken, s.questList);
         Assert.False(offer.gameObject.activeSelf);
+        WaypointFollower walker = LocalMapScene.instance.crewRenderer.GetComponentsInChildren<WaypointFollower>().Single();
+        EngineLoop.Run(900);
+        Assert.Equal(LocalMapScene.instance.dockingShip.transform.position, walker.transform.position);
+        Assert.False(walker.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APassengersVisitHandedInWalksThePassengerToTheBuildingAndBackToTheShip()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000000, true));
+        IslandTileStruct mill = BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        s.currentMap.islands[s.islandId].AddTile(mill);
+        Scenes.Load("MapScene");
+        var visits = QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.PASSENGER_VISITS;
+        var q = new QuestGenerator.MultiLayerQuest("quest_11_name", s.islandId, 0, s.islandId, 0, 100, 10, 0, visits, new[] {
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("statue_visit_quest_step", s.islandId, mill.tileId, visits),
+            new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("statue_visit_quest_step", 0, 0, visits) }, "");
+        s.AddQuest(q);
+        Option(mill, q.GetName());
+        Assert.Equal(1, q.currentStep);
+
+        WaypointFollower walker = LocalMapScene.instance.crewRenderer.GetComponentsInChildren<WaypointFollower>().Single();
+        Vector3 ship = LocalMapScene.instance.dockingShip.transform.position, building = LocalMapScene.instance.islandRenderer.islandList[mill.tileId].transform.position;
+        float far = 0;
+        for (int i = 0; i < 900 && walker.gameObject.activeSelf; i++)
+        {
+            EngineLoop.Step();
+            far = Mathf.Max(far, Mathf.Abs(walker.transform.position.x - ship.x));
+        }
+        Assert.Equal(Mathf.Abs(building.x - ship.x), far, 1);
+        Assert.Equal(ship, walker.transform.position);
+        Assert.False(walker.gameObject.activeSelf);
     }
 
     [Fact]
@@ -268,8 +307,7 @@ public class IslandScreensTests
         hold.Add("res_wood", 3, 100);
         int gold = Gold(s);
 
-        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(tile).getBuildingOptions());
-        BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == q.GetName()).onClick.Invoke();
+        Option(tile, q.GetName());
 
         Assert.True(q.wasCompleted());
         Assert.Equal(0, hold.CountAmount("res_wood"));
@@ -401,12 +439,7 @@ public class IslandScreensTests
         hold.Add("res_lumber", 1, 50);
         Scenes.Load("MapScene");
         MansionTileSelector picker = ResourceGatheringSceneControls.instance.mansionTileSelector;
-        void Redesign()
-        {
-            BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mansion).getBuildingOptions());
-            BuildingInteractionMenu.activeMenu.optionHolder.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == TranslationHandler.Translate("redesign_mansion")).onClick.Invoke();
-            EngineLoop.Run(30);
-        }
+        void Redesign() => Option(mansion, TranslationHandler.Translate("redesign_mansion"));
         Redesign();
         MansionDisplay display = LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<MansionDisplay>();
         Assert.True(picker.gameObject.activeSelf);
