@@ -445,16 +445,17 @@ public class WorldMapTests
     }
 
     [Fact]
-    public void AnInnOffersTheSupplyStopWhereTheCaravanHandsOverItsBreadAndJuice()
+    public void InTheInnsModeACaravanSupplyingTheInnWinsOnceItsTrustIsFull()
     {
-        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
+        GameSession s = TestWorld.NewGame(new SupplyInnsCondition(1, true));
         ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
         ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
         office.availableShipList.Add(caravan);
         s.currentMap.islands[s.islandId].AddTile(office);
-        caravan.mainShipContainer.Add("res_bread", 3, 10);
-        caravan.mainShipContainer.Add("res_apple_juice", 2, 10);
+        caravan.mainShipContainer.Add("res_bread", 8, 10);
+        caravan.mainShipContainer.Add("res_apple_juice", 4, 10);
         IslandMapStruct innIsland = s.currentMap.getIslandsWithBuilding("ixnenex_inn").First();
+        innIsland.visited = true;
         InnTileStruct inn = innIsland.GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
         Scenes.Load("NavigationScene");
         EngineLoop.Run(2);
@@ -465,14 +466,20 @@ public class WorldMapTests
         map.OnIslandClick(innIsland.islandId);
         ClickCaravanLine(map, TranslationHandler.Translate("action_deliver_inn_supplies"));
         Assert.Equal(ShipRoute.PointType.UNLOAD_BREAD_AND_JUICE, caravan.activeCaravanRoute.routePoints.Single().pointType);
-
-        int bread = inn.breadStored;
         for (int i = 0; i < 600 && caravan.mainShipContainer.CountAmount("res_bread") > 0; i++)
         {
             map.AdvanceMoveTime(0.5f);
         }
-        Assert.Equal(bread + 3, inn.breadStored);
         Assert.Equal(0, caravan.mainShipContainer.CountAmount("res_apple_juice"));
+
+        for (int day = 0; day < 10 && inn.trustRating < InnTileStruct.TRUST_RATING_MAX; day++)
+        {
+            Assert.False(NavigationSceneControls.instance.victoryMenu.gameObject.activeSelf);
+            s.timer.AdvanceByDay();
+        }
+        Assert.Equal(InnTileStruct.TRUST_RATING_MAX, inn.trustRating);
+        Assert.True(NavigationSceneControls.instance.victoryMenu.gameObject.activeSelf);
+        Assert.True(s.currentMap.gamemodeSettings.wincondition.triggered);
     }
 
     static Vector2 FindClock()
