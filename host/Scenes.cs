@@ -12,8 +12,8 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts that object under a plain parent object
-    /// of that name (a menu whose overlay is its parent). A leading "-" hides the object again right after its activation (a
+    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts
+    /// that object under a plain parent object of that name (a menu whose overlay is its parent). A leading "-" hides the object again right after its activation (a
     /// menu the scene holds hidden until the game opens it; the stand-in wires its Inspector fields only on activation).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
