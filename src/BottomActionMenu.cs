@@ -85,7 +85,7 @@ public class BottomActionMenu : MonoBehaviour {
                         }
 
                         break;
-                    case IslandMapStruct.Ownership.Purchasable:
+                    case IslandMapStruct.Ownership.ByAiPurchasable:
                         ownsIsland = false;
                         manageIslandButton.gameObject.SetActive(true);
                         // Only the normal sprite changes here. The pressed and disabled sprites

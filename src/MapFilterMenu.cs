@@ -49,7 +49,7 @@ public class MapFilterMenu : MonoBehaviour {
 	}
 	
 	public void SelectFilterPurchasable() {
-		navMenu.FilterOwnership(IslandMapStruct.Ownership.Purchasable);
+		navMenu.FilterOwnership(IslandMapStruct.Ownership.ByAiPurchasable);
 		Close();
 	}
 	

@@ -470,4 +470,15 @@ public class BuildingTests
         oven.NewDay(1);
         Assert.Equal((1, 0, 2), (storage.inventory.CountAmount("res_brick"), storage.inventory.CountAmount("res_bread"), storage.inventory.CountAmount("res_flour")));
     }
+
+    [Fact]
+    public void AnIslandTheMapOffersForSaleShowsTheBuyButtonOnTheBottomBar()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
+        s.islandId = s.currentMap.islands.First(i => i.ownership == IslandMapStruct.Ownership.ByAiPurchasable).islandId;
+        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
+        Scenes.Load("MapScene");
+        EngineLoop.Run(100);
+        Assert.True(ResourceGatheringSceneControls.instance.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
+    }
 }

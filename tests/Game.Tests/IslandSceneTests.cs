@@ -62,7 +62,7 @@ public class IslandSceneTests
         Assert.True(s.getPlayerShip().docked);
         Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
         Assert.True(rg.bottomActionMenu.travelButton.gameObject.activeSelf);
-        Assert.Equal(Island(s).ownership == IslandMapStruct.Ownership.Purchasable, rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
+        Assert.Equal(Island(s).ownership == IslandMapStruct.Ownership.ByAiPurchasable, rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
         Assert.Equal(BuildingProcessor.FormatTitle(Island(s).tiles[0]), rg.selectedBuildingDisplay.titleText.text);
 
         // Holding right scrolls, faster the longer it is held, up to the island's end.
