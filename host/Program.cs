@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -102,6 +103,21 @@ public static class Program
         if (type.IsEnum)
         {
             return Enum.Parse(type, text, true);
+        }
+        if (type == typeof(PointerEventData) || type == typeof(BaseEventData))
+        {
+            // A click of the named button (Left, Right, Middle) where the mouse rests.
+            return new PointerEventData(EventSystem.current)
+            {
+                button = (PointerEventData.InputButton)Enum.Parse(typeof(PointerEventData.InputButton), text, true),
+                position = Input.mousePosition,
+                pressPosition = Input.mousePosition
+            };
+        }
+        if (type == typeof(Vector2) || type == typeof(Vector3))
+        {
+            float[] xyz = text.Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).Concat(new[] { 0f }).ToArray();
+            return type == typeof(Vector2) ? new Vector2(xyz[0], xyz[1]) : new Vector3(xyz[0], xyz[1], xyz[2]);
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
