@@ -90,6 +90,12 @@ public class LocalMapScene : MonoBehaviour
         }
 
         GameSession session = Profile.getInstance().activeSession;
+        // Docking at an island notes its trade post's prices for the price table.
+        TradePostTileStruct post = session.currentMap.islands[session.islandId].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+        if (post != null)
+        {
+            session.priceDiscovery.Discover(post);
+        }
         AmbientPlayer.instance.SetLooping(AmbientPlayer.instance.gameObject.GetComponent<DictionaryHolder>().GetRandomClip(session.currentMap.islands[session.islandId].islandType));
 
         ShipData ship = session.getPlayerShip();

@@ -323,4 +323,12 @@ public class IslandSceneTests
         Assert.Equal(TranslationHandler.Translate("complete_uncles_task_first"), Toast());
         Assert.Equal("MapScene", TestWorld.loadedScene);
     }
+
+    [Fact]
+    public void DockingNotesTheTradePostsPricesForThePriceTable()
+    {
+        Docked(out GameSession s);
+        Assert.Equal(new[] { s.islandId }, s.priceDiscovery.discoveredTowns);
+        Assert.NotEmpty(s.priceDiscovery.discoveredPrices);
+    }
 }
