@@ -12,7 +12,7 @@ public static class Scenes
 {
     /// <summary>Per scene, the game's component types at its root (one object each, named after the type), in order.
     /// Names not (yet) in the Game assembly are skipped. "Type+Image" also gives that object the UI components the
-    /// scene puts on it (a menu's overlay image; an EventSystem, or a game component beside it). "Parent+Image/Type" puts
+    /// scene puts on it (a menu's overlay image, which fills the screen as the scene's does; an EventSystem, or a game component beside it). "Parent+Image/Type" puts
     /// that object under a plain parent object of that name (a menu whose overlay is its parent). A leading "-" hides the object again right after its activation (a
     /// menu the scene holds hidden until the game opens it; the stand-in wires its Inspector fields only on activation).</summary>
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
@@ -174,6 +174,10 @@ public static class Scenes
         {
             Assembly ui = typeof(UnityEngine.UI.Image).Assembly;
             go.AddComponent(ui.GetType("UnityEngine.UI." + parts[i]) ?? ui.GetType("UnityEngine.EventSystems." + parts[i]) ?? game.GetType(parts[i]));
+            if (parts[i] == "Image")
+            {
+                ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            }
         }
         Type type = game.GetType(parts[0]);
         if (type != null && typeof(Component).IsAssignableFrom(type))
