@@ -101,6 +101,8 @@ namespace UnityEngine
         {
             if (ReferenceEquals(parent, parentT))
             {
+                // As the engine's, a child set to its own parent again becomes the last sibling.
+                SetAsLastSibling();
                 return;
             }
             bool was = go.activeInHierarchy;

@@ -481,4 +481,20 @@ public class BuildingTests
         EngineLoop.Run(100);
         Assert.True(ResourceGatheringSceneControls.instance.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void WindmillLinesKeepTheirOrderAfterAToggleAndTheTowersWaterUseIsOnALineOfItsOwn()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        WindmillTileStruct mill = (WindmillTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
+        Place(s, mill);
+        Open(mill);
+        Press(T("flour_production_status", T("on")));
+        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
+        Assert.False(mill.flourProductionTurnedOn);
+        Assert.Equal(new[] { T("flour_production_status", T("off")), T("dye_production_status", T("on")) },
+            Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
+        Assert.StartsWith("\n", T("water_per_day", 1));
+    }
+
 }
