@@ -13,9 +13,12 @@ public class HugeFishProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
     {
     }
 
+    /// <summary>
+    /// False without a session: the save slots describe a fish game before any game is active.
+    /// </summary>
     public static bool NameRevealed(GameSession session)
     {
-        return session.hasFlag(NAME_REVEALED_FLAG);
+        return session != null && session.hasFlag(NAME_REVEALED_FLAG);
     }
 
     public BuildingProcessor.BuildingOptionList getBuildingOptions()

@@ -497,4 +497,14 @@ public class BuildingTests
         Assert.StartsWith("\n", T("water_per_day", 1));
     }
 
+    [Fact]
+    public void TheSaveSlotsDescribeAFishGameBeforeAnyGameIsActive()
+    {
+        GameSession s = TestWorld.NewGame(new FeedTheMonsterCondition(400, true));
+        Wincondition goal = s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER);
+        s.currentMap.getIslandsWithBuilding("ixnenex_hugefish")[0].visited = true;
+        goal.progress = 10;
+        Profile.getInstance().activeSession = null;
+        Assert.Equal(T("fish_goal_progress", 10, 400), goal.getModeDescription(s));
+    }
 }
