@@ -486,4 +486,24 @@ public class WorldMapTests
     {
         return UnityEngine.Object.FindObjectsOfType<WeekClockIndicator>()[0].weekClockImage.rectTransform.anchoredPosition;
     }
+
+    [Fact]
+    public void ACaravansWaitStopOffersTheWeeksDaysAndKeepsTheChosenOne()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(100000, true));
+        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
+        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        office.availableShipList.Add(caravan);
+        s.currentMap.islands[s.islandId].AddTile(office);
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        MapWindow map = NavigationSceneControls.instance.mapWindow;
+
+        map.StartUnusedCaravan();
+        map.caravanMenu.AddNewActionAtTheEnd();
+        map.OnIslandClick(s.islandId);
+        ClickCaravanLine(map, TranslationHandler.Translate("action_wait"));
+        ClickCaravanLine(map, TranslationHandler.Translate("day_4"));
+        Assert.Equal(4, (caravan.activeCaravanRoute.routePoints.Single() as ShipRoute.WaitPoint).waitDay);
+    }
 }
