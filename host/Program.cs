@@ -19,7 +19,7 @@ public static class Program
     {
         Scenes.Install();
         SceneManager.LoadScene("LoadingScene");
-        EngineLoop.Step();
+        EngineLoop.Run(30);
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
