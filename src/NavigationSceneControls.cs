@@ -60,6 +60,8 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
 
         MusicHandler.currentHandler.PlayMusic(MusicHolder.instance.mapSoundtracks[UnityEngine.Random.Range(0, MusicHolder.instance.mapSoundtracks.Length)], 1f, true, 0.5f);
 
+        // The map's day (production) runs before the map window's refresh of the open island card.
+        Profile.getInstance().activeSession.currentMap.ConnectToTimeEvents();
         mapWindow.Show(false, true);
         ConnectToEvents();
         Debug.Log("Start done");
@@ -99,7 +101,6 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
 
     void ConnectToEvents()
     {
-        Profile.getInstance().activeSession.currentMap.ConnectToTimeEvents();
         SingletonTemplate<ObserverEngine>.instance.AddListener("IN_GAME_DAY_TIMER", this);
 
         // A daily action taken before the scene loaded advances time by one day once the map is

@@ -507,4 +507,26 @@ public class BuildingTests
         Profile.getInstance().activeSession = null;
         Assert.Equal(T("fish_goal_progress", 10, 400), goal.getModeDescription(s));
     }
+
+    [Fact]
+    public void AStaffedFarmsDayShowsInTheStorageOnTheWorldMapsCardOfItsIsland()
+    {
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
+        IslandMapStruct own = s.currentMap.islands.First(i => i.ownership == IslandMapStruct.Ownership.ByAiPurchasable);
+        own.ownership = IslandMapStruct.Ownership.ByPlayer;
+        own.visited = true;
+        StorageTileStruct storage = (StorageTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_storage", 0, own.islandId);
+        own.AddTile(storage);
+        IslandTileStruct farm = BuildingProcessorFactory.CreateTileStruct("ixnenex_wheat_farm", 0, own.islandId);
+        farm.peopleAssigned = farm.peopleToOperate;
+        own.AddTile(farm);
+        s.getPlayerShip().mapPosition = own.mapPos;
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(30);
+
+        s.timer.AdvanceByDay();
+        Assert.Equal(4, storage.inventory.CountAmount("res_wheat"));
+        StorageInfoDisplay card = NavigationSceneControls.instance.mapWindow.islandInfoDisplay.GetComponentsInChildren<StorageInfoDisplay>().Single();
+        Assert.Contains("4", card.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+    }
 }
