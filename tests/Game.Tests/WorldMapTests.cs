@@ -335,13 +335,21 @@ public class WorldMapTests
         Assert.True(s.currentMap.islands[towns[0]].visited);
     }
 
+    /// <summary>A tiny caravan ship parked at a caravan office built on the home island.</summary>
+    static ShipData ParkedCaravan(GameSession s)
+    {
+        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
+        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
+        office.availableShipList.Add(caravan);
+        s.currentMap.islands[s.islandId].AddTile(office);
+        return caravan;
+    }
+
     [Fact]
     public void TheShipPanelShowsFuelAndConsumptionTheWaterGaugeFollowsTheTankAndTheBadgeCountsIdleCaravans()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
-        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
-        office.availableShipList.Add(ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY));
-        s.currentMap.islands[s.islandId].AddTile(office);
+        ParkedCaravan(s);
         ShipData ship = s.getPlayerShip();
         ship.currentFuel = 1.5f;
         ship.InstallAddon(0, ShipData.SHIP_ADDON.WATER_BARREL);
@@ -393,10 +401,7 @@ public class WorldMapTests
     public void AnIdleCaravanIsSelectedGivenARouteOfUpToSixStopsAndBuysThenSellsAsPlanned()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(100000, true));
-        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
-        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
-        office.availableShipList.Add(caravan);
-        s.currentMap.islands[s.islandId].AddTile(office);
+        ShipData caravan = ParkedCaravan(s);
         s.resources.ChangeMoneyBy(5000);
         int buyAt = s.islandId;
         TradePostTileStruct post = s.currentMap.islands[buyAt].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
@@ -448,10 +453,7 @@ public class WorldMapTests
     public void InTheInnsModeACaravanSupplyingTheInnWinsOnceItsTrustIsFull()
     {
         GameSession s = TestWorld.NewGame(new SupplyInnsCondition(1, true));
-        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
-        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
-        office.availableShipList.Add(caravan);
-        s.currentMap.islands[s.islandId].AddTile(office);
+        ShipData caravan = ParkedCaravan(s);
         caravan.mainShipContainer.Add("res_bread", 8, 10);
         caravan.mainShipContainer.Add("res_apple_juice", 4, 10);
         IslandMapStruct innIsland = s.currentMap.getIslandsWithBuilding("ixnenex_inn").First();
@@ -491,10 +493,7 @@ public class WorldMapTests
     public void ACaravansWaitStopOffersTheWeeksDaysAndKeepsTheChosenOne()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(100000, true));
-        ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.TINY);
-        ShippingOfficeTileStruct office = (ShippingOfficeTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_caravan_office", 0, s.islandId);
-        office.availableShipList.Add(caravan);
-        s.currentMap.islands[s.islandId].AddTile(office);
+        ShipData caravan = ParkedCaravan(s);
         Scenes.Load("NavigationScene");
         EngineLoop.Run(2);
         MapWindow map = NavigationSceneControls.instance.mapWindow;
