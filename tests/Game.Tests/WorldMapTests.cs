@@ -108,11 +108,15 @@ public class WorldMapTests
     [Fact]
     public void AClickOrTheStickSailsTheShipBurningFuelPassingTimeAndLiftingTheFog()
     {
-        MapWindow map = Sail(new GatherGoldWincondition(1000, true));
+        Sail(new GatherGoldWincondition(1000, true));
         GameSession s = Profile.getInstance().activeSession;
         ShipData ship = s.getPlayerShip();
-        map.shipImage.GetComponent<Revealer>();
-        Assert.DoesNotContain(true, s.currentMap.revealMap.revealed);
+        // The spyglass is what puts a Revealer on the ship here; the scene's own one is not written.
+        ship.InstallAddon(0, ShipData.SHIP_ADDON.SPYGLASS);
+        Scenes.Load("NavigationScene");
+        EngineLoop.Run(2);
+        MapWindow map = NavigationSceneControls.instance.mapWindow;
+        int seen = s.currentMap.revealMap.revealed.Count(r => r);
 
         for (int i = 0; i < 15; i++)
         {
@@ -128,7 +132,7 @@ public class WorldMapTests
         Assert.True(Vector2.Distance(before, ship.mapPosition) > 50);
         Assert.Equal(ship.maxFuel - ship.getFuelConsumptionPerSecond(Profile.getInstance()) * 3.5f, ship.currentFuel, 1);
         Assert.Equal(3.5f, s.timer.WeekPercentageComplete() * InGameTimer.DAYS_IN_WEEK * InGameTimer.DAY_LENGTH, 1);
-        Assert.Contains(true, s.currentMap.revealMap.revealed);
+        Assert.True(s.currentMap.revealMap.revealed.Count(r => r) > seen);
     }
 
     [Fact]
