@@ -41,49 +41,32 @@ public static class Scenes
         ["MapScene"] = new string[] { "ShipInfoMenu.storage", "ShipInfoMenu.waterBarrel", "ShipInfoMenu.humanDisplay" },
     };
 
-    /// <summary>Per scene, Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element).</summary>
-    static readonly Dictionary<string, Dictionary<string, int>> counts = new Dictionary<string, Dictionary<string, int>>
+    /// <summary>Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element), in every scene.</summary>
+    static readonly Dictionary<string, int> counts = new Dictionary<string, int>
     {
-        ["LoadingScene"] = new Dictionary<string, int>(),
-        ["MainMenuScene"] = new Dictionary<string, int>
-        {
-            ["SessionChoiceMenu.profileDataDisplay"] = Profile.SESSION_SLOTS,
-            ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
-            ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
-        },
-        ["NavigationScene"] = new Dictionary<string, int>
-        {
-            ["MapWindow.tilePrefabs"] = 12,
-            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
-            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
-            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
-            ["UILookup.caravanColors"] = 6,
-            ["UILookup.caravanSprites"] = 6,
-            ["UILookup.daySprites"] = InGameTimer.DAYS_IN_WEEK,
-            ["PriceComparer.daySprites"] = InGameTimer.DAYS_IN_WEEK,
-            ["PriceComparer.priceSprites"] = 5,
-        },
-        ["MapScene"] = new Dictionary<string, int>
-        {
-            ["MapWindow.tilePrefabs"] = 12,
-            ["UILookup.caravanColors"] = 6,
-            ["UILookup.caravanSprites"] = 6,
-            ["UILookup.daySprites"] = InGameTimer.DAYS_IN_WEEK,
-            ["ShipPurchaseMenu.shipSprites"] = 0,
-            ["ShipModuleUpgradeMenu.shipSprites"] = 0,
-            ["MansionTileSelector.modeButtons"] = 5,
-            ["MansionTileSelector.sampleImages"] = 5,
-            ["SpellPlaying.colorCodes"] = 5,
-            ["SpellPlaying.notes"] = 5,
-            ["CarrotMinigameMenu.buttons"] = 5,
-            ["CarrotMinigameMenu.noteSprites"] = 5,
-            ["SoundSheet.noteOutlines"] = 5,
-            ["SoundSheet.noteVariations"] = 5,
-            ["QuestList.colorCodes"] = 5,
-            ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
-            ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
-            ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
-        },
+        ["SessionChoiceMenu.profileDataDisplay"] = Profile.SESSION_SLOTS,
+        ["SessionChoiceMenu.addProfileButtons"] = Profile.SESSION_SLOTS,
+        ["SessionChoiceMenu.deleteProfileButtons"] = Profile.SESSION_SLOTS,
+        ["MapWindow.tilePrefabs"] = 12,
+        ["TradePostMapSceneInfoDisplay.priceSprites"] = TradePostTileStruct.POSSIBLE_PRICE_RATIOS.Length,
+        ["TradePostMapSceneInfoDisplay.itemDisplays"] = 5,
+        ["MarketInfoDisplay.days"] = MarketTileStruct.MAX_INDICATOR_VALUE,
+        ["UILookup.caravanColors"] = 6,
+        ["UILookup.caravanSprites"] = 6,
+        ["UILookup.daySprites"] = InGameTimer.DAYS_IN_WEEK,
+        ["PriceComparer.daySprites"] = InGameTimer.DAYS_IN_WEEK,
+        ["PriceComparer.priceSprites"] = 5,
+        ["ShipPurchaseMenu.shipSprites"] = 0,
+        ["ShipModuleUpgradeMenu.shipSprites"] = 0,
+        ["MansionTileSelector.modeButtons"] = 5,
+        ["MansionTileSelector.sampleImages"] = 5,
+        ["SpellPlaying.colorCodes"] = 5,
+        ["SpellPlaying.notes"] = 5,
+        ["CarrotMinigameMenu.buttons"] = 5,
+        ["CarrotMinigameMenu.noteSprites"] = 5,
+        ["SoundSheet.noteOutlines"] = 5,
+        ["SoundSheet.noteVariations"] = 5,
+        ["QuestList.colorCodes"] = 5,
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -99,7 +82,7 @@ public static class Scenes
         }
     }
 
-    /// <summary>For tests: a fresh engine with that scene loaded and one frame run.</summary>
+    /// <summary>For tests: a fresh engine with that scene loaded at the end of one frame (awake, not yet started).</summary>
     public static void Load(string scene)
     {
         Install();
@@ -112,13 +95,9 @@ public static class Scenes
     /// finds every root before any Awake.</summary>
     static void Build(string scene)
     {
-        EngineLoop.InspectorCounts.Clear();
-        if (counts.TryGetValue(scene, out Dictionary<string, int> sceneCounts))
+        foreach (KeyValuePair<string, int> pair in counts)
         {
-            foreach (KeyValuePair<string, int> pair in sceneCounts)
-            {
-                EngineLoop.InspectorCounts[pair.Key] = pair.Value;
-            }
+            EngineLoop.InspectorCounts[pair.Key] = pair.Value;
         }
         var created = new List<GameObject>();
         var hidden = new List<GameObject>();

@@ -4,13 +4,13 @@
 public static class BotanicalGardenProcessor
 {
     /// <summary>
-    /// The letter about the botanical garden is there once the three scroll stages are done (AD,
-    /// BD, CD) in a game won by growing plants.
+    /// The wise men offer their final task once the three scroll stages are done (AD, BD, CD) in a
+    /// game won by growing plants.
     /// </summary>
     public static bool botanicalLetterAvailable(Profile p)
     {
         GameSession session = p.activeSession;
         return session.hasFlag("AD") && session.hasFlag("BD") && session.hasFlag("CD")
-            && session.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.PLANT_PLANTS) != null;
+            && session.GetMajorGoal(Wincondition.ConditionType.PLANT_PLANTS) != null;
     }
 }

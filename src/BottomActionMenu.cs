@@ -65,7 +65,7 @@ public class BottomActionMenu : MonoBehaviour {
 
             // manage island rules handler
             if (!mapMode) {
-                // Only ByPlayer and Purchasable set ownsIsland. Any other ownership keeps the
+                // Only ByPlayer and ByAiPurchasable set ownsIsland. Any other ownership keeps the
                 // previous value, which only the purchase/manage hint reads.
                 switch (ownership) {
                     case IslandMapStruct.Ownership.ByPlayer:

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,11 +50,6 @@ public class BuildTileMenu : MonoBehaviour
     /// </summary>
     private static string CostText(ResourceCostHint.ResourceCostRecord[] costs)
     {
-        string text = string.Empty;
-        foreach (ResourceCostHint.ResourceCostRecord cost in costs)
-        {
-            text += (text.Length > 0 ? ", " : "(") + cost.amount + " " + TranslationHandler.Translate(cost.id);
-        }
-        return text.Length > 0 ? text + ")" : text;
+        return costs.Length == 0 ? string.Empty : "(" + string.Join(", ", costs.Select(cost => cost.amount + " " + TranslationHandler.Translate(cost.id))) + ")";
     }
 }

@@ -50,15 +50,13 @@ public abstract class BuildingProcessor
     public class BuildingOptionList
     {
         public string title;
-        public IslandTileStruct tile;
         public List<BuildingOption> options = new List<BuildingOption>();
 
         public BuildingOptionList(string _title, IslandTileStruct _tile)
         {
             title = _title;
-            tile = _tile;
             Profile p = Profile.getInstance();
-            List<QuestGenerator.Quest> quests = p.activeSession.GetQuest(tile.islandId, tile.tileId);
+            List<QuestGenerator.Quest> quests = p.activeSession.GetQuest(_tile.islandId, _tile.tileId);
             if (quests == null)
             {
                 return;

@@ -16,7 +16,6 @@ public class CrewRenderer : MonoBehaviour
     {
         GameObject customer = IxnenexPoolManager.Create(customerPrefab, position, Quaternion.identity);
         customer.transform.SetParent(transform);
-        customer.transform.position = position;
         WaypointFollower follower = customer.GetComponent<WaypointFollower>();
         if (follower == null)
         {

@@ -38,8 +38,8 @@ public class EffectDirector : MonoBehaviour
     /// <summary>
     /// Hides the hint shown before and shows a pooled one from the prefab under holder, its first
     /// child saying header and its second text. With a button given, the hint sits at hintPos
-    /// measured in the button's rect (0.5, -2.5: centred, two button heights below its bottom
-    /// edge), else at position; pivot, when given, becomes the hint's pivot. The two flags only
+    /// measured in the button's rect (0.5, -2.5: centred, two and a half button heights below its
+    /// bottom edge), else at position; pivot, when given, becomes the hint's pivot. The two flags only
     /// tune the look, and nothing is drawn here.
     /// </summary>
     public GameObject ShowHint(GameObject hintPrefab, RectTransform holder, Vector3 position, string header, string text,
@@ -74,7 +74,7 @@ public class EffectDirector : MonoBehaviour
     }
 
     /// <summary>
-    /// count coins fly from one object to the other, each a little later than the one before.
+    /// count coins fly from one object to the other, each arriving a little later than the one before.
     /// </summary>
     public void FlyUpCoins(GameObject from, GameObject to, int count)
     {
@@ -96,7 +96,6 @@ public class EffectDirector : MonoBehaviour
     {
         GameObject flyingText = IxnenexPoolManager.Create(flyingTextPrefab, position, Quaternion.identity);
         flyingText.transform.SetParent(holder != null ? holder : uiEffectHolder.transform);
-        flyingText.transform.position = position;
         flyingText.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = text;
         Transform iconObject = flyingText.transform.GetChild(1);
         iconObject.gameObject.SetActive(icon != null);
@@ -149,7 +148,6 @@ public class EffectDirector : MonoBehaviour
     {
         GameObject flying = IxnenexPoolManager.Create(prefab, from, Quaternion.identity);
         flying.transform.SetParent(holder);
-        flying.transform.position = from;
         flying.transform.localScale = scale;
         if (icon != null)
         {

@@ -25,13 +25,7 @@ public class Fader : SingletonTemplate<Fader>
 
     public void Fade(RectTransform canvas, float fromAlpha, float toAlpha, float duration, bool unscaled, UnityEvent onDone)
     {
-        FadeNormalCallback(canvas, fromAlpha, toAlpha, duration, unscaled, () =>
-        {
-            if (onDone != null)
-            {
-                onDone.Invoke();
-            }
-        });
+        FadeNormalCallback(canvas, fromAlpha, toAlpha, duration, unscaled, () => onDone?.Invoke());
     }
 
     /// <summary>
@@ -43,12 +37,6 @@ public class Fader : SingletonTemplate<Fader>
         overlay.gameObject.SetActive(true);
         overlay.rectTransform.sizeDelta = canvas.sizeDelta;
         overlay.color = new Color(overlay.color.r, overlay.color.g, overlay.color.b, fromAlpha);
-        overlay.DOFade(toAlpha, duration).SetUpdate(unscaled).OnComplete(() =>
-        {
-            if (onDone != null)
-            {
-                onDone();
-            }
-        });
+        overlay.DOFade(toAlpha, duration).SetUpdate(unscaled).OnComplete(() => onDone?.Invoke());
     }
 }

@@ -94,7 +94,7 @@ public class GameSession
     }
 
     /// <summary>
-    /// Trade guild quests are offered only while fewer quests than this are running.
+    /// Quests are offered only while fewer quests than this are running.
     /// </summary>
     public const int MAX_ACTIVE_QUESTS = 5;
     /// <summary>

@@ -19,8 +19,10 @@ public class IntroDialogMenu : MonoBehaviour, MenuManager.Menu
     private Player inputHandler;
     private float shownAt;
 
-    /// <summary>Seconds after showing during which the confirm button is not read, so the press
-    /// that opened the box does not answer it.</summary>
+    /// <summary>
+    /// Seconds after showing during which the confirm button is not read, so the press that
+    /// opened the box does not answer it.
+    /// </summary>
     public const float INPUT_DELAY = 0.4f;
 
     void Awake()

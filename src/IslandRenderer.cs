@@ -12,11 +12,15 @@ public class IslandRenderer : MonoBehaviour
 
     public GameObject buildingPrefab;
 
-    /// <summary>The building objects; index i shows the island's tile i.</summary>
+    /// <summary>
+    /// The building objects; index i shows the island's tile i.
+    /// </summary>
     [HideInInspector]
     public List<GameObject> islandList = new List<GameObject>();
 
-    /// <summary>x of the rightmost building, where scrolling the island ends.</summary>
+    /// <summary>
+    /// x of the rightmost building, where scrolling the island ends.
+    /// </summary>
     [HideInInspector]
     public float rightBorder;
 
@@ -32,7 +36,6 @@ public class IslandRenderer : MonoBehaviour
         GameObject building = IxnenexPoolManager.Create(buildingPrefab, position, Quaternion.identity);
         building.name = tile.buildingType;
         building.transform.SetParent(transform);
-        building.transform.position = position;
 
         BuildingInteractionIcon icon = building.GetComponentInChildren<BuildingInteractionIcon>();
         if (icon != null)

@@ -2,8 +2,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The "loading" text shown while a scene changes. Kept through the load (the default), it stays until the next
-/// scene hides it; otherwise it goes with the scene it was shown in.
+/// The "loading" text shown while a scene changes. Once a Show has kept it through a load (the default), it
+/// survives every later load too, until a scene hides it; shown only the other way, it goes with its scene.
 /// </summary>
 public static class LoadingIndicator
 {

@@ -42,7 +42,9 @@ public class LocalMapScene : MonoBehaviour
         }
     }
 
-    /// <summary>Distance the ship sails in from, left of its dock position.</summary>
+    /// <summary>
+    /// Distance the ship sails in from, left of its dock position.
+    /// </summary>
     public const float DOCKING_DISTANCE = 300f;
     public const float DOCKING_TIME = 3f;
 
@@ -57,7 +59,9 @@ public class LocalMapScene : MonoBehaviour
     public QuestOfferWindow questOfferWindow;
     public LetterDisplay letterDisplay;
 
-    /// <summary>True once the ship has docked; the travel menu offers leaving only then.</summary>
+    /// <summary>
+    /// True once the ship has docked; the travel menu offers leaving only then.
+    /// </summary>
     [HideInInspector]
     public bool canLeave;
 

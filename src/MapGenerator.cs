@@ -620,8 +620,6 @@ public static class MapGenerator
             addedtiles[0].preDefinedTiles.Add("ixnenex_house");
             addedtiles[0].preDefinedTiles.Add("ixnenex_tradepost");
             addedtiles[0].postfixTiles.Add("ixnenex_shipshop");
-            // abandonedCity is static; it is cleared at the top of this method, so only this
-            // map's story city is marked abandoned by Generate.
             abandonedCity = addedtiles[0];
 
             AddPredefinedTileToUniqueRandomCoordinates(ref preDefinedTiles, 0, W / 2, 0, H / 2,

@@ -20,7 +20,6 @@ public abstract class MapRandomEvent : MonoBehaviour
     public Image icon;
 
     protected MapWindow window;
-    protected RandomEventType eventType;
     /// <summary>
     /// Asks the factory to take the event off the map and back into the pool.
     /// </summary>
@@ -52,7 +51,6 @@ public abstract class MapRandomEvent : MonoBehaviour
     public void Init(MapWindow _window, RandomEventType _eventType, EventInteraction _removalRequest)
     {
         window = _window;
-        eventType = _eventType;
         removalRequest = _removalRequest;
     }
 

@@ -82,11 +82,17 @@ public class ShipData
         { SHIP_ADDON.WATER_BARREL, new ModulePurchaseRequirement("module_water_barrel", true, Item(6, "res_lumber"), Item(2, "res_iron_ingot")) },
     };
 
-    /// <summary>Durability one repair point restores (a scrap gives 1 point, 2 with the scrap magnet).</summary>
+    /// <summary>
+    /// Durability one repair point restores (a scrap gives 1 point, 2 with the scrap magnet).
+    /// </summary>
     private const float DURABILITY_PER_REPAIR_POINT = 0.1f;
-    /// <summary>Water carried per storage slot: 4 slots hold 60.</summary>
+    /// <summary>
+    /// Water carried per storage slot: 4 slots hold 60.
+    /// </summary>
     private const int WATER_PER_STORAGE_SLOT = 15;
-    /// <summary>Cargo item burnt as fuel when the tank runs dry, one fuel each.</summary>
+    /// <summary>
+    /// Cargo item burnt as fuel when the tank runs dry, one fuel each.
+    /// </summary>
     private const string FUEL_ITEM = "res_battery";
 
     public SHIP_TYPE shipType;

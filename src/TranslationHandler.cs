@@ -18,8 +18,6 @@ public class TranslationHandler
 
     private Dictionary<string, string> texts = new Dictionary<string, string>();
 
-    public string language;
-
     /// <summary>
     /// The one handler, with the default language loaded on first use.
     /// </summary>
@@ -46,7 +44,6 @@ public class TranslationHandler
             _language = DEFAULT_LANGUAGE;
             file = Resources.Load("strings/" + _language, typeof(TextAsset)) as TextAsset;
         }
-        language = _language;
         texts.Clear();
         if (file != null)
         {

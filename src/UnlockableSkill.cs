@@ -9,7 +9,9 @@ public class UnlockableSkill
     public string id;
     public int level;
     public int max_level;
-    /// <summary>Effect gained per level, e.g. 0.1 is 10 percent.</summary>
+    /// <summary>
+    /// Effect gained per level, e.g. 0.1 is 10 percent.
+    /// </summary>
     public float effectPerLevel;
 
     public UnlockableSkill(string _id, int _max_level, float _effectPerLevel)

@@ -10,7 +10,7 @@ public class WaypointConnector
     /// <summary>
     /// The path from one object to another; a circular path comes back to where it started.
     /// </summary>
-    public List<Waypoint> GetPathTo(GameObject from, GameObject to, bool circular)
+    public List<Waypoint> GetPathTo(GameObject from, GameObject to, bool circular = false)
     {
         List<Waypoint> path = new List<Waypoint>();
         path.Add(GetWaypoint(from));
@@ -20,11 +20,6 @@ public class WaypointConnector
             path.Add(GetWaypoint(from));
         }
         return path;
-    }
-
-    public List<Waypoint> GetPathTo(GameObject from, GameObject to)
-    {
-        return GetPathTo(from, to, false);
     }
 
     /// <summary>

@@ -1,16 +1,13 @@
 // Stand-in for UnityEngine.Coroutine (Unity engine): a running IEnumerator, advanced once a frame.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
+        readonly IEnumerator routine;
         internal bool done;
-        float resumeTime;
-        object waitingFor;
 
         /// <summary>The frame of the last yield: a routine resumes on a later frame only.</summary>
         internal int yieldFrame;
@@ -18,73 +15,27 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            routines.Push(routine);
+            this.routine = routine;
         }
 
-        /// <summary>Runs until the next yield that waits, handling nested routines, WaitForSeconds and async loads.</summary>
+        /// <summary>Runs until the next yield (the game's routines yield null, a frame each).</summary>
         internal void Advance()
         {
             yieldFrame = Time.frameCount;
-            if (Time.time < resumeTime || (waitingFor is Coroutine c && !c.done) || (waitingFor is AsyncOperation op && !op.isDone))
+            try
             {
-                return;
+                done = !routine.MoveNext();
             }
-            waitingFor = null;
-            while (!done)
+            catch (System.Exception e)
             {
-                IEnumerator top = routines.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (System.Exception e)
-                {
-                    Debug.LogException(e);
-                    done = true;
-                    return;
-                }
-                if (!more)
-                {
-                    routines.Pop();
-                    done = routines.Count == 0;
-                    continue;
-                }
-                object y = top.Current;
-                if (y is IEnumerator nested)
-                {
-                    routines.Push(nested);
-                    continue;
-                }
-                if (y is WaitForSeconds w)
-                {
-                    resumeTime = Time.time + w.seconds;
-                }
-                waitingFor = y;
-                return;
+                Debug.LogException(e);
+                done = true;
             }
         }
     }
 
-    public class YieldInstruction
+    /// <summary>A scene load asked for; it happens at the end of the frame.</summary>
+    public class AsyncOperation
     {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    /// <summary>A scene load in progress: done at the end of the frame it was asked in.</summary>
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-
-        public float progress => isDone ? 1f : 0f;
     }
 }

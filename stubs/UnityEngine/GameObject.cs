@@ -101,8 +101,8 @@ namespace UnityEngine
             return placeholder ? (T)(object)AddMissing(typeof(T)) : default;
         }
 
-        /// <summary>A placeholder lacking a T adds one, and when its children carry none its first child gets one (code reads
-        /// [1], the first child's, of a prefab's images).</summary>
+        /// <summary>A placeholder whose children carry no T adds one to itself (when it lacks one) and to its first child (code
+        /// reads [1], the first child's, of a prefab's images).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             if (placeholder && !rect.children.Exists(child => child.go.Hierarchy(true).Any(go => go.components.Exists(c => c is T))))

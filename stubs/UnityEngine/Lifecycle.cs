@@ -1,7 +1,6 @@
 // Stand-in machinery of the Unity engine (no Unity API): calls the engine messages (Awake, OnEnable, Start, Update,
 // OnDisable, OnDestroy) by reflection, as the engine does, and prints what they throw without stopping.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -26,7 +25,7 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Sends a message; an IEnumerator result (a Start coroutine) is started.</summary>
+        /// <summary>Sends a message (calls that method if the component has it).</summary>
         internal static void Send(Component c, string message)
         {
             MethodInfo m = Find(c.GetType(), message);
@@ -36,10 +35,7 @@ namespace UnityEngine
             }
             try
             {
-                if (m.Invoke(c, null) is IEnumerator routine && c is MonoBehaviour mb)
-                {
-                    mb.StartCoroutine(routine);
-                }
+                m.Invoke(c, null);
             }
             catch (TargetInvocationException e)
             {

@@ -7,7 +7,14 @@ namespace UnityEngine
         public int sortingLayerID { get; set; }
         public int sortingOrder { get; set; }
 
-        /// <summary>Seen by a camera: here, whenever its object is active.</summary>
-        public bool isVisible => go.activeInHierarchy;
+        /// <summary>Seen by the main camera: active, and its position on the screen.</summary>
+        public bool isVisible
+        {
+            get
+            {
+                Vector3 p = Camera.main.WorldToScreenPoint(transform.position);
+                return go.activeInHierarchy && p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height;
+            }
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace DG.Tweening.Core
                 startValue = getter();
                 started = true;
             }
-            setter(plugin.Evaluate(this, Eased(time), time));
+            setter(plugin.Evaluate(this, Eased(time)));
         }
     }
 }

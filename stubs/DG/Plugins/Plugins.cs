@@ -28,8 +28,8 @@ namespace DG.Tweening.Plugins.Core
 {
     public abstract class ABSTweenPlugin<T1, T2, TPlugOptions> where TPlugOptions : struct, IPlugOptions
     {
-        /// <summary>The value at eased position s (0..1) of the tween, at the given time in seconds.</summary>
-        public abstract T1 Evaluate(TweenerCore<T1, T2, TPlugOptions> t, float s, float time);
+        /// <summary>The value at eased position s (0..1) of the tween.</summary>
+        public abstract T1 Evaluate(TweenerCore<T1, T2, TPlugOptions> t, float s);
 
         internal static float Lerp(float a, float b, float s, bool snapping = false)
         {
@@ -45,7 +45,7 @@ namespace DG.Tweening.Plugins
     {
         internal static readonly Vector3Plugin instance = new Vector3Plugin();
 
-        public override Vector3 Evaluate(TweenerCore<Vector3, Vector3, VectorOptions> t, float s, float time)
+        public override Vector3 Evaluate(TweenerCore<Vector3, Vector3, VectorOptions> t, float s)
         {
             VectorOptions o = t.plugOptions;
             Vector3 a = t.startValue, b = t.endValue;
@@ -70,7 +70,7 @@ namespace DG.Tweening.Plugins
     {
         internal static readonly Vector2Plugin instance = new Vector2Plugin();
 
-        public override Vector2 Evaluate(TweenerCore<Vector2, Vector2, VectorOptions> t, float s, float time)
+        public override Vector2 Evaluate(TweenerCore<Vector2, Vector2, VectorOptions> t, float s)
         {
             VectorOptions o = t.plugOptions;
             Vector2 v = o.axis == 0 ? t.startValue : t.getter();
@@ -90,7 +90,7 @@ namespace DG.Tweening.Plugins
     {
         internal static readonly ColorPlugin instance = new ColorPlugin();
 
-        public override Color Evaluate(TweenerCore<Color, Color, ColorOptions> t, float s, float time)
+        public override Color Evaluate(TweenerCore<Color, Color, ColorOptions> t, float s)
         {
             Color a = t.startValue, b = t.endValue;
             Color v = t.plugOptions.alphaOnly ? t.getter() : new Color(Lerp(a.r, b.r, s), Lerp(a.g, b.g, s), Lerp(a.b, b.b, s), 0f);

@@ -45,7 +45,7 @@ namespace DG.Tweening.Plugins
             return instance ??= new SpiralPlugin();
         }
 
-        public override Vector3 Evaluate(TweenerCore<Vector3, Vector3, SpiralOptions> t, float s, float time)
+        public override Vector3 Evaluate(TweenerCore<Vector3, Vector3, SpiralOptions> t, float s)
         {
             SpiralOptions o = t.plugOptions;
             float unit = o.mode == SpiralMode.ExpandThenContract ? 1f - Math.Abs(2f * s - 1f) : s;

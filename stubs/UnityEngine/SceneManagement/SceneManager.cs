@@ -8,21 +8,18 @@ namespace UnityEngine.SceneManagement
     {
         static Scene active;
         static string pending;
-        static AsyncOperation operation;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static void LoadScene(string sceneName)
         {
             pending = sceneName;
-            operation = null;
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            pending = sceneName;
-            operation = new AsyncOperation();
-            return operation;
+            LoadScene(sceneName);
+            return new AsyncOperation();
         }
 
         internal static void FinishLoad()
@@ -41,11 +38,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             Time.timeSinceLevelLoad = 0f;
-            if (operation != null)
-            {
-                operation.isDone = true;
-                operation = null;
-            }
             try
             {
                 sceneLoaded?.Invoke(active, LoadSceneMode.Single);
@@ -60,7 +52,6 @@ namespace UnityEngine.SceneManagement
         {
             active = default;
             pending = null;
-            operation = null;
         }
     }
 
@@ -76,7 +67,6 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 }

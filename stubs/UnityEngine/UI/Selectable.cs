@@ -5,15 +5,9 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        Image targetImage;
-
         public bool interactable { get; set; } = true;
 
-        /// <summary>The image the control tints: the one set, else the Image on its own object.</summary>
-        public Image image
-        {
-            get => targetImage != null ? targetImage : GetComponent<Image>();
-            set => targetImage = value;
-        }
+        /// <summary>The image the control tints: the Image on its own object.</summary>
+        public Image image => GetComponent<Image>();
     }
 }

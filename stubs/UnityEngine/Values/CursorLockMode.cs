@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None = 0,
-        Locked = 1,
         Confined = 2
     }
 }
