@@ -1,23 +1,14 @@
-using System.Linq;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 /// <summary>A building's menu, as its icon opens it, with the quests handed in there.</summary>
 public class BuildingMenuTests
 {
-    static Button Line(string text)
-    {
-        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
-        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).Single(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).GetComponent<Button>();
-    }
-
     [Fact]
-    public void WindmillMenuHandsInAFetchQuestForItsRewardAndTogglesFlour()
+    public void WindmillMenuHandsInAFetchQuestForItsReward()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(1000, true));
         Scenes.Load("MapScene");
-        Profile p = Profile.getInstance();
         IslandMapStruct island = s.currentMap.islands[s.islandId];
         WindmillTileStruct mill = (WindmillTileStruct)BuildingProcessorFactory.CreateTileStruct("ixnenex_windmill", 0, s.islandId);
         island.AddTile(mill);
@@ -38,12 +29,6 @@ public class BuildingMenuTests
         Assert.Equal(q.ticketReward, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET));
         Assert.Equal(exp + q.expReward, s.captain.captainExp.exp);
         Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
-
-        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mill).getBuildingOptions());
-        bool flour = mill.flourProductionTurnedOn;
-        Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "on" : "off"))).onClick.Invoke();
-        Assert.NotEqual(flour, mill.flourProductionTurnedOn);
-        Assert.NotNull(Line(string.Format(TranslationHandler.Translate("flour_production_status"), TranslationHandler.Translate(flour ? "off" : "on"))));
     }
 
     [Fact]

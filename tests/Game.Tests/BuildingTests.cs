@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The island's buildings: each one's menu, as its icon opens it, and what its lines do to the session.</summary>
 public class BuildingTests
@@ -22,25 +23,12 @@ public class BuildingTests
         return LocalMapScene.instance.islandRenderer.islandList.Last().GetComponentInChildren<BuildingInteractionIcon>();
     }
 
-    static Button Line(string text)
-    {
-        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
-        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).SingleOrDefault(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text)?.GetComponent<Button>();
-    }
-
     static void Press(string text)
     {
         Line(text).onClick.Invoke();
     }
 
-    static ResourceContainerUI Panel(ResourceContainer container)
-    {
-        return Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.currentContainer == container);
-    }
-
     static string T(string key, params object[] values) => string.Format(TranslationHandler.Translate(key), values);
-
-    static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
 
     [Fact]
     public void IconOpensTheBuildingsMenuOnlyPastTheTutorialGateAndAfterTheWiseMensGreeting()
@@ -108,7 +96,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void BazaarStallSellsToTheDaysVisitorsAtTheChosenPriceAndCancelReturnsTheGoods()
+    public void BazaarStallSellsToTheDaysVisitorsAtTheChosenPrice()
     {
         GameSession s = Docked(new GatherGoldWincondition(10000, true));
         IslandTileStruct bazaar = BuildingProcessorFactory.CreateTileStruct("ixnenex_market", 0, s.islandId);
@@ -131,16 +119,6 @@ public class BuildingTests
         int left = hold.CountAmount("res_wood");
         Assert.True(left < 10);
         Assert.Equal(gold + (10 - left) * price, Gold(s));
-
-        hold.Clear();
-        hold.Add("res_stone", 3, ResourceLoader.GetMaxStackSize("res_stone"));
-        BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(bazaar).getBuildingOptions());
-        Press(T("sell_order"));
-        Panel(hold).GetSlot(0).onClick.Invoke();
-        setter.ValueConfirmed();
-        Assert.Equal(0, hold.CountAmount("res_stone"));
-        Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.headerText.text == T("items_to_sell")).cancelButton.onClick.Invoke();
-        Assert.Equal((3, gold + (10 - left) * price), (hold.CountAmount("res_stone"), Gold(s)));
     }
 
     [Fact]

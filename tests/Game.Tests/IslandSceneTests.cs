@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The island scene itself: docking, scrolling, buying the island, building, pause, leaving, fast-forward,
 /// ship info and the bottom bar, through ResourceGatheringSceneControls and LocalMapScene.</summary>
@@ -19,10 +20,6 @@ public class IslandSceneTests
     }
 
     static IslandMapStruct Island(GameSession session) => session.currentMap.islands[session.islandId];
-
-    static int Gold(GameSession session) => session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
-
-    static string Toast() => ToastPanel.activeToastPanel.toastText.text;
 
     /// <summary>What the game logs (and the errors it throws in its frames) while running.</summary>
     static string Logged(Action run)
@@ -62,7 +59,8 @@ public class IslandSceneTests
         Assert.True(s.getPlayerShip().docked);
         Assert.True(rg.bottomActionMenu.gameObject.activeSelf);
         Assert.True(rg.bottomActionMenu.travelButton.gameObject.activeSelf);
-        Assert.Equal(Island(s).ownership == IslandMapStruct.Ownership.ByAiPurchasable, rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
+        // The home island is not for sale.
+        Assert.False(rg.bottomActionMenu.manageIslandButton.gameObject.activeSelf);
         Assert.Equal(BuildingProcessor.FormatTitle(Island(s).tiles[0]), rg.selectedBuildingDisplay.titleText.text);
 
         // Holding right scrolls, faster the longer it is held, up to the island's end.
@@ -330,5 +328,10 @@ public class IslandSceneTests
         Docked(out GameSession s);
         Assert.Equal(new[] { s.islandId }, s.priceDiscovery.discoveredTowns);
         Assert.NotEmpty(s.priceDiscovery.discoveredPrices);
+
+        // The island's price table lists the town.
+        ResourceGatheringSceneControls.instance.OpenPriceComparer();
+        Assert.True(ResourceGatheringSceneControls.instance.priceComparer.gameObject.activeSelf);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>(), t => t.text == s.currentMap.islands[s.islandId].name);
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The island's screens opened as its buildings open them: ships, modules, the caravan office, quests and the
 /// journal, skills, the mansion and the melody minigames.</summary>
@@ -31,8 +32,6 @@ public class IslandScreensTests
         EngineLoop.Run(30);
     }
 
-    static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
-
     /// <summary>Answers the open dialog yes (or no) once it takes input, then lets its action run.</summary>
     static void Answer(bool yes = true)
     {
@@ -47,8 +46,6 @@ public class IslandScreensTests
         }
         EngineLoop.Run(30);
     }
-
-    static string Toast() => ToastPanel.activeToastPanel.toastText.text;
 
     [Fact]
     public void ABoughtShipIsPaidAndTheOldOneSoldForFortyPercentOfItsPrice()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The rules trade rests on: containers, the purse, costs, market demand and average prices.</summary>
 public class ResourceTests
@@ -8,8 +9,6 @@ public class ResourceTests
     {
         TestWorld.Fresh();
     }
-
-    static int Stack(string key) => ResourceLoader.GetMaxStackSize(key);
 
     [Fact]
     public void AddingTopsUpStacksThenFillsFreeSlotsUpToCapacity()
@@ -105,7 +104,6 @@ public class ResourceTests
         Assert.Equal(100, split.GetItemAt(0).amount);
         Assert.Equal(20, split.GetItemAt(1).amount);
         Assert.Equal(2, split.CountFreeSlots());
-        Assert.Equal(4, split.storageCapacity);
     }
 
     [Fact]

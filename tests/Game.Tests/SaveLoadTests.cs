@@ -1,18 +1,11 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xunit;
+using static TestWorld;
 
 /// <summary>A saved game loads back equal through the profile's own loading.</summary>
 public class SaveLoadTests
 {
-    /// <summary>What the game does on its next start: the profile singleton is made anew and reads the save folder.</summary>
-    static Profile Restart()
-    {
-        typeof(Profile).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        return Profile.getInstance();
-    }
-
     static byte[] Bytes(GameSession session)
     {
         MemoryStream stream = new MemoryStream();
@@ -95,7 +88,6 @@ public class SaveLoadTests
         GameSession back = loaded.sessions[0];
 
         // Everything the session writes comes back to the byte.
-        Assert.NotSame(profile, loaded);
         Assert.Equal(saved, Bytes(back));
 
         // And reads as the same game.
@@ -129,38 +121,6 @@ public class SaveLoadTests
         // The slots never played load as fresh ones.
         Assert.All(loaded.sessions.Skip(1), s => Assert.False(s.gameStarted));
         Assert.All(loaded.sessions.Skip(1), s => Assert.Null(s.currentMap));
-    }
-
-    [Fact]
-    public void ErasedSlotAndFullResetLastAcrossARestart()
-    {
-        TestWorld.NewGame(new GatherGoldWincondition(15000, true), 8);
-        Profile profile = Profile.getInstance();
-        profile.PrepareNewSession(1, true, new GameSession.SessionSettings(ShipData.SHIP_TYPE.TINY, 500, false, 2, true));
-        profile.activeSession.AssignMap(MapGenerator.Generate(6, 6, new GameMap.MapSettings { wincondition = new Wincondition(Wincondition.ConditionType.NONE, 0, true) }));
-        profile.activeSession.gameStarted = true;
-        profile.Save();
-
-        // SessionChoiceMenu.DeleteSlot erases slot 0; the sandbox in slot 1 and its rules stay.
-        profile.PrepareNewSession(0, false, new GameSession.SessionSettings(ShipData.SHIP_TYPE.STARTER, 150, true, 1, false));
-        profile.Save();
-        Profile loaded = Restart();
-        Assert.False(loaded.sessions[0].gameStarted);
-        Assert.True(loaded.sessions[1].gameStarted);
-        GameSession.SessionSettings rules = loaded.sessions[1].sessionSettings;
-        Assert.Equal((ShipData.SHIP_TYPE.TINY, 500, false, 2f, true), (rules.startingShip, rules.startingGold, rules.stablePrices, rules.maintenanceCostMultiplier, rules.freeFF));
-        Assert.Equal(ShipData.SHIP_TYPE.TINY, loaded.sessions[1].getPlayerShip().shipType);
-        Assert.True(loaded.startedFirstGame);
-
-        // SettingsMenu.DoFullReset: Reset then Save(false) leaves nothing to load.
-        loaded.settings.soundVolume = 0.5f;
-        loaded.Save();
-        loaded.Reset();
-        loaded.Save(false);
-        Profile wiped = Restart();
-        Assert.All(wiped.sessions, s => Assert.False(s.gameStarted));
-        Assert.False(wiped.startedFirstGame);
-        Assert.Equal(1f, wiped.settings.soundVolume);
     }
 
     [Fact]

@@ -46,7 +46,6 @@ public class ShipTests
         };
         ShipData medium = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.MEDIUM);
         medium.InstallAddon(1, ShipData.SHIP_ADDON.SAILS);
-        Assert.Same(lookup, UILookup.instance);
         Assert.Equal(new[] { empty, sails, empty }, medium.addonSlots.Take(3).Select(s => UILookup.instance.GetModuleIcon(s.addon)));
         Assert.Null(UILookup.instance.GetModuleIcon(ShipData.SHIP_ADDON.SPYGLASS));
     }

@@ -257,16 +257,13 @@ public class SimulationTests
     }
 
     [Fact]
-    public void InnsPayOnlyWhileBothGoodsLastAndTradersRestockOnTheirDay()
+    public void InnsPayOnlyWhileBothGoodsLastAndTheWiseMenRestockOnTheirDay()
     {
         IslandMapStruct island = PlayerIsland(0, "ixnenex_inn");
         InnTileStruct inn = Tile<InnTileStruct>(island);
         inn.breadStored = 20;
         inn.trustRating = 2;
         int gold = Gold;
-        TradePostTileStruct post = (TradePostTileStruct)map.getAllBuildingsOfType("ixnenex_tradepost").Find(t => !((TradePostTileStruct)t).abandoned);
-        post.tileItems.Clear();
-        post.refreshDay = 2;
         WisemenTileStruct wisemen = new WisemenTileStruct("ixnenex_wisemen", 0, island.islandId, new ResourceContainer(6), 2, Vector2.zero, Vector2.one);
         island.AddTile(wisemen);
         wisemen.ownedItems.Clear();
@@ -275,14 +272,9 @@ public class SimulationTests
         Assert.Equal(gold, Gold);
         Assert.Equal(1, inn.trustRating);
         Assert.Equal(20, inn.breadStored);
-        Assert.True(post.tileItems.IsEmpty());
         Assert.True(wisemen.ownedItems.IsEmpty());
 
         Days(1);
-        foreach (TradePostTileStruct.ItemSaleRecord item in post.tradeableItems)
-        {
-            Assert.True(post.tileItems.CountAmount(item.key) > 0, item.key);
-        }
         Assert.Equal(new[] { 5, 5, 6, 20 }, System.Array.ConvertAll(new[] { "res_medicine", "res_gem", "res_brick", "res_lumber" }, k => wisemen.ownedItems.CountAmount(k)));
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Puts each test on a fresh engine and a wiped profile in a save folder of the test run's own, and starts a game
@@ -19,11 +21,18 @@ public static class TestWorld
         SceneManager.sceneLoaded += (scene, mode) => loadedScene = scene.name;
     }
 
+    /// <summary>What the game does on its next start: the profile singleton is made anew and reads the save folder.</summary>
+    public static Profile Restart()
+    {
+        typeof(Profile).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        return Profile.getInstance();
+    }
+
     /// <summary>A new run of the start on the same save folder: the profile is read again, then LoadingScene runs.</summary>
     public static Profile NewRun()
     {
-        typeof(Profile).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Profile.preliminaryLanguage = null;
+        Restart();
         Scenes.Load("LoadingScene");
         EngineLoop.Run(3);
         return Profile.getInstance();
@@ -45,6 +54,25 @@ public static class TestWorld
         profile.activeSession.AssignMap(MapGenerator.Generate(size, size, new GameMap.MapSettings { wincondition = condition }));
         profile.activeSession.gameStarted = true;
         return profile.activeSession;
+    }
+
+    public static int Gold(GameSession s) => s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
+
+    public static int Stack(string key) => ResourceLoader.GetMaxStackSize(key);
+
+    public static string Toast() => ToastPanel.activeToastPanel.toastText.text;
+
+    /// <summary>The open panel showing that container.</summary>
+    public static ResourceContainerUI Panel(ResourceContainer container)
+    {
+        return UnityEngine.Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.currentContainer == container);
+    }
+
+    /// <summary>The open building menu's active line with that text, if there is one.</summary>
+    public static Button Line(string text)
+    {
+        Transform holder = BuildingInteractionMenu.activeMenu.optionHolder;
+        return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).SingleOrDefault(t => t.gameObject.activeSelf && t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text)?.GetComponent<Button>();
     }
 
     /// <summary>Every message sent on a channel from now on.</summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>Trade post prices, stock, tax and level, price discovery, and caravans trading at posts.</summary>
 public class TradeTests
@@ -24,8 +25,6 @@ public class TradeTests
         }
         return posts;
     }
-
-    static int Stack(string key) => ResourceLoader.activeLoader.resourceDictionary[key].maxStackSize;
 
     static int BasePrice(string key) => ResourceLoader.activeLoader.resourceDictionary[key].basePriceBronzeCoins;
 

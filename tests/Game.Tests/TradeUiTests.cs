@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static TestWorld;
 
 /// <summary>Jobs 14 to 16: trading at a trade post, stocking the player's market, storage, donations and marks,
 /// through ContainerControls in the island scene, its panels clicked as the player clicks them.</summary>
@@ -13,14 +14,6 @@ public class TradeUiTests
         Scenes.Load("MapScene");
         return GameObject.Find("ContainerControls").GetComponent<ContainerControls>();
     }
-
-    /// <summary>The open panel showing that container.</summary>
-    static ResourceContainerUI Panel(ResourceContainer container)
-    {
-        return Object.FindObjectsOfType<ResourceContainerUI>().Single(p => p.currentContainer == container);
-    }
-
-    static int Stack(string key) => ResourceLoader.GetMaxStackSize(key);
 
     /// <summary>A trade post building (with its icon) on a post of the map, its stock emptied and its money set.</summary>
     static TradePost Post(GameSession session)

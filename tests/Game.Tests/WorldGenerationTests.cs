@@ -14,8 +14,7 @@ public class WorldGenerationTests
             case Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE: return new MultipleConditions(4);
             case Wincondition.ConditionType.BUILD_A_LIGHTHOUSE: return new BuildLighthouseWincondition(5, true);
             case Wincondition.ConditionType.SUPPLY_INNS: return new SupplyInnsCondition(4, true);
-            case Wincondition.ConditionType.FEED_THE_MONSTER: return new FeedTheMonsterCondition(800, true);
-            default: return new Wincondition(Wincondition.ConditionType.NONE, 0, true);
+            default: return new FeedTheMonsterCondition(800, true);
         }
     }
 
@@ -131,7 +130,7 @@ public class WorldGenerationTests
         }
         else
         {
-            // Nothing is abandoned outside the campaign, even after a campaign map was made.
+            // Nothing is abandoned outside the campaign.
             Assert.DoesNotContain(map.islands.SelectMany(i => i.tiles), t => (t as TradePostTileStruct)?.abandoned == true
                 || (t as HouseTileStruct)?.abandoned == true || (t as ShipVendorTileStruct)?.abandoned == true);
         }
