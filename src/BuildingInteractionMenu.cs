@@ -28,6 +28,7 @@ public class BuildingInteractionMenu : MonoBehaviour
     public void Init(BuildingProcessor.BuildingOptionList optionList)
     {
         gameObject.SetActive(true);
+        Explain(string.Empty, string.Empty);
         Refresh(optionList);
         MenuManager.AttemptOpen(menu, true);
     }

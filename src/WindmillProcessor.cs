@@ -51,13 +51,13 @@ public class WindmillProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
     public void ExplainFlour()
     {
         // Level 0 gives 7 and 2 as the format values; level 2 gives 21 and 6.
-        ExplainAction(string.Format((windmillTile.flourProductionTurnedOn)?TranslationHandler.Translate("turn_item_production_off"):TranslationHandler.Translate("turn_item_production_on"), TranslationHandler.Translate("res_lumber")), string.Format(TranslationHandler.Translate("flour_production_description"),7*(this.tile.buildingLevel+1), (this.tile.buildingLevel+1)*2));
+        ExplainAction(string.Format((windmillTile.flourProductionTurnedOn)?TranslationHandler.Translate("turn_item_production_off"):TranslationHandler.Translate("turn_item_production_on"), TranslationHandler.Translate("res_flour")), string.Format(TranslationHandler.Translate("flour_production_description"),7*(this.tile.buildingLevel+1), (this.tile.buildingLevel+1)*2));
     }
 
     public void ExplainDyes()
     {
         // Same scaling with 3 per level: level 1 gives 6 and 4.
-        ExplainAction(string.Format((windmillTile.dyeProductionTurnedOn) ? TranslationHandler.Translate("turn_item_production_off") : TranslationHandler.Translate("turn_item_production_on"), TranslationHandler.Translate("res_lumber")), string.Format(TranslationHandler.Translate("dye_production_description"), 3 * (this.tile.buildingLevel + 1), (this.tile.buildingLevel + 1) * 2));
+        ExplainAction(string.Format((windmillTile.dyeProductionTurnedOn) ? TranslationHandler.Translate("turn_item_production_off") : TranslationHandler.Translate("turn_item_production_on"), TranslationHandler.Translate("res_dyes")), string.Format(TranslationHandler.Translate("dye_production_description"), 3 * (this.tile.buildingLevel + 1), (this.tile.buildingLevel + 1) * 2));
     }
 
     public GameObject getDescriptor()
