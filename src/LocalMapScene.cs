@@ -163,7 +163,7 @@ public class LocalMapScene : MonoBehaviour
     public void CheckShowTutorial()
     {
         GameSession session = Profile.getInstance().activeSession;
-        if (!session.isCampaign() || session.tutorialStep >= GameSession.TUTORIAL_STEP.END)
+        if (session.tutorialStep >= GameSession.TUTORIAL_STEP.END)
         {
             return;
         }
@@ -249,7 +249,7 @@ public class LocalMapScene : MonoBehaviour
 
     /// <summary>
     /// The captain plays the carrots' melody to cheer them up; once played, the carrot's menu
-    /// opens.
+    /// opens. Cancelled, the music comes back as after the played tune.
     /// </summary>
     public void WakeUpCarrot()
     {
@@ -264,6 +264,7 @@ public class LocalMapScene : MonoBehaviour
                     break;
                 }
             }
-        }, () => { }, spellPlaying.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
+        }, () => MusicHandler.FadeIn(MusicHandler.currentHandler.musicSource, 0f, MusicHandler.currentHandler.activeInterface.getMusicVolume(), 1.5f),
+        spellPlaying.sheet.DEFAULT_NOTE_POSITIONS, 0, -1, -1, 8, string.Empty);
     }
 }

@@ -71,7 +71,8 @@ public class Profile
 
     /// <summary>
     /// Puts a fresh session with these settings into the slot and makes it the active one.
-    /// startingGame is set when a game is being started in it (not when a slot is erased).
+    /// startingGame is set when a game is being started in it (not when a slot is erased). The
+    /// profile is saved, so an erased slot stays erased.
     /// </summary>
     public void PrepareNewSession(int slot, bool startingGame, GameSession.SessionSettings sessionSettings)
     {
@@ -81,6 +82,7 @@ public class Profile
         {
             startedFirstGame = true;
         }
+        Save();
     }
 
     public void SetSession(int slot)

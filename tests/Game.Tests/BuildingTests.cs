@@ -11,7 +11,6 @@ public class BuildingTests
     {
         GameSession s = TestWorld.NewGame(condition);
         Scenes.Load("MapScene");
-        s.tutorialStep = GameSession.TUTORIAL_STEP.END;
         return s;
     }
 
@@ -454,7 +453,6 @@ public class BuildingTests
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.islandId = s.currentMap.islands.First(i => i.ownership == IslandMapStruct.Ownership.ByAiPurchasable).islandId;
-        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         Scenes.Load("MapScene");
         EngineLoop.Run(100);
         Assert.True(ResourceGatheringSceneControls.instance.bottomActionMenu.manageIslandButton.gameObject.activeSelf);

@@ -13,7 +13,6 @@ public class IslandSceneTests
     static ResourceGatheringSceneControls Docked(out GameSession session)
     {
         session = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
-        session.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         Scenes.Load("MapScene");
         EngineLoop.Run(100);
         return ResourceGatheringSceneControls.instance;
@@ -42,7 +41,6 @@ public class IslandSceneTests
     public void DockingLaysOutTheSessionsIslandAndScrollingNamesTheBuildingInFront()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
-        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
         ResourceGatheringSceneControls rg = null;
         IslandRenderer island = null;
@@ -260,7 +258,6 @@ public class IslandSceneTests
     public void ArrivingHidesTheLoadingTextAndFastForwardWhileStillDockingOnlyEndsTheDocking()
     {
         GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
-        s.SetStep(GameSession.TUTORIAL_STEP.TASK_SELL_DONE);
         s.getPlayerShip().docked = false;
         Scenes.Load("MapScene");
         LoadingIndicator.Show(TranslationHandler.Translate("loading"));
@@ -300,7 +297,8 @@ public class IslandSceneTests
     [Fact]
     public void TheTutorialShowsTheUnclesLinesOnDockingUntilTheShipMustBeFuelledAndKeepsTheShipHere()
     {
-        GameSession s = TestWorld.NewGame(new MultipleConditions(4), 10);
+        // Not only in the campaign: a gold-mode game with the tutorial on plays it too.
+        GameSession s = TestWorld.NewGame(new GatherGoldWincondition(10000, true));
         s.SetStep(GameSession.TUTORIAL_STEP.START_SHOW_INTRO);
         Scenes.Load("MapScene");
         EngineLoop.Run(100);

@@ -182,19 +182,23 @@ public class MainMenuTests
     {
         Profile profile = MainMenu();
         StartedSlot(profile, 0);
+        profile.Save();
         SessionChoiceMenu slots = MainMenuScene.instance.sessionChoiceMenu;
 
-        // "No" keeps it.
+        // "No" keeps it, also on the next start.
         slots.DeleteSlot(0);
         EngineLoop.Run(15);
         ModalMenu.currentMenu.Cancel();
+        profile = TestWorld.NewRun();
         Assert.True(profile.sessions[0].gameStarted);
 
+        slots = MainMenuScene.instance.sessionChoiceMenu;
         slots.DeleteSlot(0);
         EngineLoop.Run(15);
         ModalMenu.currentMenu.Confirm();
         Assert.False(profile.sessions[0].gameStarted);
         Assert.False(slots.deleteProfileButtons[0].gameObject.activeSelf);
+        Assert.False(TestWorld.NewRun().sessions[0].gameStarted);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Puts each test on a fresh engine and a wiped profile in a save folder of the test run's own, and starts a game
-/// the way ModeSetupMenu.StartGame does.
+/// the way ModeSetupMenu.StartGame does, past the tutorial.
 /// </summary>
 public static class TestWorld
 {
@@ -53,6 +53,7 @@ public static class TestWorld
         profile.PrepareNewSession(0, true, new GameSession.SessionSettings(ShipData.SHIP_TYPE.STARTER, 150, true));
         profile.activeSession.AssignMap(MapGenerator.Generate(size, size, new GameMap.MapSettings { wincondition = condition }));
         profile.activeSession.gameStarted = true;
+        profile.activeSession.tutorialStep = GameSession.TUTORIAL_STEP.END;
         return profile.activeSession;
     }
 
