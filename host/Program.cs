@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start: does the engine's part. Loads LoadingScene, then reads typed lines from standard input, each
-/// followed by a second of frames: `Type.Method args`, `Type[N].Method args`, `press Action`, `frames N`,
+/// followed by a second of frames: `Type.Method args`, `Type[N].Method args`, `press Action [frames]`, `frames N`,
 /// `show`, `quit`.
 /// </summary>
 public static class Program
@@ -44,7 +44,7 @@ public static class Program
         switch (words[0])
         {
             case "press":
-                EngineLoop.Press(words[1]);
+                EngineLoop.Press(words[1], words.Count > 2 ? int.Parse(words[2]) : 1);
                 return;
             case "frames":
                 EngineLoop.Run(int.Parse(words[1]));

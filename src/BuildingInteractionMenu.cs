@@ -1,3 +1,4 @@
+using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -77,10 +78,17 @@ public class BuildingInteractionMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes the menu, then runs what the chosen option does next.
+    /// Closes the menu in the next frame, so the press that chose the option acts on nothing else, then runs
+    /// what the chosen option does next.
     /// </summary>
     public void CloseMenu(MenuManager.OnActionCallback callback)
     {
+        StartCoroutine(CloseAfterFrame(callback));
+    }
+
+    private IEnumerator CloseAfterFrame(MenuManager.OnActionCallback callback)
+    {
+        yield return null;
         MenuManager.AttemptClose(menu);
         characterLine.gameObject.SetActive(false);
         gameObject.SetActive(false);

@@ -151,14 +151,14 @@ public class LocalMapScene : MonoBehaviour
         { GameSession.TUTORIAL_STEP.ASCEND_TO_BOARD_THE_BALLOON, GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT },
         { GameSession.TUTORIAL_STEP.GOT_GUILD_TASK, GameSession.TUTORIAL_STEP.BUILD_A_MAILBOX },
         { GameSession.TUTORIAL_STEP.BUILD_A_MAILBOX, GameSession.TUTORIAL_STEP.SAIL_CALL },
+        { GameSession.TUTORIAL_STEP.SAIL_CALL, GameSession.TUTORIAL_STEP.VISIT_MARKET },
         { GameSession.TUTORIAL_STEP.COMPLETE_QUEST, GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING },
         { GameSession.TUTORIAL_STEP.TASK_SELL, GameSession.TUTORIAL_STEP.TASK_SELL_WAITING },
         { GameSession.TUTORIAL_STEP.TASK_SELL_DONE, GameSession.TUTORIAL_STEP.END }
     };
 
     /// <summary>
-    /// Shows the tutorial line of the current step, if it has one, and moves the step on. Arriving
-    /// at an island other than the capital after the sail call starts the market step.
+    /// Shows the tutorial line of the current step, if it has one, and moves the step on.
     /// </summary>
     public void CheckShowTutorial()
     {
@@ -166,11 +166,6 @@ public class LocalMapScene : MonoBehaviour
         if (session.tutorialStep >= GameSession.TUTORIAL_STEP.END)
         {
             return;
-        }
-
-        if (session.tutorialStep == GameSession.TUTORIAL_STEP.SAIL_CALL && session.islandId != session.currentMap.capitalIsland.islandId)
-        {
-            session.SetStep(GameSession.TUTORIAL_STEP.VISIT_MARKET, true);
         }
 
         GameSession.TUTORIAL_STEP step = session.tutorialStep;

@@ -1,5 +1,5 @@
-// Stand-in for Rewired.Keyboard (Rewired input): a key is down only in the frame the start pressed it
-// (EngineLoop.Press with the KeyCode's name, e.g. "Escape").
+// Stand-in for Rewired.Keyboard (Rewired input): a key is held in the frames the start holds it (EngineLoop.Press
+// with the KeyCode's name, e.g. "Escape"), down in the first of them.
 using UnityEngine;
 
 namespace Rewired
@@ -13,7 +13,7 @@ namespace Rewired
 
         public bool GetKeyDown(KeyCode key)
         {
-            return EngineLoop.IsPressed(key.ToString());
+            return EngineLoop.IsPressedDown(key.ToString());
         }
     }
 }

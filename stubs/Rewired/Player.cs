@@ -1,5 +1,6 @@
-// Stand-in for Rewired.Player (Rewired input): an action is down only in the frame the start pressed it
-// (EngineLoop.Press with the action's name); an axis reads 1 while its action is pressed, else 0.
+// Stand-in for Rewired.Player (Rewired input): an action is held in the frames the start holds it (EngineLoop.Press
+// with the action's name), down in the first of them; an axis reads 1 while its action is held, -1 while "-" and its
+// name is held, else 0.
 using UnityEngine;
 
 namespace Rewired
@@ -21,10 +22,10 @@ namespace Rewired
 
         public bool GetButtonDown(string actionName)
         {
-            return EngineLoop.IsPressed(actionName);
+            return EngineLoop.IsPressedDown(actionName);
         }
 
-        /// <summary>True in the frame after the press.</summary>
+        /// <summary>True in the frame after the last held one.</summary>
         public bool GetButtonUp(string actionName)
         {
             return EngineLoop.IsReleased(actionName);
@@ -32,7 +33,7 @@ namespace Rewired
 
         public float GetAxis(string actionName)
         {
-            return EngineLoop.IsPressed(actionName) ? 1f : 0f;
+            return EngineLoop.IsPressed(actionName) ? 1f : EngineLoop.IsPressed("-" + actionName) ? -1f : 0f;
         }
     }
 }

@@ -23,20 +23,27 @@ namespace UnityEngine
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static HashSet<string> pressedNext = new HashSet<string>();
+        static readonly Dictionary<string, int> held = new Dictionary<string, int>();
         static HashSet<string> pressed = new HashSet<string>();
         static HashSet<string> pressedBefore = new HashSet<string>();
 
-        /// <summary>Holds a key (a KeyCode name, "Mouse0" for a mouse button) or a Rewired action down for the next frame.</summary>
-        public static void Press(string name)
+        /// <summary>Holds a key (a KeyCode name, "Mouse0" for a mouse button) or a Rewired action down for the next
+        /// frames (one unless told more), as a player holds a direction.</summary>
+        public static void Press(string name, int frames = 1)
         {
-            pressedNext.Add(name);
+            held[name] = frames;
         }
 
-        /// <summary>Down in this frame (pressed with Press before it).</summary>
+        /// <summary>Held down in this frame (pressed with Press before it).</summary>
         public static bool IsPressed(string name)
         {
             return pressed.Contains(name);
+        }
+
+        /// <summary>Pressed down in this frame: held now, not in the frame before.</summary>
+        public static bool IsPressedDown(string name)
+        {
+            return pressed.Contains(name) && !pressedBefore.Contains(name);
         }
 
         /// <summary>Released in this frame: it was down in the frame before.</summary>
@@ -52,8 +59,14 @@ namespace UnityEngine
         public static void Step()
         {
             pressedBefore = pressed;
-            pressed = pressedNext;
-            pressedNext = new HashSet<string>();
+            pressed = new HashSet<string>(held.Keys);
+            foreach (string name in pressed)
+            {
+                if (--held[name] <= 0)
+                {
+                    held.Remove(name);
+                }
+            }
             Time.Advance();
 
             var behaviours = new List<Behaviour>();
@@ -125,7 +138,7 @@ namespace UnityEngine
             roots.Clear();
             pendingDestroy.Clear();
             coroutines.Clear();
-            pressedNext.Clear();
+            held.Clear();
             pressed.Clear();
             pressedBefore.Clear();
             Time.Reset();

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input (Unity engine): the mouse rests at the screen's centre; buttons are down only
-// in the frame the start pressed them ("Mouse0", "Mouse1", ...) with EngineLoop.Press.
+// Stand-in for UnityEngine.Input (Unity engine): the mouse rests at the screen's centre; buttons are held in the
+// frames the start holds them ("Mouse0", "Mouse1", ...) with EngineLoop.Press, down in the first of them.
 namespace UnityEngine
 {
     public static class Input
@@ -15,7 +15,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button)
         {
-            return EngineLoop.IsPressed("Mouse" + button);
+            return EngineLoop.IsPressedDown("Mouse" + button);
         }
 
         public static bool GetMouseButtonUp(int button)

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 using static TestWorld;
 
@@ -22,6 +23,7 @@ public class BuildingMenuTests
         BuildingInteractionMenu.activeMenu.Init(BuildingProcessorFactory.GetTileProcessor(mill).getBuildingOptions());
         Assert.Equal("Windmill (level 1)", BuildingInteractionMenu.activeMenu.title.text);
         Line(q.GetName()).onClick.Invoke();
+        EngineLoop.Step();
 
         Assert.True(q.wasCompleted());
         Assert.Equal(0, hold.CountAmount("res_wood"));

@@ -22,9 +22,11 @@ public class BuildingTests
         return LocalMapScene.instance.islandRenderer.islandList.Last().GetComponentInChildren<BuildingInteractionIcon>();
     }
 
+    /// <summary>Chooses the line; a line that closes the menu acts in the next frame.</summary>
     static void Press(string text)
     {
         Line(text).onClick.Invoke();
+        EngineLoop.Step();
     }
 
     static string T(string key, params object[] values) => string.Format(TranslationHandler.Translate(key), values);

@@ -295,6 +295,26 @@ public class IslandSceneTests
     }
 
     [Fact]
+    public void OneConfirmPressChoosesTheMenusLineAndOpensNothingElse()
+    {
+        ResourceGatheringSceneControls rg = Docked(out GameSession s);
+        GameObject depot = LocalMapScene.instance.islandRenderer.islandList.First(b => b.name == "ixnenex_fueldepot");
+        Camera.main.transform.position = new Vector3(depot.transform.position.x, 0, Camera.main.transform.position.z);
+        s.getPlayerShip().currentFuel = 0;
+        EngineLoop.Step();
+        EngineLoop.Press(PlayerInputAxes.GetConfirmButtonName(0));
+        EngineLoop.Run(5);
+        Assert.Equal(BuildingProcessor.FormatTitle(Island(s).GetFirstTileWithType("ixnenex_fueldepot")), BuildingInteractionMenu.activeMenu.title.text);
+
+        // Refuel closes the menu; the same press does not open it again.
+        EngineLoop.Press(PlayerInputAxes.GetConfirmButtonName(0));
+        EngineLoop.Run(5);
+        Assert.True(s.getPlayerShip().currentFuel > 0);
+        Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
+        Assert.False(MenuManager.currentManager.hasMenuOpen());
+    }
+
+    [Fact]
     public void TheTutorialShowsTheUnclesLinesOnDockingUntilTheShipMustBeFuelledAndKeepsTheShipHere()
     {
         // Not only in the campaign: a gold-mode game with the tutorial on plays it too.
@@ -318,6 +338,16 @@ public class IslandSceneTests
         EngineLoop.Run(30);
         Assert.Equal(TranslationHandler.Translate("complete_uncles_task_first"), Toast());
         Assert.Equal("MapScene", TestWorld.loadedScene);
+
+        // Once the post office's task is taken, the sail call lets the ship leave.
+        s.SetStep(GameSession.TUTORIAL_STEP.BUILD_A_MAILBOX);
+        LocalMapScene.instance.CheckShowTutorial();
+        rg.tutorialIntroMenu.Confirm();
+        Assert.Equal(TranslationHandler.Translate("tutorial_sail_call"), rg.tutorialIntroMenu.dialogText.text);
+        rg.tutorialIntroMenu.Confirm();
+        rg.BackToNavigation();
+        EngineLoop.Run(60);
+        Assert.Equal("NavigationScene", TestWorld.loadedScene);
     }
 
     [Fact]
