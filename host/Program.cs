@@ -62,7 +62,8 @@ public static class Program
         Call(m.Groups[1].Value, m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0, m.Groups[3].Value, words.Skip(1).ToList());
     }
 
-    /// <summary>Calls a method (public or not) on the index-th active component of the type, as a click or an engine message does.</summary>
+    /// <summary>Calls a method (public or not) on the index-th active component of the type, as a click or an engine message does
+    /// (on a hidden one of the scene's when none is active).</summary>
     static void Call(string typeName, int index, string methodName, List<string> args)
     {
         Type type = Assembly.Load("Game").GetTypes().Concat(typeof(GameObject).Assembly.GetTypes()).FirstOrDefault(t => t.Name == typeName);
@@ -72,6 +73,11 @@ public static class Program
             return;
         }
         Component[] found = ActiveComponents().Where(type.IsInstanceOfType).ToArray();
+        if (found.Length == 0)
+        {
+            // A button of an open screen may call a hidden screen's method (its Open).
+            found = Scenes.built.SelectMany(go => go.GetComponentsInChildren<Component>(true)).Where(type.IsInstanceOfType).ToArray();
+        }
         if (index >= found.Length)
         {
             Console.WriteLine("No active " + typeName + "[" + index + "]");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,9 +19,9 @@ public static class Scenes
     static readonly Dictionary<string, string[]> roots = new Dictionary<string, string[]>
     {
         ["LoadingScene"] = new string[] { "MenuManager", "MusicHandler", "MusicHolder", "Fader", "LanguageChoiceMenu+Image", "LoadingScene" },
-        ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "MainMenuScene",
-            "SessionChoiceOverlay+Image/SessionChoiceMenu", "ModeSetupMenu+Image", "SandboxSetupMenu+Image", "SettingsMenu+Image", "GameSettingsMenu+Image",
-            "GraphicSettingsMenu+Image", "CreditsMenu+Image" },
+        ["MainMenuScene"] = new string[] { "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader", "UILookup", "MainMenuScene",
+            "-SessionChoiceOverlay+Image/SessionChoiceMenu", "-ModeSetupMenu+Image", "-SandboxSetupMenu+Image", "-SettingsMenu+Image", "-GameSettingsMenu+Image",
+            "-GraphicSettingsMenu+Image", "-CreditsMenu+Image" },
         ["NavigationScene"] = new string[] { "IxnenexPoolManager", "MenuManager", "ModalMenu", "ToastPanel", "MusicHandler", "MusicHolder", "Fader",
             "EffectDirector", "AmbientPlayer+DictionaryHolder", "ControllerEngine", "UILookup", "ContainerControls", "BottomMenu/BottomActionMenu",
             "ResourceHolder/ResourceInfoDisplay", "ShipInfoMenu", "-PriceComparer+Image", "-CaravanMenu", "-NewWeekDisplay+Image", "-PauseMenu+Image",
@@ -34,12 +35,21 @@ public static class Scenes
             "-ItemGainedMenu+Image", "-CharacterSkillWindow+Image", "-VictoryMenu+Image", "-CampaignVictoryMenu+Image", "-DefeatMenu+Image" },
     };
 
-    /// <summary>Per scene, the Inspector parts ("TypeName.fieldName") the scene holds inactive until the game shows them
+    /// <summary>The Inspector parts ("TypeName.fieldName") every scene holds inactive until the game shows them
     /// (a panel's sub-panels that it toggles).</summary>
-    static readonly Dictionary<string, string[]> hiddenParts = new Dictionary<string, string[]>
+    static readonly string[] hiddenParts = { "ShipInfoMenu.storage", "ShipInfoMenu.waterBarrel", "ShipInfoMenu.humanDisplay" };
+
+    /// <summary>Inspector parts ("TypeName.fieldName") that sit on a root object (named) instead of a blank child, where
+    /// the code closes or rebuilds them as that object: the save slots' menu is their overlay, the caravan menu's is the
+    /// menu itself.</summary>
+    static readonly Dictionary<string, string> partsOn = new Dictionary<string, string>
     {
-        ["MapScene"] = new string[] { "ShipInfoMenu.storage", "ShipInfoMenu.waterBarrel", "ShipInfoMenu.humanDisplay" },
+        ["SessionChoiceMenu.profileSelectionMenu"] = "SessionChoiceOverlay",
+        ["CaravanMenu.menu"] = "CaravanMenu",
     };
+
+    /// <summary>The root objects of the scene loaded last, shown or hidden.</summary>
+    public static List<GameObject> built = new List<GameObject>();
 
     /// <summary>Inspector array/list lengths keyed "TypeName.fieldName" (otherwise one element), in every scene.</summary>
     static readonly Dictionary<string, int> counts = new Dictionary<string, int>
@@ -124,6 +134,19 @@ public static class Scenes
                 hidden.Add(go);
             }
         }
+        built = created;
+        foreach (KeyValuePair<string, string> part in partsOn)
+        {
+            FieldInfo field = game.GetType(part.Key.Split('.')[0])?.GetField(part.Key.Split('.')[1]);
+            Component[] components = created.SelectMany(go => go.GetComponentsInChildren<Component>(true)).ToArray();
+            Component owner = components.FirstOrDefault(c => field != null && field.DeclaringType.IsInstanceOfType(c));
+            if (owner != null)
+            {
+                Component on = components.First(c => c.name == part.Value).gameObject.AddComponent(field.FieldType);
+                EngineLoop.ScreenParts.Add(on);
+                field.SetValue(owner, on);
+            }
+        }
         foreach (GameObject go in created)
         {
             go.SetActive(true);
@@ -132,7 +155,7 @@ public static class Scenes
                 go.SetActive(false);
             }
         }
-        foreach (string part in hiddenParts.TryGetValue(scene, out string[] parts) ? parts : new string[0])
+        foreach (string part in hiddenParts)
         {
             FieldInfo field = game.GetType(part.Split('.')[0]).GetField(part.Split('.')[1]);
             foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())

@@ -14,6 +14,10 @@ namespace UnityEngine
         /// <summary>Inspector array/list lengths, keyed "TypeName.fieldName" (default one element).</summary>
         public static Dictionary<string, int> InspectorCounts = new Dictionary<string, int>();
 
+        /// <summary>Components the start placed for one Inspector field of a scene's screen; the Inspector's look-up of
+        /// the scene's component of a type leaves them to that field.</summary>
+        public static readonly HashSet<Component> ScreenParts = new HashSet<Component>();
+
         /// <summary>Raised each frame after Update and coroutines, before destruction and scene loads (tweens run here).</summary>
         public static event Action LateTick;
 
@@ -139,6 +143,7 @@ namespace UnityEngine
             pendingDestroy.Clear();
             coroutines.Clear();
             held.Clear();
+            ScreenParts.Clear();
             pressed.Clear();
             pressedBefore.Clear();
             Time.Reset();

@@ -99,7 +99,7 @@ namespace UnityEngine
                     {
                         foreach (Component c in go.components)
                         {
-                            if (t.IsInstanceOfType(c))
+                            if (t.IsInstanceOfType(c) && !EngineLoop.ScreenParts.Contains(c))
                             {
                                 return c;
                             }

@@ -7,9 +7,10 @@ using Xunit;
 /// <summary>The start and the main menu's screens, in their scenes.</summary>
 public class MainMenuTests
 {
+    /// <summary>The scene's screen of that type, shown or hidden.</summary>
     static T Find<T>() where T : Component
     {
-        return Object.FindObjectsOfType<T>()[0];
+        return Scenes.built.SelectMany(go => go.GetComponentsInChildren<T>(true)).First();
     }
 
     /// <summary>A fresh profile whose language is chosen, on the main menu.</summary>
