@@ -385,10 +385,10 @@ public class WorldMapTests
         Assert.True(panel.waterBarrel.fill.anchoredPosition.y > empty);
     }
 
-    /// <summary>The newest line of that text (the lines of earlier steps stay under the blank menu object here).</summary>
+    /// <summary>The caravan menu's line of that text.</summary>
     static void ClickCaravanLine(MapWindow map, string text)
     {
-        map.caravanMenu.menu.GetComponentsInChildren<UnityEngine.UI.Button>().Last(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).onClick.Invoke();
+        map.caravanMenu.menu.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == text).onClick.Invoke();
     }
 
     /// <summary>Picks an island on the map for the caravan's next stop, then that stop's action (and its goods: all offered).</summary>
