@@ -44,16 +44,21 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
     }
 
     /// <summary>
-    /// The tutorial's task: bring wood to the nearest other trade post that sells wood, where the tutorial has the
-    /// captain buy it; null when no post sells wood.
+    /// The tutorial's task: bring wood, which the capital's trade post stocks, to the nearest other trade post that a
+    /// full tank of the ship reaches, one that trades wood first so that what is left can be sold there; null when
+    /// none is in reach.
     /// </summary>
     private QuestGenerator.Quest TutorialQuest(GameSession session)
     {
         Vector2 here = session.currentMap.islands[tile.islandId].mapPos;
-        TradePostTileStruct post = session.currentMap.islands.Where(i => i.islandId != tile.islandId)
+        ShipData ship = session.getPlayerShip();
+        float reach = ship.maxFuel / ship.getFuelConsumptionPerSecond(Profile.getInstance()) * ship.shipSpeed * ship.getPerformanceRatio();
+        TradePostTileStruct post = session.currentMap.islands.Where(i => i.islandId != tile.islandId && Vector2.Distance(here, i.mapPos) <= reach)
             .OrderBy(i => Vector2.Distance(here, i.mapPos))
             .Select(i => i.GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct)
-            .FirstOrDefault(t => t != null && t.tradeableItems.Any(item => item.key == "res_wood"));
+            .Where(t => t != null)
+            .OrderBy(t => !t.tradeableItems.Any(item => item.key == "res_wood"))
+            .FirstOrDefault();
         return post == null ? null : QuestGenerator.GenerateFetchQuest(tile.islandId, tile.tileId, post.islandId, post.tileId, QuestGenerator.COMPLEXITY.BASIC,
             new[] { new ResourceContainer.StoredItem("res_wood", 5) });
     }

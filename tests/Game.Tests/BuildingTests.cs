@@ -313,6 +313,43 @@ public class BuildingTests
     }
 
     [Fact]
+    public void TheTutorialsTaskGoesToTheNearestPostAFullTankReachesOneTradingWoodFirst()
+    {
+        GameSession s = Docked(new GatherGoldWincondition(10000, true));
+        s.tutorialStep = GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT;
+        IslandTileStruct office = BuildingProcessorFactory.CreateTileStruct("ixnenex_postoffice", 0, s.islandId);
+        Place(s, office);
+        ShipData ship = s.getPlayerShip();
+        float reach = ship.maxFuel / ship.getFuelConsumptionPerSecond(Profile.getInstance()) * ship.shipSpeed * ship.getPerformanceRatio();
+        Vector2 here = s.currentMap.islands[s.islandId].mapPos;
+        TradePostTileStruct[] posts = s.currentMap.islands.Where(i => i.islandId != s.islandId).OrderBy(i => Vector2.Distance(here, i.mapPos))
+            .Select(i => i.GetFirstTileWithType("ixnenex_tradepost")).OfType<TradePostTileStruct>().ToArray();
+        int Target()
+        {
+            Open(office);
+            BuildingInteractionMenu.activeMenu.optionHolder.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            EngineLoop.Step();
+            return LocalMapScene.instance.questOfferWindow.proposedQuest.targetIslandId;
+        }
+
+        // No post in reach trades wood: the nearest in reach, not a farther one that does.
+        foreach (TradePostTileStruct post in posts.Where(p => Vector2.Distance(here, s.currentMap.islands[p.islandId].mapPos) <= reach))
+        {
+            for (int i = 0; i < post.tradeableItems.Length; i++)
+            {
+                post.tradeableItems[i].key = post.tradeableItems[i].key == "res_wood" ? "res_stone" : post.tradeableItems[i].key;
+            }
+        }
+        Assert.Equal(posts[0].islandId, Target());
+
+        // A farther post in reach that trades wood comes first.
+        IslandMapStruct farther = s.currentMap.islands[posts.Last().islandId];
+        farther.mapPos = here + (s.currentMap.islands[posts[0].islandId].mapPos - here) * 1.1f;
+        posts.Last().tradeableItems[0].key = "res_wood";
+        Assert.Equal(farther.islandId, Target());
+    }
+
+    [Fact]
     public void StoryBuildingsOfferTheirQuestsUntilTakenAndTheGuildPutsUpAMailbox()
     {
         GameSession s = Docked(new MultipleConditions(4));
