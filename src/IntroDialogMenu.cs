@@ -18,10 +18,11 @@ public class IntroDialogMenu : MonoBehaviour, MenuManager.Menu
     private MenuManager.OnActionCallback onConfirm;
     private Player inputHandler;
     private float shownAt;
+    private bool focused;
 
     /// <summary>
-    /// Seconds after showing during which the confirm button is not read, so the press that
-    /// opened the box does not answer it.
+    /// Seconds after showing, or coming back on top, during which the confirm button is not read, so
+    /// the press that opened the box, or closed the menu over it, does not answer it.
     /// </summary>
     public const float INPUT_DELAY = 0.4f;
 
@@ -46,7 +47,7 @@ public class IntroDialogMenu : MonoBehaviour, MenuManager.Menu
 
     void Update()
     {
-        if (Time.realtimeSinceStartup - shownAt > INPUT_DELAY && inputHandler.GetButtonDown(PlayerInputAxes.GetConfirmButtonName(0)))
+        if (focused && Time.realtimeSinceStartup - shownAt > INPUT_DELAY && inputHandler.GetButtonDown(PlayerInputAxes.GetConfirmButtonName(0)))
         {
             Confirm();
         }
@@ -73,10 +74,16 @@ public class IntroDialogMenu : MonoBehaviour, MenuManager.Menu
     public void MenuEnable(bool reopening)
     {
         gameObject.SetActive(true);
+        focused = true;
+        shownAt = Time.realtimeSinceStartup;
     }
 
+    /// <summary>
+    /// A minimized box stays on screen without input; a closed one is hidden.
+    /// </summary>
     public void MenuDisable(bool minimizing)
     {
+        focused = false;
         if (!minimizing)
         {
             gameObject.SetActive(false);

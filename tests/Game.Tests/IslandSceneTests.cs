@@ -312,6 +312,15 @@ public class IslandSceneTests
         Assert.True(s.getPlayerShip().currentFuel > 0);
         Assert.False(BuildingInteractionMenu.activeMenu.gameObject.activeSelf);
         Assert.False(MenuManager.currentManager.hasMenuOpen());
+
+        // A press on a menu over the uncle's line leaves the line unanswered.
+        rg.tutorialIntroMenu.Show("uncle", "Uncle", "line", "ok", null);
+        EngineLoop.Run(15);
+        rg.ShowQuickNavMenu();
+        EngineLoop.Press(PlayerInputAxes.GetConfirmButtonName(0));
+        EngineLoop.Run(5);
+        Assert.False(rg.navMenu.gameObject.activeSelf);
+        Assert.True(rg.tutorialIntroMenu.gameObject.activeSelf);
     }
 
     [Fact]
