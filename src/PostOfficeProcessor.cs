@@ -45,19 +45,20 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
 
     /// <summary>
     /// The tutorial's task: bring wood, which the capital's trade post stocks, to the nearest other trade post that a
-    /// full tank of the ship reaches, one that trades wood first so that what is left can be sold there; null when
-    /// none is in reach.
+    /// full tank of the ship reaches, one that trades wood first so that what is left can be sold there; past the
+    /// reach only when no post is in it. Null when the map has no other post.
     /// </summary>
     private QuestGenerator.Quest TutorialQuest(GameSession session)
     {
         Vector2 here = session.currentMap.islands[tile.islandId].mapPos;
         ShipData ship = session.getPlayerShip();
         float reach = ship.maxFuel / ship.getFuelConsumptionPerSecond(Profile.getInstance()) * ship.shipSpeed * ship.getPerformanceRatio();
-        TradePostTileStruct post = session.currentMap.islands.Where(i => i.islandId != tile.islandId && Vector2.Distance(here, i.mapPos) <= reach)
+        TradePostTileStruct post = session.currentMap.islands.Where(i => i.islandId != tile.islandId)
             .OrderBy(i => Vector2.Distance(here, i.mapPos))
             .Select(i => i.GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct)
             .Where(t => t != null)
-            .OrderBy(t => !t.tradeableItems.Any(item => item.key == "res_wood"))
+            .OrderBy(t => Vector2.Distance(here, session.currentMap.islands[t.islandId].mapPos) > reach)
+            .ThenBy(t => !t.tradeableItems.Any(item => item.key == "res_wood"))
             .FirstOrDefault();
         return post == null ? null : QuestGenerator.GenerateFetchQuest(tile.islandId, tile.tileId, post.islandId, post.tileId, QuestGenerator.COMPLEXITY.BASIC,
             new[] { new ResourceContainer.StoredItem("res_wood", 5) });
