@@ -16,10 +16,11 @@ public class TradePostMapSceneInfoDisplay : MonoBehaviour
         
         newItemsOn.text = string.Format(TranslationHandler.Translate("store_refresh_day"), InGameTimer.GetDayTextIcon(tile.refreshDay));
 
-        // Slots past the trade post's item count are hidden. Shown slots are never reactivated
-        // here, so a slot hidden earlier stays hidden.
+        // Slots past the trade post's item count are hidden; the others are shown again, since a
+        // reused display may have hidden them for a post with fewer items.
         for (int i = 0; i < itemDisplays.Length; i++) {
             if (tile.tradeableItems.Length > i) {
+                itemDisplays[i].gameObject.SetActive(true);
                 itemDisplays[i].Set(ResourceLoader.activeLoader.GetResource(tile.tradeableItems[i].key).icon);
                 int perceivedPriceIndex = pd.GetPerceivedPriceIndex(tile.tradeableItems[i].key, tile.tradeableItems[i].priceIndex);
                 itemDisplays[i].additionalPriceImage.sprite = getPricingSprite(perceivedPriceIndex);

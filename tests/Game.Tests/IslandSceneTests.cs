@@ -126,6 +126,15 @@ public class IslandSceneTests
                     break;
             }
         }
+
+        // A trade post's card, pooled after a post with fewer goods, shows every good of the next.
+        TradePostTileStruct[] posts = s.currentMap.islands.Select(i => i.GetFirstTileWithType("ixnenex_tradepost")).OfType<TradePostTileStruct>().OrderBy(p => p.tradeableItems.Length).ToArray();
+        Assert.True(posts[0].tradeableItems.Length < posts[^1].tradeableItems.Length);
+        GameObject few = BuildingProcessorFactory.GetTileProcessor(posts[0]).getDescriptor();
+        IxnenexPoolManager.Return(few);
+        GameObject more = BuildingProcessorFactory.GetTileProcessor(posts[^1]).getDescriptor();
+        Assert.Same(few, more);
+        Assert.Equal(posts[^1].tradeableItems.Length, more.GetComponentsInChildren<InfoDayDisplay>().Length);
     }
 
     [Fact]
