@@ -56,11 +56,11 @@ public class WaterTowerTileStruct : IslandTileStruct
             return;
         functional = true;
         var currentMap = Profile.getInstance().activeSession.currentMap;
-        // Water is used only if the island has a gatherer that benefits from it.
+        // Water is used only if the island has a gatherer or wheat farm that benefits from it.
         if (currentMap.islands[islandId].GetFirstTileWithType(SPICE_GATHERER_IDENTIFICATOR, false) == null &&
             currentMap.islands[islandId].GetFirstTileWithType(TEA_GATHERER_IDENTIFICATOR, false) == null &&
             currentMap.islands[islandId].GetFirstTileWithType(APPLE_GATHERER_IDENTIFICATOR, false) == null &&
-            currentMap.islands[islandId].GetFirstTileWithType(SPICE_GATHERER_IDENTIFICATOR, false) == null)
+            currentMap.islands[islandId].GetFirstTileWithType("ixnenex_wheat_farm", false) == null)
             return;
         waterLeft -= getWaterPerDay();
         if (waterLeft >= 0)

@@ -107,6 +107,8 @@ public class SimulationTests
         Tile<WaterTowerTileStruct>(watered).waterLeft = 10;
         IslandMapStruct dry = PlayerIsland(0, "ixnenex_watertower", "ixnenex_lumberjack");
         Tile<WaterTowerTileStruct>(dry).waterLeft = 10;
+        IslandMapStruct wheat = PlayerIsland(1, "ixnenex_storage", "ixnenex_watertower", "ixnenex_wheat_farm");
+        Tile<WaterTowerTileStruct>(wheat).waterLeft = 10;
 
         Days(1);
 
@@ -121,11 +123,12 @@ public class SimulationTests
         }
         Assert.True(((StorageTileStruct)island.tiles[10]).inventory.IsEmpty());
         Assert.True(Storage(understaffed).IsEmpty());
-        // Level 1 tower: bonus 2 for gatherers and wheat, 4 water a day; none used without a gatherer.
+        // Level 1 tower: bonus 2 for gatherers and wheat, 4 water a day, also for wheat alone; none used without either.
         Assert.Equal(12, Storage(watered).CountAmount("res_tea"));
         Assert.Equal(16, Storage(watered).CountAmount("res_wheat"));
         Assert.Equal(6, Tile<WaterTowerTileStruct>(watered).waterLeft);
         Assert.Equal(10, Tile<WaterTowerTileStruct>(dry).waterLeft);
+        Assert.Equal(6, Tile<WaterTowerTileStruct>(wheat).waterLeft);
     }
 
     [Fact]
