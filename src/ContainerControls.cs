@@ -665,8 +665,7 @@ public class ContainerControls : MonoBehaviour {
         EffectDirector.activeDirector.HideHint();
         CloseContainer(shipUi);
         IxnenexPoolManager.Return(shipUi.gameObject);
-        // Closing the single storage view calls the caravan callback, not storageDoneCallback.
-        caravanActionDoneCallback?.Invoke();
+        storageDoneCallback?.Invoke();
     }
     
 

@@ -141,7 +141,7 @@ public class TradeUiTests
         Panel(donations).confirmButton.onClick.Invoke();
         Assert.Equal((2, 4), (closed, donations.CountAmount("res_stone")));
 
-        cc.ViewSingleStorage(storage, Vector3.zero, "ship_storage", null);
+        cc.ViewSingleStorage(storage, Vector3.zero, "ship_storage", () => closed++);
         ResourceContainerUI view = Panel(storage);
         view.GetSlot(0).onClick.Invoke();
         view.GetButtonObject(0).GetComponent<EventTrigger>().OnPointerEnter(null);
@@ -151,6 +151,7 @@ public class TradeUiTests
         Assert.DoesNotContain("res_wood", s.markedItems);
         Assert.False(view.GetButtonObject(0).transform.GetChild(1).gameObject.activeSelf);
         view.cancelButton.onClick.Invoke();
+        Assert.Equal(3, closed);
         Assert.False(MenuManager.currentManager.hasMenuOpen());
     }
 }
