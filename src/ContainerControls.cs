@@ -269,8 +269,7 @@ public class ContainerControls : MonoBehaviour {
         caravanTileStruct = _activeStorage;
         caravanActionDoneCallback = _caravanActionDoneCallback;
         
-        // The panels open only when a tile is given. The border wiring below then uses islandUi
-        // and shipUi from earlier openings.
+        // The panels open, and are linked, only when a tile is given.
         if (caravanTileStruct != null) {
             islandUi = OpenContainer(TranslationHandler.Translate("merchant_storage"), originalStorage, originalStoragePos,
                 PressedXStorageContainerCaravan, OnCaravanTradepostWindowHover, CloseCaravanExchange, null,
@@ -279,9 +278,9 @@ public class ContainerControls : MonoBehaviour {
             shipUi = OpenContainer(TranslationHandler.Translate(header_key), targetStorage, targetStoragePos,
                 PressedXStorageContainerCaravan, OnCaravanTradepostWindowHover, CloseCaravanExchange,
                 MoveIfPossibleIslandToShip,null, normalContainerPrefab, true,5, hideText);
+            shipUi.containerMenu.onLeftBorderReached = PrepareNavigationEvent(islandUi.containerMenu);
+            islandUi.containerMenu.onRightBorderReached = PrepareNavigationEvent(shipUi.containerMenu);
         }
-        shipUi.containerMenu.onLeftBorderReached = PrepareNavigationEvent(islandUi.containerMenu);
-        islandUi.containerMenu.onRightBorderReached = PrepareNavigationEvent(shipUi.containerMenu);
     }
 
     public void MoveIfPossibleIslandToShip() {

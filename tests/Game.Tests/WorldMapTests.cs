@@ -417,6 +417,11 @@ public class WorldMapTests
         EngineLoop.Run(2);
         MapWindow map = NavigationSceneControls.instance.mapWindow;
 
+        // Without a trade post no panels open.
+        ContainerControls cc = NavigationSceneControls.instance.containerControls;
+        cc.OpenCaravanExchange(new ResourceContainer(1), new ResourceContainer(1), Vector3.zero, Vector3.zero, "purchase_order", null, null);
+        Assert.Empty(Object.FindObjectsOfType<ResourceContainerUI>());
+
         map.StartUnusedCaravan();
         EngineLoop.Run(2);
         Assert.Same(caravan, map.selectedCaravan);
