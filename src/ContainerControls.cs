@@ -890,12 +890,13 @@ public class ContainerControls : MonoBehaviour {
         if (assertObjectSelectionExit(container.GetSlot(slotNum).gameObject)) return;
         var item = container.currentContainer.RemoveAt(slotNum, amount);
         if (item != null) {
+            // What does not fit in the other panel goes back into this one.
             if (container == shipUi) {
                 // Move to Island
-                islandUi.currentContainer.Add(item.key, item.amount, 1);
+                container.currentContainer.Add(item.key, islandUi.currentContainer.Add(item.key, item.amount, 1).notAdded, item.amount);
             } else {
                 // Move to Ship
-                shipUi.currentContainer.Add(item.key, item.amount, 1);
+                container.currentContainer.Add(item.key, shipUi.currentContainer.Add(item.key, item.amount, 1).notAdded, item.amount);
             }
         }
     }

@@ -417,10 +417,17 @@ public class WorldMapTests
         EngineLoop.Run(2);
         MapWindow map = NavigationSceneControls.instance.mapWindow;
 
-        // Without a trade post no panels open.
+        // Without a trade post no panels open; a good that the other panel has no room for stays where it was.
         ContainerControls cc = NavigationSceneControls.instance.containerControls;
         cc.OpenCaravanExchange(new ResourceContainer(1), new ResourceContainer(1), Vector3.zero, Vector3.zero, "purchase_order", null, null);
         Assert.Empty(Object.FindObjectsOfType<ResourceContainerUI>());
+        ResourceContainer offer = new ResourceContainer(1), full = new ResourceContainer(1);
+        offer.Add(item, 1, 1);
+        full.Add(post.tradeableItems.First(t => t.key != item).key, 1, 1);
+        cc.OpenCaravanExchange(offer, full, Vector3.zero, Vector3.zero, "purchase_order", post, null);
+        TestWorld.Panel(offer).GetSlot(0).onClick.Invoke();
+        Assert.Equal((1, 0), (offer.CountAmount(item), full.CountAmount(item)));
+        cc.CloseCaravanExchange();
 
         map.StartUnusedCaravan();
         EngineLoop.Run(2);
