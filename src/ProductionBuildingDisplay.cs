@@ -34,7 +34,7 @@ public class ProductionBuildingDisplay : MonoBehaviour
             itemCount = costs.Length;
         }
         transform.localScale = Vector3.one;
-        (transform as RectTransform).sizeDelta = new Vector2((transform as RectTransform).sizeDelta.x, GAP_SIZE + header.rectTransform.sizeDelta.y + subheaderHeight + itemCount / itemsPerLine * LINE_SIZE + itemCount % itemsPerLine * LINE_SIZE + 12);
+        (transform as RectTransform).sizeDelta = new Vector2((transform as RectTransform).sizeDelta.x, GAP_SIZE + header.rectTransform.sizeDelta.y + subheaderHeight + itemCount / itemsPerLine * LINE_SIZE + (itemCount % itemsPerLine > 0 ? LINE_SIZE : 0) + 12);
 
         int idx = 0;
         if (costs != null)
