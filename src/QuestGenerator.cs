@@ -993,10 +993,10 @@ public class QuestGenerator
         List<IslandMapStruct> haveWorkshop = session.currentMap.getIslandsWithBuilding("ixnenex_ship_workshop", 3);
         List<IslandMapStruct> tradeGuilds = session.currentMap.getIslandsWithBuilding("ixnenex_tradeguild", 3);
         bool foundOne = false;
-        // The first trade guild is the default. The fallbacks look for an island in biome 3 with
-        // no workshop and no ship shop, trying guilds, then houses, then trade posts, then any
-        // city.
-        IslandMapStruct rewardTarget = tradeGuilds[0];
+        // The first trade guild, if biome 3 has one, is the default. The fallbacks look for an
+        // island in biome 3 with no workshop and no ship shop, trying guilds, then houses, then
+        // trade posts, then any city.
+        IslandMapStruct rewardTarget = tradeGuilds.Count > 0 ? tradeGuilds[0] : null;
 
         for (int i = 0; i < tradeGuilds.Count; i++)
         {

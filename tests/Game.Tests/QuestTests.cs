@@ -103,6 +103,14 @@ public class QuestTests
         QuestGenerator.Quest again = QuestGenerator.GenerateAshMedicineQuest(s.islandId, 1, s);
         Assert.Equal(QuestGenerator.Quest.COMPLETION_STATUS.NONE, again.CanComplete(p));
         Assert.Equal(s.islandId, again.GetTargetIslandId());
+
+        // With no trade guild in the light blue region, Yvo's quest takes Ora to another island there.
+        foreach (IslandMapStruct island in s.currentMap.getIslandsWithBuilding("ixnenex_tradeguild", MapGenerator.BIOME_LIGHTBLUE))
+        {
+            island.tiles.RemoveAll(t => t.buildingType == "ixnenex_tradeguild");
+        }
+        QuestGenerator.Quest ora = QuestGenerator.GenerateYvoOraQuest(s.islandId, 1, s);
+        Assert.Equal(MapGenerator.BIOME_LIGHTBLUE, s.currentMap.islands[ora.GetTargetIslandId()].tiles[0].biome);
     }
 
     [Fact]
