@@ -458,7 +458,7 @@ public class QuestList : MonoBehaviour
         closeButtonGO.GetComponent<MultirowMenuButton>().buttonPressed = CloseMenu;
         closeButtonGO.transform.SetParent(questListContainer);
         closeButtonGO.transform.localScale = Vector3.one;
-        (closeButtonGO.transform as RectTransform).anchoredPosition = new Vector2(50 + (SPECIAL_ITEM_FLAGS[SPECIAL_ITEM_FLAGS.Length - 1].Length - 1 ) * (32 +64), -40 - (64 + 28) * (SPECIAL_ITEM_FLAGS.Length-1 ));
+        (closeButtonGO.transform as RectTransform).anchoredPosition = new Vector2(50 + SPECIAL_ITEM_FLAGS[SPECIAL_ITEM_FLAGS.Length - 1].Length * (32 +64), -40 - (64 + 28) * (SPECIAL_ITEM_FLAGS.Length-1 ));
         // Added to the last row index, after that row's items, so it is the final entry of that
         // row in the menu.
         menu.Add(closeButtonGO.GetComponent<Button>(), SPECIAL_ITEM_FLAGS.Length-1);

@@ -405,6 +405,8 @@ public class IslandScreensTests
         Assert.Equal(TranslationHandler.Translate("res_sand"), journal.plainInfoHeader.text);
 
         journal.SwitchToItems();
+        // The close button follows the last row's two items, in a cell of its own.
+        Assert.Equal(new Vector2(50 + 2 * 96, -40 - 92 * 3), ((RectTransform)journal.menu.rows[3][2].transform).anchoredPosition);
         journal.OnClickLetter(0, 0);
         Assert.Equal(TranslationHandler.Translate("SA"), journal.plainInfoHeader.text);
         Assert.True(journal.soundSheet.gameObject.activeSelf);
