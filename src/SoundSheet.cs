@@ -153,8 +153,8 @@ public class SoundSheet : MonoBehaviour
     {
         MusicHandler.currentHandler.PlayRandomizedAudio(MusicHolder.instance.menuSlides, 0.95f, 1.05f, 0.5f);
         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.appearDone);
-        // Cleanup waits for the slide-out, so notes stay visible while leaving; createdNotes is
-        // not cleared here, Init clears it.
+        // Cleanup waits for the slide-out, so notes stay visible while leaving; the returned notes
+        // are then dropped from createdNotes, so a later Init does not return them again.
         sheetImage.rectTransform.DOAnchorPosY(-1500, 1.5f).OnComplete(() =>
         {
             if (fakeMenu != null)
@@ -166,6 +166,7 @@ public class SoundSheet : MonoBehaviour
             {
                 IxnenexPoolManager.Return(createdNotes[i]);
             }
+            createdNotes.Clear();
 
             gameObject.SetActive(false);
 

@@ -359,6 +359,15 @@ public class IslandScreensTests
         EngineLoop.Run(30);
         Assert.Equal(1, cancelled);
         Assert.False(carrot.gameObject.activeSelf);
+
+        // The sheet slid away gives its notes back once: a note the pool hands out next is not the sheet's any more.
+        spell.sheet.Hide();
+        EngineLoop.Run(60);
+        GameObject lent = IxnenexPoolManager.Create(spell.sheet.noteImagePrefab, Vector3.zero, Quaternion.identity);
+        spell.sheet.Init(spell.colorCodes, tune, false, LocalMapScene.instance.carrotSheetSprite, spell.sheet.DEFAULT_NOTE_POSITIONS, 0, 8, string.Empty);
+        spell.sheet.Hide();
+        EngineLoop.Run(60);
+        Assert.True(lent.activeSelf);
     }
 
     static string[] Lines(QuestList journal) => journal.menu.rows.Select(r => r[0].GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
