@@ -26,7 +26,7 @@ public class IxnenexPoolManager : SingletonTemplate<IxnenexPoolManager>
         if(prefab.gameObject != null)
         {
             GameObject instanceObject = IxnenexPoolManager.Create(prefab.gameObject, position, rotation);
-            return instanceObject.GetComponent<T>();
+            return instanceObject != null ? instanceObject.GetComponent<T>() : null;
         }
         return null;
     }

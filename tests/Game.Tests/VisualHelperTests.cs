@@ -147,6 +147,10 @@ public class VisualHelperTests
         EngineLoop.Run(10);
         Assert.False(particle.gameObject.activeSelf);
         Assert.Same(particle.gameObject, IxnenexPoolManager.Create(prefab, Vector3.zero, Quaternion.identity));
+
+        // A pool turned off hands out nothing, for a component's prefab as well.
+        IxnenexPoolManager.TurnOff();
+        Assert.Null(IxnenexPoolManager.Create(particle, Vector3.zero, Quaternion.identity));
     }
 
     [Fact]
