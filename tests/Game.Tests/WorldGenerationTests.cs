@@ -31,9 +31,14 @@ public class WorldGenerationTests
     public void NewSessionGetsAWholeWorldForItsMode(Wincondition.ConditionType mode, int size)
     {
         Wincondition condition = ConditionFor(mode);
+        bool campaign = mode == Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE;
+        if (!campaign)
+        {
+            // A campaign map made before leaves its abandoned city off this one.
+            MapGenerator.Generate(size, size, new GameMap.MapSettings { wincondition = new MultipleConditions(4) });
+        }
         GameSession session = TestWorld.NewGame(condition, size);
         GameMap map = session.currentMap;
-        bool campaign = mode == Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE;
 
         // One island per cell (x-major), the campaign adds the wise men and the hidden treasure.
         Assert.Equal(size, map.mapTileWidth);
