@@ -1159,11 +1159,11 @@ public static class MapGenerator
                                     }
                                     else if (biome == BIOME_YELLOW)
                                     {
-                                        additionalShipVendor =  new ShipVendorTileStruct("ixnenex_shipshop", 0, island.islandId, new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LARGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YUGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LIGHTBLUEZONE) }, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
+                                        additionalShipVendor =  new ShipVendorTileStruct("ixnenex_shipshop", 0, island.islandId, new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LARGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YUGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YELLOWZONE) }, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
                                     }
                                     else if (biome == BIOME_LIGHTBLUE)
                                     {
-                                        additionalShipVendor =  new ShipVendorTileStruct("ixnenex_shipshop", 0, island.islandId, new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LARGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YELLOWZONE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YUGE) }, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
+                                        additionalShipVendor =  new ShipVendorTileStruct("ixnenex_shipshop", 0, island.islandId, new ShipData[] { ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LARGE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.LIGHTBLUEZONE), ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.YUGE) }, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
                                     }
                                     additionalShipVendor.biome = biome;
                                     // A regional ship-shop city gets a house, using the same rent
