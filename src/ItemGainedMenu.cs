@@ -78,7 +78,7 @@ public class ItemGainedMenu : MonoBehaviour {
 		EffectDirector.activeDirector.ItemGainedEffect(gainedItemImage.transform.position, ResourceGatheringSceneControls.instance.bottomActionMenu.questButton.transform.position + new Vector3(-32, 32), gainedItemImage.sprite, Vector3.one * 2);
 		// Ends any running drop tween before the position is reset, so the tween doesn't move the
 		// item back afterwards.
-		gainedItemImage.DOComplete();
+		gainedItemImage.rectTransform.DOComplete();
 		gainedItemImage.rectTransform.anchoredPosition = new Vector2(gainedItemImage.rectTransform.anchoredPosition.x, basePos);
 		MenuManager.CloseWithOverlay(gameObject, choiceMenu.gameObject, choiceMenu, new Vector2(0, -1500), delegate {
 			if (onComplete != null) {
