@@ -153,7 +153,7 @@ public class SpellPlaying : MonoBehaviour, CarrotMinigameMenu.ButtonPressRegiste
             int channel = MusicHandler.currentHandler.PlayAudio(notes[noteSequence[idx]], 1f, 1f, 1f, false, false, true, true, 0.35f);
 
             GameObject noteObj = IxnenexPoolManager.Create(notePrefab, Camera.main.ScreenToWorldPoint(CarrotMinigameMenu.carrotMenu.choiceMenu.transform.position + new Vector3(263f, 0f)) + new Vector3(40f, 0, 0), Quaternion.identity);
-            noteObj.GetComponent<FlyingNote>().Init(colorCodes[noteSequence[idx]], idx);
+            noteObj.GetComponent<FlyingNote>().Init(colorCodes[noteSequence[idx]], noteSequence[idx]);
             noteObj.transform.position = new Vector3(noteObj.transform.position.x, noteObj.transform.position.y, 0f);
 
             lastNote = LAST_NOTE_PLAYED_INTERVAL;
