@@ -28,6 +28,15 @@ public class ColorStrengthChanger : MonoBehaviour
         t = 0;
     }
 
+    void OnDestroy()
+    {
+        // The copy made in OnEnable belongs to this component and goes with it.
+        if (materialApplied)
+        {
+            Destroy(target.material);
+        }
+    }
+
     void Update()
     {
         t += Time.deltaTime;
