@@ -42,9 +42,9 @@ public class ObjectivePointer : MonoBehaviour {
         objectiveDist = Vector2.Distance(target.transform.position, transform.position);
         if (objectiveDist < MIN_DISTANCE)
         {
-            // At distance 150 or less the scale becomes 0. With a distance of 500 it reaches full
-            // size: (500-150)/500 = 0.7, and SmoothStep of that is about 0.78.
-            transform.localScale = Vector3.one * baseScale * Mathf.SmoothStep(0, 1, Mathf.Min(1, (objectiveDist - 150) / MIN_DISTANCE));
+            // At distance 150 or less the scale becomes 0, and it grows smoothly to full size at
+            // MIN_DISTANCE: with 500, (500-150)/(500-150) = 1.
+            transform.localScale = Vector3.one * baseScale * Mathf.SmoothStep(0, 1, Mathf.Min(1, (objectiveDist - 150) / (MIN_DISTANCE - 150)));
         } else
         {
             transform.localScale = Vector3.one * baseScale;
