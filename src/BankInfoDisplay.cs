@@ -16,10 +16,10 @@ public class BankInfoDisplay : MonoBehaviour
     {
         header.text = _header;
         subheader.text = _subheader;
-        // The colour is set only when the amount is negative and is never reset, so a pooled
-        // instance keeps red after a negative value.
         if (goldAmount < 0) {
             goldValue.color = new Color32(192, 0, 0, 255);
+        } else {
+            goldValue.color = Color.white;
         }
         goldValue.text = Mathf.Abs(goldAmount).ToString();
     }

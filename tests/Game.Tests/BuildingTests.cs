@@ -429,6 +429,16 @@ public class BuildingTests
         Press(T("bank_withdraw", saved));
         Assert.Equal(saved, Gold(s));
         Assert.True(bank.investment < 1);
+
+        // The world map's card of a bank in debt shows the debt in red; the same pooled card then shows a balance in white.
+        bank.investment = -250;
+        GameObject card = BuildingProcessorFactory.GetTileProcessor(bank).getDescriptor();
+        TMPro.TextMeshProUGUI value = card.GetComponentInChildren<BankInfoDisplay>().goldValue;
+        Assert.Equal(("250", (Color)new Color32(192, 0, 0, 255)), (value.text, value.color));
+        IxnenexPoolManager.Return(card);
+        bank.investment = 250;
+        Assert.Same(card, BuildingProcessorFactory.GetTileProcessor(bank).getDescriptor());
+        Assert.Equal(("250", Color.white), (value.text, value.color));
     }
 
     [Fact]
