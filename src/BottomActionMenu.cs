@@ -40,9 +40,9 @@ public class BottomActionMenu : MonoBehaviour {
             bottomMenu.Add(pauseButton);
 
             if (mapMode) {
-                // Starts at 3 for pause, skills and prices. The journal button is added below but
-                // not counted, so on the map with caravans the bar is 4 slots wide for 5 buttons.
-                btnCount = 3;
+                // Starts at 4 for pause, skills, prices and journal. The caravan button adds one
+                // more, for 5 slots when it is shown.
+                btnCount = 4;
                 if (hasCaravans) {
                     addCaravanButton.gameObject.SetActive(true);
                     btnCount++;

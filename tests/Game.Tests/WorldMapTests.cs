@@ -363,6 +363,8 @@ public class WorldMapTests
         UnusedCaravanDisplay badge = UnityEngine.Object.FindObjectsOfType<UnusedCaravanDisplay>()[0];
         Assert.Equal("1", badge.displayText.text);
         Assert.Equal(Vector3.one, badge.transform.localScale);
+        // The bar is one 68-wide slot a button: pause, caravan, skills, prices and journal.
+        Assert.Equal(68 * 5, (NavigationSceneControls.instance.bottomActionMenu.bottomMenu.transform as RectTransform).sizeDelta.x);
 
         EngineLoop.Press(PlayerInputAxes.GetR1SpecialName());
         EngineLoop.Run(15);
