@@ -23,6 +23,11 @@ public class CampaignVictoryMenu : MonoBehaviour {
 
     private GraduallyFillingText activeText;
 
+    /// <summary>
+    /// The text's y as the scene lays it out, beside a sprite; a quote without one raises it 240 above.
+    /// </summary>
+    private float textY;
+
     Player inputHandler;
 
     const float NEXT_FRAME_DELAY = 5f;
@@ -54,8 +59,9 @@ public class CampaignVictoryMenu : MonoBehaviour {
             });
         } else {
             // Quotes without a matching sprite fade the image out and move the text up 240 to use
-            // the freed space.
+            // the freed space; a quote with one moves it back.
             if(this.frame < this.endingSprites.Length && this.endingSprites[this.frame] != null) {
+                (this.fillText.transform as RectTransform).DOAnchorPosY(this.textY, 0.5f);
                 // The sprite is swapped only after the fade-out ends, so the change is never
                 // visible.
                 this.targetImage.DOFade(0f, 0.5f).OnComplete(delegate () {
@@ -65,7 +71,7 @@ public class CampaignVictoryMenu : MonoBehaviour {
             } else {
                 this.targetImage.DOFade(0f, 0.5f);
                 //adjust text to take less space
-                (this.fillText.transform as RectTransform).DOAnchorPosY((this.fillText.transform as RectTransform).anchoredPosition.y + 240f, 0.5f);
+                (this.fillText.transform as RectTransform).DOAnchorPosY(this.textY + 240f, 0.5f);
             }
             // After each quote fills in, waits three seconds before the next.
             this.fillText.Init(TranslationHandler.Translate(this.endingTextQuotes[this.frame]), false, delegate () {
@@ -78,6 +84,7 @@ public class CampaignVictoryMenu : MonoBehaviour {
 
     public void Show() {
         this.inputHandler = ReInput.players.GetPlayer(0);
+        this.textY = (this.fillText.transform as RectTransform).anchoredPosition.y;
         //hide hud
         GameObject.Find("BottomMenu").SetActive(false);
         GameObject.Find("ResourceHolder").SetActive(false);

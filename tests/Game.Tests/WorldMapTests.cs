@@ -52,13 +52,23 @@ public class WorldMapTests
         Sail(new MultipleConditions(0));
         GameSession s = Profile.getInstance().activeSession;
         MultipleConditions campaign = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
+        CampaignVictoryMenu ending = NavigationSceneControls.instance.campaignVictoryMenu;
+        ending.endingTextQuotes = new[] { "a", "b", "c" };
+        ending.endingSprites = new[] { null, null, ending.endingSprites[0] };
+        RectTransform text = ending.fillText.transform as RectTransform;
+        float y = text.anchoredPosition.y;
 
         s.resources.ChangeMoneyBy(15000);
         EngineLoop.Run(30);
         Assert.True(NavigationSceneControls.instance.campaignVictoryMenu.gameObject.activeSelf);
         Assert.True(campaign.allConditions[3].triggered);
         Assert.False(NavigationSceneControls.instance.victoryMenu.gameObject.activeSelf);
-        EngineLoop.Run(30 * 20);
+        // Two quotes without a picture raise the text once; the next, with one, puts it back.
+        EngineLoop.Run(30 * 5);
+        Assert.Equal(("b", y + 240), (ending.fillText.textDisplay.text, text.anchoredPosition.y));
+        EngineLoop.Run(30 * 5);
+        Assert.Equal(("c", y), (ending.fillText.textDisplay.text, text.anchoredPosition.y));
+        EngineLoop.Run(30 * 10);
 
         Assert.Equal("MainMenuScene", TestWorld.loadedScene);
         Assert.True(campaign.triggered);
