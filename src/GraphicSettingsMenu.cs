@@ -90,6 +90,7 @@ public class GraphicSettingsMenu : MonoBehaviour
     }
 
     public void ApplyMonitor() {
+        profile.settings.displayIndex = selectedDisplayIndex;
         // A saved display index beyond the connected displays is skipped instead of activated.
         if (profile.settings.displayIndex < Display.displays.Length) {
             Display.displays[profile.settings.displayIndex].Activate();

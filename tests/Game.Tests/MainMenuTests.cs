@@ -222,17 +222,23 @@ public class MainMenuTests
         game.ChangeWeeklyStatus();
         game.Close();
         GraphicSettingsMenu graphics = Find<GraphicSettingsMenu>();
+        Display[] monitors = Display.displays;
+        Display.displays = new[] { monitors[0], new Display() };
         graphics.Open();
         graphics.framerateCapSlider.value = 3;
         graphics.ChangeFramerateCap();
+        graphics.displaySlider.value = 1;
+        graphics.ChangeDisplay();
+        graphics.ApplyMonitor();
         graphics.Close();
+        Display.displays = monitors;
         EngineLoop.Run(15);
         settings.Close();
         EngineLoop.Run(30);
         Assert.Same(MainMenuScene.instance.menu, MenuManager.currentManager.getCurrentMenu());
 
         profile = TestWorld.NewRun();
-        Assert.Equal((0.25f, 0.5f, false, 3), (profile.settings.soundVolume, profile.settings.musicVolume, profile.settings.showWeeklySummary, profile.settings.frameLimitIndex));
+        Assert.Equal((0.25f, 0.5f, false, 3, 1), (profile.settings.soundVolume, profile.settings.musicVolume, profile.settings.showWeeklySummary, profile.settings.frameLimitIndex, profile.settings.displayIndex));
 
         // Two questions first; the second's second answer resets.
         StartedSlot(profile, 2);
