@@ -162,6 +162,11 @@ public class GraphicSettingsMenu : MonoBehaviour
         }
         resolutionSlider.maxValue = resolutions.Length - 1;
         resolutionSlider.value = selectedResolutionIndex;
+        // If a display was unplugged, the saved index is clamped to the last display that exists.
+        if (profile.settings.displayIndex >= Display.displays.Length) {
+            profile.settings.displayIndex = Display.displays.Length - 1;
+        }
+        selectedDisplayIndex = profile.settings.displayIndex;
         displaySlider.maxValue = Display.displays.Length - 1;
         displaySlider.value = selectedDisplayIndex;
 
@@ -169,12 +174,6 @@ public class GraphicSettingsMenu : MonoBehaviour
         framerateCapSlider.value = profile.settings.frameLimitIndex;
 
         resolutionButton.interactable = false;
-
-        // If a display was unplugged, the saved index is clamped to the last display that exists.
-        if (profile.settings.displayIndex >= Display.displays.Length) {
-            profile.settings.displayIndex = Display.displays.Length - 1;
-        }
-        selectedDisplayIndex = profile.settings.displayIndex;
 
         GameSettingsMenu.SetBoolSlider(disableCustomCursorSlider, Profile.getInstance().settings.hardwareCursor);
         GameSettingsMenu.SetOnOffText(customCursorText, "hardware_cursor", Profile.getInstance().settings.hardwareCursor);
