@@ -86,11 +86,11 @@ public class ModalMenu : MonoBehaviour, MenuManager.Menu
 		gameObject.SetActive(true);
 
 		// Input is ignored for 0.4 seconds after enabling, so the press that opened the dialog
-		// cannot answer it at once.
+		// cannot answer it at once. The wait is in real time, so a paused game's dialog answers too.
 		DOTween.Sequence().AppendInterval(0.4f).OnComplete(() =>
 		{
 			available = true;
-		});
+		}).SetUpdate(true);
 	}
 
 	void Awake()

@@ -289,6 +289,14 @@ public class MainMenuTests
         Assert.Equal("no", answer);
         Assert.Same(MainMenuScene.instance.menu, MenuManager.currentManager.getCurrentMenu());
 
+        // A dialog shown while the game is paused answers after the same delay.
+        Time.timeScale = 0;
+        ModalMenu.currentMenu.Show("?", "yes", "no", () => answer = "yes", () => answer = "no");
+        EngineLoop.Run(15);
+        ModalMenu.currentMenu.Confirm();
+        Time.timeScale = 1;
+        Assert.Equal("yes", answer);
+
         ToastPanel.activeToastPanel.Show("saved");
         Assert.Equal("saved", ToastPanel.activeToastPanel.toastText.text);
     }
