@@ -223,10 +223,8 @@ public class MenuManager : MonoBehaviour
     if (openCallback != null)
     {
         openCallback();
-        // The mouse closer is only turned back on when a callback was given. Without one it stays
-        // disabled.
-        if (menuOverlay.GetComponent<MenuMouseCloser>() != null) menuOverlay.GetComponent<MenuMouseCloser>().enabled = true;
     }
+    if (menuOverlay.GetComponent<MenuMouseCloser>() != null) menuOverlay.GetComponent<MenuMouseCloser>().enabled = true;
 }
 ).SetUpdate(true);
 
