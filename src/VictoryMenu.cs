@@ -36,7 +36,7 @@ public class VictoryMenu : MonoBehaviour
                 // Half of the spawns go to the left side, half to the right; rect.x is negative
                 // for a centred pivot, so the signs are flipped.
                 if (UnityEngine.Random.Range(0, 2) < 1)
-                    rt.anchoredPosition = new Vector2(UnityEngine.Random.Range(-parentRt.rect.x / 2f, -parentRt.rect.x / 2f), UnityEngine.Random.Range(-parentRt.rect.y, parentRt.rect.y));
+                    rt.anchoredPosition = new Vector2(UnityEngine.Random.Range(-parentRt.rect.x / 2f, -parentRt.rect.x), UnityEngine.Random.Range(-parentRt.rect.y, parentRt.rect.y));
                 else
                     rt.anchoredPosition = new Vector2(UnityEngine.Random.Range(parentRt.rect.x / 2f, parentRt.rect.x), UnityEngine.Random.Range(-parentRt.rect.y, parentRt.rect.y));
 
