@@ -116,6 +116,12 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
     // Update is called once per frame
     void Update()
     {
+        // A fast-forward release counts even while a menu is open, the controls are off or another
+        // button goes down in the same frame, so the game never stays fast-forwarded.
+        if (inputHandler.GetButtonUp(PlayerInputAxes.GetCancelButtonName()) && Time.timeScale == 5)
+        {
+            ONFFUp();
+        }
         if (!MenuManager.currentManager.hasMenuOpen() && !disableControls)
         {
             if (inputHandler.GetButtonDown(PlayerInputAxes.GetXSpecialButtonName()))
@@ -160,13 +166,6 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
                 if (ffButton.gameObject.activeInHierarchy)
                 {
                     OnFFDown();
-                }
-            }
-            else if (inputHandler.GetButtonUp(PlayerInputAxes.GetCancelButtonName()))
-            {
-                if (ffButton.gameObject.activeInHierarchy)
-                {
-                    ONFFUp();
                 }
             }
 
