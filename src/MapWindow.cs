@@ -1075,7 +1075,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         if (visitButton.isActiveAndEnabled){
             // Holding Ctrl hides the visit button by scaling it to zero. It stays active so
             // confirm still works.
-            if (inputHandler.controllers.Keyboard.GetKey(KeyCode.LeftControl) || inputHandler.controllers.Keyboard.GetKeyDown(KeyCode.RightControl))
+            if (inputHandler.controllers.Keyboard.GetKey(KeyCode.LeftControl) || inputHandler.controllers.Keyboard.GetKey(KeyCode.RightControl))
             {
                 visitButton.transform.localScale = Vector3.zero;
             }
