@@ -185,8 +185,8 @@ public class PriceComparer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Starts ascending and flips on each call; only positions move, and menu rows are not rebuilt
-    /// here.
+    /// Starts ascending and flips on each call; the rows and the gamepad menu rows follow the new
+    /// order.
     /// </summary>
     public void sortByDistance()
     {
@@ -198,10 +198,7 @@ public class PriceComparer : MonoBehaviour {
             activeDistanceComparer.asc = !activeDistanceComparer.asc;
         }
         townRows.Sort(activeDistanceComparer);
-        for (int i = 0; i < townRows.Count; i++)
-        {
-            (townRows[i].rowLine.transform as RectTransform).anchoredPosition = getLinepos(i);
-        }
+        RefreshRows();
     }
 
     /// <summary>

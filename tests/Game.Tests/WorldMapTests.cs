@@ -320,6 +320,10 @@ public class WorldMapTests
         PriceComparer table = NavigationSceneControls.instance.priceComparer;
         table.sortByDistance();
         Assert.Equal(new[] { Name(0), Name(1), Name(2) }, Rows(table.overlay));
+        // The gamepad walks the rows as they are shown: one step down from the sort buttons is the top row.
+        EngineLoop.Press("-" + PlayerInputAxes.GetVMovementAxis());
+        EngineLoop.Run(2);
+        Assert.Equal(table.overlay.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == Name(0)).transform.position, table.menu.selectionIndicator.position);
         table.sortByDistance();
         Assert.Equal(new[] { Name(2), Name(1), Name(0) }, Rows(table.overlay));
         string item = s.priceDiscovery.discoveredPrices.Keys.First();
