@@ -455,6 +455,11 @@ public class PriceComparer : MonoBehaviour {
             EventTrigger trigger = cityName.GetComponent<EventTrigger>();
             Util.VoidCallback lambda = delegate
             {
+                // A later Show may pass no map window; hovering then focuses nothing.
+                if (mapWindow == null)
+                {
+                    return;
+                }
                 RectTransform rt = mapWindow.islands[pd.discoveredTowns[clickIndex]].transform as RectTransform;
                 mapWindow.FocusIslandWithGamepad(pd.discoveredTowns[clickIndex]);
                 mapWindow.FocusMap(rt.anchoredPosition, true);

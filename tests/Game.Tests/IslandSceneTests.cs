@@ -366,9 +366,17 @@ public class IslandSceneTests
         Assert.Equal(new[] { s.islandId }, s.priceDiscovery.discoveredTowns);
         Assert.NotEmpty(s.priceDiscovery.discoveredPrices);
 
-        // The island's price table lists the town.
+        // The table was shown over the map before (as the caravan menu shows it); the island's own one has no map.
+        PriceComparer table = ResourceGatheringSceneControls.instance.priceComparer;
+        table.Show(s.getPlayerShip().mapPosition, ResourceGatheringSceneControls.instance.mapWindow);
+        table.Close();
+        EngineLoop.Run(15);
+
+        // The island's price table lists the town; hovering it focuses no map.
         ResourceGatheringSceneControls.instance.OpenPriceComparer();
         Assert.True(ResourceGatheringSceneControls.instance.priceComparer.gameObject.activeSelf);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>(), t => t.text == s.currentMap.islands[s.islandId].name);
+        table.overlay.GetComponentInChildren<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+        Assert.False(ResourceGatheringSceneControls.instance.mapWindow.gameObject.activeSelf);
     }
 }
