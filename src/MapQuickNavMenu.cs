@@ -233,6 +233,7 @@ public class MapQuickNavMenu : MonoBehaviour
 
 		}, basePos, true, true);
 
+		SortByDistance();
 		Refresh();
 
 	}
