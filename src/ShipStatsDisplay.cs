@@ -38,7 +38,7 @@ public class ShipStatsDisplay : MonoBehaviour
         this.maxShipFuel.text = string.Format(TranslationHandler.Translate("ship_max_fuel"), (object) this.addComparisonColor(Mathf.RoundToInt(comparedWith.maxFuel), Mathf.RoundToInt(original.maxFuel), Mathf.Round(original.maxFuel).ToString()));
         // Arguments are swapped compared with the other stats because lower consumption is better,
         // so a drop shows green.
-        this.fuelConsumption.text = string.Format(TranslationHandler.Translate("ship_fuel_per_second"), (object) this.addComparisonColor(Mathf.RoundToInt(original.getBaseConsumptionPerSecond()), Mathf.RoundToInt(comparedWith.getBaseConsumptionPerSecond()), this.formatFuel(original.getBaseConsumptionPerSecond()).ToString()));
+        this.fuelConsumption.text = string.Format(TranslationHandler.Translate("ship_fuel_per_second"), (object) this.addComparisonColor(original.getBaseConsumptionPerSecond(), comparedWith.getBaseConsumptionPerSecond(), this.formatFuel(original.getBaseConsumptionPerSecond()).ToString()));
         this.storageSize.text = string.Format(TranslationHandler.Translate("ship_storage_size"), (object) this.addComparisonColor(comparedWith.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity.ToString()));
         this.necessaryCrewSize.text = string.Format(TranslationHandler.Translate("ship_necessary_people_size"), (object) this.addComparisonColor(comparedWith.optimalCrew, original.optimalCrew, original.optimalCrew.ToString()));
         this.maxCrewSize.text = string.Format(TranslationHandler.Translate("ship_max_people_size"), (object) this.addComparisonColor(comparedWith.maxCrew, original.maxCrew, original.maxCrew.ToString()));
@@ -73,7 +73,7 @@ public class ShipStatsDisplay : MonoBehaviour
     /// <summary>
     /// Red when the new value is lower, green when higher, unchanged text when equal.
     /// </summary>
-    private string addComparisonColor(int oldStatValue, int newStatValue, string str)
+    private string addComparisonColor(float oldStatValue, float newStatValue, string str)
     {
         if (oldStatValue > newStatValue)
             return "<color=#c1354b>" + str + "</color>";
