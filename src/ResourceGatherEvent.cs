@@ -57,6 +57,13 @@ public class ResourceGatherEvent : MapRandomEvent
             activeBtn.SetProgress(lastInteract / GATHER_TIME);
             if (lastInteract >= GATHER_TIME)
             {
+                // A ship that filled up during the gather stops it before the unit is taken.
+                if (res_key != MODULE_REPAIR_RESOUCE && !Profile.getInstance().activeSession.getPlayerShip().mainShipContainer.CanAddItem(res_key, 1, ResourceLoader.GetMaxStackSize(res_key)))
+                {
+                    ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("cant_gather_ship_storage_full"));
+                    interacting = false;
+                    return;
+                }
                 charge -= 1;
                 lastInteract = 0;
                 ShipData player_ship = Profile.getInstance().activeSession.getPlayerShip();
