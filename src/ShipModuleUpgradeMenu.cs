@@ -247,6 +247,7 @@ public class ShipModuleUpgradeMenu : MonoBehaviour
 
                             // Installs into the slot chosen last in ChooseModule.
                             pr.activeSession.getPlayerShip().InstallAddon(currentModuleSlot, addonType);
+                            SingletonTemplate<ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_purchased"));
                             HideUpgradeableModules();
                             Refresh();
                         }

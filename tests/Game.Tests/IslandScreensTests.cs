@@ -118,6 +118,7 @@ public class IslandScreensTests
         hold.Add("res_lumber", 10, 100);
         hold.Add("res_dyes", 2, 100);
 
+        rc.shipInfoMenu.Show(s.getPlayerShip());
         rc.shipUpgradeMenu.Show(s.getPlayerShip(), new List<ShipData.SHIP_ADDON> { ShipData.SHIP_ADDON.NONE, ShipData.SHIP_ADDON.SAILS });
         EngineLoop.Run(15);
         Install(rc.shipUpgradeMenu, ShipData.SHIP_ADDON.SAILS);
@@ -126,6 +127,8 @@ public class IslandScreensTests
         Assert.Equal(2, hold.CountAmount("res_lumber"));
         Assert.Equal(0, hold.CountAmount("res_dyes"));
         Assert.Equal(TranslationHandler.Translate("module_sails"), rc.shipUpgradeMenu.slotMenu.rows[0][0].GetComponent<ExistingPartButton>().partName.text);
+        // The open ship panel shows the fitted module.
+        Assert.Contains(TranslationHandler.Translate("module_sails"), rc.shipInfoMenu.GetComponentsInChildren<ExistingPartButton>().Select(b => b.partName.text));
     }
 
     [Fact]
