@@ -229,7 +229,8 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
             Profile p = Profile.getInstance();
 
             // When the tile has a quest list, glowNeeded is skipped entirely. The glow stays on if
-            // any quest can be completed, and goes off if none can or the list is empty.
+            // any quest can be completed, and goes off if none can; with no quest left GetQuest
+            // gives null, not an empty list.
             List<QuestGenerator.Quest> quests = p.activeSession.GetQuest(islandTile.islandId, islandTile.tileId);
             if (quests != null) {
                 for (int i = 0; i < quests.Count; i++) {
