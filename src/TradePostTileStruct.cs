@@ -64,8 +64,7 @@ public class TradePostTileStruct : IslandTileStruct
         biome = _biome;
         abandoned = _abandoned;
         Init(capital, resourceOriginTable, islandX, islandY);
-        var capital1 = capital;
-        Refresh(capital: capital1);
+        Refresh(capital: capital);
     }
 
     /// <summary>
@@ -102,51 +101,51 @@ public class TradePostTileStruct : IslandTileStruct
             remainingItemsToSell.Add("res_wood");
         }
 
-        for (var index1 = 0; index1 < tradeableItems.Length; ++index1)
+        for (var i = 0; i < tradeableItems.Length; ++i)
         {
             // When the pool runs dry it is refilled with every resource, which can repeat goods
             // sold elsewhere.
             if (remainingItemsToSell.Count == 0)
                 remainingItemsToSell = new List<string>(possible_resource_ids);
-            tradeableItems[index1] = new TradePostTileStruct.ItemSaleRecord();
-            int index2;
-            var flag = false;
+            tradeableItems[i] = new TradePostTileStruct.ItemSaleRecord();
+            int pick;
+            var isNew = false;
             // Redraws until the pick is not already sold by this post; after a refill a good can
             // already be listed here.
             do
             {
-                flag = true;
-                index2 = Random.Range(0, remainingItemsToSell.Count);
-                for (var index3 = 0; index3 < index1; ++index3)
-                    if (tradeableItems[index3].key == remainingItemsToSell[index2])
+                isNew = true;
+                pick = Random.Range(0, remainingItemsToSell.Count);
+                for (var j = 0; j < i; ++j)
+                    if (tradeableItems[j].key == remainingItemsToSell[pick])
                     {
-                        flag = false;
+                        isNew = false;
                         break;
                     }
-            } while (!flag);
+            } while (!isNew);
 
-            tradeableItems[index1].key = remainingItemsToSell[index2];
+            tradeableItems[i].key = remainingItemsToSell[pick];
             // A biome's own crop gets a cheap base index of 0 or 1; other goods grow dearer with
             // distance from their origin.
-            if (biome == 1 && tradeableItems[index1].key == "res_wheat" ||
-                biome == 2 && tradeableItems[index1].key == "res_tea" ||
-                biome == 3 && tradeableItems[index1].key == "res_spices")
-                priceIndexTable.Add(tradeableItems[index1].key, Random.Range(0, 2));
+            if (biome == 1 && tradeableItems[i].key == "res_wheat" ||
+                biome == 2 && tradeableItems[i].key == "res_tea" ||
+                biome == 3 && tradeableItems[i].key == "res_spices")
+                priceIndexTable.Add(tradeableItems[i].key, Random.Range(0, 2));
             else
-                priceIndexTable.Add(tradeableItems[index1].key,
+                priceIndexTable.Add(tradeableItems[i].key,
                     calculateBasePriceIndex(DistanceRatio(x, y,
-                        Mathf.RoundToInt(resourceOriginTable[tradeableItems[index1].key].x),
-                        Mathf.RoundToInt(resourceOriginTable[tradeableItems[index1].key].y))));
+                        Mathf.RoundToInt(resourceOriginTable[tradeableItems[i].key].x),
+                        Mathf.RoundToInt(resourceOriginTable[tradeableItems[i].key].y))));
             // The capital's wood is at the lowest ratio; elsewhere wood is never priced below
             // index 1.
-            if (isCapital && index1 == 0)
-                tradeableItems[index1].priceIndex = 0;
-            else if (tradeableItems[index1].key == "res_wood")
-                tradeableItems[index1].priceIndex = Mathf.Max(priceIndexTable[tradeableItems[index1].key], 1);
+            if (isCapital && i == 0)
+                tradeableItems[i].priceIndex = 0;
+            else if (tradeableItems[i].key == "res_wood")
+                tradeableItems[i].priceIndex = Mathf.Max(priceIndexTable[tradeableItems[i].key], 1);
             else
-                tradeableItems[index1].priceIndex = priceIndexTable[tradeableItems[index1].key];
+                tradeableItems[i].priceIndex = priceIndexTable[tradeableItems[i].key];
             // Removing the pick keeps later posts from drawing it until the pool refills.
-            remainingItemsToSell.RemoveAt(index2);
+            remainingItemsToSell.RemoveAt(pick);
         }
     }
 
@@ -155,19 +154,19 @@ public class TradePostTileStruct : IslandTileStruct
     /// </summary>
     private int calculateBasePriceIndex(int priceDistanceFromTheCenter)
     {
-        var b = priceDistanceFromTheCenter;
-        if (b < 0)
-            b = 0;
-        if (b >= POSSIBLE_PRICE_RATIOS.Length)
+        var priceIndex = priceDistanceFromTheCenter;
+        if (priceIndex < 0)
+            priceIndex = 0;
+        if (priceIndex >= POSSIBLE_PRICE_RATIOS.Length)
         {
-            var length = POSSIBLE_PRICE_RATIOS.Length - 1;
+            var maxIndex = POSSIBLE_PRICE_RATIOS.Length - 1;
 
             // Beyond 4 the index bounces back and forth: distance 5 gives 4, 7 gives 2, 10 gives 0
             // and 12 gives 2.
-            b = b % (POSSIBLE_PRICE_RATIOS.Length * 2) >= POSSIBLE_PRICE_RATIOS.Length ? length - b % POSSIBLE_PRICE_RATIOS.Length : b % POSSIBLE_PRICE_RATIOS.Length;
+            priceIndex = priceIndex % (POSSIBLE_PRICE_RATIOS.Length * 2) >= POSSIBLE_PRICE_RATIOS.Length ? maxIndex - priceIndex % POSSIBLE_PRICE_RATIOS.Length : priceIndex % POSSIBLE_PRICE_RATIOS.Length;
         }
 
-        return b;
+        return priceIndex;
     }
 
     public override void Load(BinaryReader reader, int saveVer)
@@ -176,9 +175,9 @@ public class TradePostTileStruct : IslandTileStruct
         tileItems = new ResourceContainer(reader, saveVer);
         refreshDay = reader.ReadInt32();
         incomeTax = reader.ReadInt32();
-        var num1 = reader.ReadInt32();
-        tradeableItems = new TradePostTileStruct.ItemSaleRecord[num1];
-        for (var index = 0; index < num1; ++index)
+        var itemCount = reader.ReadInt32();
+        tradeableItems = new TradePostTileStruct.ItemSaleRecord[itemCount];
+        for (var index = 0; index < itemCount; ++index)
         {
             tradeableItems[index] = new TradePostTileStruct.ItemSaleRecord();
             tradeableItems[index].key = reader.ReadString();
@@ -195,17 +194,17 @@ public class TradePostTileStruct : IslandTileStruct
             for (var index = 0; index < tradeableItems.Length; ++index)
                 priceIndexTable.Add(tradeableItems[index].key, tradeableItems[index].priceIndex);
             tradePostLevel = 1;
-            var num2 = MONEY_LEFT_PER_LEVEL * tradePostLevel;
+            var baseMoney = MONEY_LEFT_PER_LEVEL * tradePostLevel;
             // Money is 500 per level, give or take 10 percent, so level 1 ranges from 450 to 550.
-            moneyleft = Mathf.RoundToInt(Random.Range(num2 * 0.9f, num2 * 1.1f));
+            moneyleft = Mathf.RoundToInt(Random.Range(baseMoney * 0.9f, baseMoney * 1.1f));
             Debug.Log("Money left? "+moneyleft);
             tradeMoneySpent = 0;
         }
         else
         {
             priceIndexTable = new Dictionary<string, int>();
-            var num3 = reader.ReadInt32();
-            for (var index = 0; index < num3; ++index)
+            var priceCount = reader.ReadInt32();
+            for (var index = 0; index < priceCount; ++index)
                 priceIndexTable.Add(reader.ReadString(), reader.ReadInt32());
             tradePostLevel = reader.ReadInt32();
             moneyleft = reader.ReadInt32();
@@ -277,20 +276,20 @@ public class TradePostTileStruct : IslandTileStruct
             var maxStackSize = ResourceLoader.activeLoader.resourceDictionary[key].maxStackSize;
             // For a 100 stack at level 1: low bound 25, high bound 35 at ratio 1 with no extra,
             // and the result is capped at the stack size.
-            var b1 = Mathf.RoundToInt(maxStackSize * (0.15f + 0.1f * tradePostLevel));
-            b1 = Mathf.Max(2, b1);
-            var b2 = Mathf.RoundToInt(maxStackSize * (0.25f + 0.1f * tradePostLevel) * priceMultiplier * (1f + extra));
+            var lowBound = Mathf.RoundToInt(maxStackSize * (0.15f + 0.1f * tradePostLevel));
+            lowBound = Mathf.Max(2, lowBound);
+            var highBound = Mathf.RoundToInt(maxStackSize * (0.25f + 0.1f * tradePostLevel) * priceMultiplier * (1f + extra));
             // The int overload excludes the upper bound and returns the low bound when the bounds
             // cross.
-            var b3 = Random.Range(b1, b2);
-            var a = Mathf.Min(b3, maxStackSize);
+            var roll = Random.Range(lowBound, highBound);
+            var amount = Mathf.Min(roll, maxStackSize);
             // A capital stocks only wood, with 3 extra units.
             if (capital && key == "res_wood" || !capital)
-                tileItems.Add(key, a + (capital ? 3 : 0), ResourceLoader.activeLoader.resourceDictionary[key].maxStackSize);
+                tileItems.Add(key, amount + (capital ? 3 : 0), ResourceLoader.activeLoader.resourceDictionary[key].maxStackSize);
         }
 
-        var num = MONEY_LEFT_PER_LEVEL * tradePostLevel;
-        moneyleft = Mathf.RoundToInt(Random.Range(num * 0.9f, num * 1.1f));
+        var baseMoney = MONEY_LEFT_PER_LEVEL * tradePostLevel;
+        moneyleft = Mathf.RoundToInt(Random.Range(baseMoney * 0.9f, baseMoney * 1.1f));
     }
 
     /// <summary>
@@ -347,9 +346,9 @@ public class TradePostTileStruct : IslandTileStruct
 
     private static int DistanceRatio(int baseX, int baseY, int targetX, int targetY)
     {
-        var num1 = Mathf.Abs(baseX - targetX);
-        var num2 = Mathf.Abs(baseY - targetY);
-        return Mathf.RoundToInt(Mathf.Sqrt(num1 * num1 + num2 * num2));
+        var dx = Mathf.Abs(baseX - targetX);
+        var dy = Mathf.Abs(baseY - targetY);
+        return Mathf.RoundToInt(Mathf.Sqrt(dx * dx + dy * dy));
     }
 
     /// <summary>
@@ -358,9 +357,9 @@ public class TradePostTileStruct : IslandTileStruct
     public int getPrice(string key)
     {
         var priceRatio = GetPriceRatio(key);
-        var tryGetValue = priceRatio > 0.0 ? Mathf.Round(ResourceLoader.activeLoader.resourceDictionary[key].basePriceBronzeCoins *
+        var price = priceRatio > 0.0 ? Mathf.Round(ResourceLoader.activeLoader.resourceDictionary[key].basePriceBronzeCoins *
                                                              priceRatio) : -1;
-        return Mathf.RoundToInt(tryGetValue);
+        return Mathf.RoundToInt(price);
     }
 
     public struct ItemSaleRecord
