@@ -25,7 +25,7 @@ public class TradePostTileStruct : IslandTileStruct
     public ResourceContainer tileItems;
     public int refreshDay;
     public const int CONTAINER_SIZE = 6;
-    public TradePostTileStruct.ItemSaleRecord[] tradeableItems;
+    public ItemSaleRecord[] tradeableItems;
     public const int MAX_DISCOUNT_LEVEL = 2;
     public const int DISCOUNT_PERCENTAGE = 15;
     public int incomeTax;
@@ -92,8 +92,8 @@ public class TradePostTileStruct : IslandTileStruct
         priceIndexTable = new Dictionary<string, int>();
         // Random.Range with ints excludes the upper bound, giving 3 to 5 items and a tax of 15 to
         // 24 percent.
-        tradeableItems = new TradePostTileStruct.ItemSaleRecord[Random.Range(3, 6)];
-        incomeTax = Random.Range(15, 25);
+        tradeableItems = new ItemSaleRecord[Random.Range(MIN_ITEMS_FOR_TRADE, MAX_ITEMS_FOR_TRADE + 1)];
+        incomeTax = Random.Range(MIN_POSSIBLE_TAX, MAX_POSSIBLE_TAX);
         if (isCapital)
         {
             // The capital seeds the pool with wood only, so its first item is always wood.
@@ -107,7 +107,7 @@ public class TradePostTileStruct : IslandTileStruct
             // sold elsewhere.
             if (remainingItemsToSell.Count == 0)
                 remainingItemsToSell = new List<string>(possible_resource_ids);
-            tradeableItems[i] = new TradePostTileStruct.ItemSaleRecord();
+            tradeableItems[i] = new ItemSaleRecord();
             int pick;
             var isNew = false;
             // Redraws until the pick is not already sold by this post; after a refill a good can
@@ -176,10 +176,10 @@ public class TradePostTileStruct : IslandTileStruct
         refreshDay = reader.ReadInt32();
         incomeTax = reader.ReadInt32();
         var itemCount = reader.ReadInt32();
-        tradeableItems = new TradePostTileStruct.ItemSaleRecord[itemCount];
+        tradeableItems = new ItemSaleRecord[itemCount];
         for (var index = 0; index < itemCount; ++index)
         {
-            tradeableItems[index] = new TradePostTileStruct.ItemSaleRecord();
+            tradeableItems[index] = new ItemSaleRecord();
             tradeableItems[index].key = reader.ReadString();
             tradeableItems[index].priceIndex = reader.ReadInt32();
         }
