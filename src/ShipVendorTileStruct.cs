@@ -26,9 +26,9 @@ public class ShipVendorTileStruct : IslandTileStruct
     public override void Load(BinaryReader reader, int saveVer)
     {
         base.Load(reader, saveVer);
-        var num1 = reader.ReadInt32();
-        availableShipList = new ShipData[num1];
-        for (var index = 0; index < num1; ++index)
+        var shipCount = reader.ReadInt32();
+        availableShipList = new ShipData[shipCount];
+        for (var index = 0; index < shipCount; ++index)
             availableShipList[index] = new ShipData(reader, saveVer);
         // Saves older than version 15 carry no abandoned flag, so nothing is read and the vendor
         // counts as active.

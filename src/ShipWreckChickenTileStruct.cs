@@ -66,13 +66,13 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
         var amount = mainShipContainer.CountAmount("res_wheat");
         if (amount > 0)
         {
-            var num = 15 - wheatStored;
-            if (amount < num)
-                num = amount;
-            if (mainShipContainer.RemoveItem("res_wheat", num, true) > 0)
+            var toMove = 15 - wheatStored;
+            if (amount < toMove)
+                toMove = amount;
+            if (mainShipContainer.RemoveItem("res_wheat", toMove, true) > 0)
             {
-                wheatStored += num;
-                return num;
+                wheatStored += toMove;
+                return toMove;
             }
         }
 

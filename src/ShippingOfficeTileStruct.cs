@@ -25,9 +25,9 @@ public class ShippingOfficeTileStruct : IslandTileStruct
         base.Load(reader, saveVer);
         // The count must be read before the ships, mirroring Save; any change in order breaks
         // loading of existing files.
-        int num = reader.ReadInt32();
+        int shipCount = reader.ReadInt32();
         this.availableShipList = new List<ShipData>();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < shipCount; i++)
         {
             this.availableShipList.Add(new ShipData(reader, saveVer));
         }
@@ -75,15 +75,15 @@ public class ShippingOfficeTileStruct : IslandTileStruct
 
     public int GetUnusedShips()
     {
-        int num = 0;
+        int unused = 0;
         foreach (ShipData shipData in this.availableShipList)
         {
             if (!shipData.HasRoute())
             {
-                num++;
+                unused++;
             }
         }
-        return num;
+        return unused;
     }
 
     private const int SHIPS_PER_LEVEL = 2;

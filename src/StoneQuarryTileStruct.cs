@@ -26,14 +26,14 @@ public class StoneQuarryTileStruct : IslandTileStruct
     {
         if (!canOperate())
             return;
-        var num = 0;
+        var foremanSkillBonus = 0;
         // The skill's percentage is the per-day chance of the bonus stone; at level 0 no roll is
         // made.
         if (Profile.getInstance().activeSession.captain.gameSkills
             .availableSkills[GameSkills.MINE_SUPERVISOR_SKILL_ID].level > 0 && Random.Range(0.0f, 1f) <
             Profile.getInstance().activeSession.captain.gameSkills
                 .availableSkills[GameSkills.MINE_SUPERVISOR_SKILL_ID].getPercentageBasedOnLevelEffects())
-            num = 1;
-        ProduceResource("res_stone", buildingLevel + 1 + num, true);
+            foremanSkillBonus = 1;
+        ProduceResource("res_stone", buildingLevel + 1 + foremanSkillBonus, true);
     }
 }

@@ -55,23 +55,23 @@ public class ToolWorkshopTileStruct : IslandTileStruct
         var activeSession = Profile.getInstance().activeSession;
         // Without a storage tile on the island nothing is crafted, since ingredients come from its
         // inventory.
-        if (!(activeSession.currentMap.islands[islandId].GetFirstTileWithType(STORAGE_IDENTIFICATOR, false) is StorageTileStruct firstTileWithType))
+        if (!(activeSession.currentMap.islands[islandId].GetFirstTileWithType(STORAGE_IDENTIFICATOR, false) is StorageTileStruct storage))
             return;
         if (bottleProductionOn)
         {
-            var num = 0;
+            var glassmakerBonus = 0;
             // The glassmaker skill gives a chance of one extra bottle; gears never get a bonus.
             if (Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GLASSMAKER_SKILL_ID].level >
                 0 && Random.Range(0.0f, 1f) <
                 Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GLASSMAKER_SKILL_ID]
                     .getPercentageBasedOnLevelEffects())
-                num = 1;
+                glassmakerBonus = 1;
             // The last argument is the bonus amount, 1 only when the skill roll succeeds.
-            CraftResource("res_bottle", buildingLevel + 1, firstTileWithType.inventory, num);
+            CraftResource("res_bottle", buildingLevel + 1, storage.inventory, glassmakerBonus);
         }
 
         if (!gearProductionOn)
             return;
-        CraftResource("res_gear", buildingLevel + 1, firstTileWithType.inventory, 0);
+        CraftResource("res_gear", buildingLevel + 1, storage.inventory, 0);
     }
 }

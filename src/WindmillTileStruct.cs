@@ -56,18 +56,17 @@ public class WindmillTileStruct : IslandTileStruct
         if (!canOperate())
             return;
         // Returns before looking for storage when both products are switched off.
-        var flag = flourProductionTurnedOn || dyeProductionTurnedOn;
-        if (!flag)
+        if (!(flourProductionTurnedOn || dyeProductionTurnedOn))
             return;
         var activeSession = Profile.getInstance().activeSession;
         // Without a storage tile on the island nothing is crafted, since ingredients come from its
         // inventory.
-        if (!(activeSession.currentMap.islands[islandId].GetFirstTileWithType(STORAGE_IDENTIFICATOR, false) is StorageTileStruct firstTileWithType))
+        if (!(activeSession.currentMap.islands[islandId].GetFirstTileWithType(STORAGE_IDENTIFICATOR, false) is StorageTileStruct storage))
             return;
         if (flourProductionTurnedOn)
-            CraftResource("res_flour", buildingLevel + 1, firstTileWithType.inventory, 0);
+            CraftResource("res_flour", buildingLevel + 1, storage.inventory, 0);
         if (!dyeProductionTurnedOn)
             return;
-        CraftResource("res_dyes", buildingLevel + 1, firstTileWithType.inventory, 0);
+        CraftResource("res_dyes", buildingLevel + 1, storage.inventory, 0);
     }
 }
