@@ -7,8 +7,8 @@ using UnityEngine;
 /// </summary>
 public class ShipWreckChickenTileStruct : IslandTileStruct
 {
-    public ShipWreckChickenTileStruct.ISLAND_STATUS status;
-    public ShipWreckChickenTileStruct.CHICKEN_STAGE chickenStage;
+    public ISLAND_STATUS status;
+    public CHICKEN_STAGE chickenStage;
     public int chickenGrowth;
     public const int MAX_WHEAT = 15;
     public const int MAX_EGGS_STORED = 5;
@@ -25,9 +25,9 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
     public ShipWreckChickenTileStruct(string _buildingType, int _buildingLevel, int _islandId)
         : base(_buildingType, _buildingLevel, _islandId, 0)
     {
-        status = ShipWreckChickenTileStruct.ISLAND_STATUS.NORMAL;
+        status = ISLAND_STATUS.NORMAL;
         wheatStored = 0;
-        chickenStage = ShipWreckChickenTileStruct.CHICKEN_STAGE.NEEDS_WHEAT;
+        chickenStage = CHICKEN_STAGE.NEEDS_WHEAT;
         eggsStored = 0;
         eggCompletion = 0;
         chickenGrowth = 0;
@@ -38,8 +38,8 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
         base.Load(reader, saveVer);
         // Status and stage are stored as 16-bit values to match the short-backed enums; Save must
         // use the same width.
-        status = (ShipWreckChickenTileStruct.ISLAND_STATUS)reader.ReadInt16();
-        chickenStage = (ShipWreckChickenTileStruct.CHICKEN_STAGE)reader.ReadInt16();
+        status = (ISLAND_STATUS)reader.ReadInt16();
+        chickenStage = (CHICKEN_STAGE)reader.ReadInt16();
         wheatStored = reader.ReadInt32();
         eggsStored = reader.ReadInt32();
         eggCompletion = reader.ReadInt32();
@@ -66,7 +66,7 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
         var amount = mainShipContainer.CountAmount("res_wheat");
         if (amount > 0)
         {
-            var toMove = 15 - wheatStored;
+            var toMove = MAX_WHEAT - wheatStored;
             if (amount < toMove)
                 toMove = amount;
             if (mainShipContainer.RemoveItem("res_wheat", toMove, true) > 0)
@@ -83,9 +83,9 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
     {
         // Laying stops while 5 eggs are stored, so completion does not advance until eggs are
         // collected.
-        if (status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN && eggsStored < 5)
+        if (status == ISLAND_STATUS.CHICKEN && eggsStored < MAX_EGGS_STORED)
         {
-            if (eggCompletion < 30)
+            if (eggCompletion < EGG_COMPLETION_FILL)
                 if (wheatStored > 0)
                 {
                     --wheatStored;
@@ -97,7 +97,7 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
                     eggCompletion += 3;
                 }
 
-            if (eggCompletion >= 30 && eggsStored < 5)
+            if (eggCompletion >= EGG_COMPLETION_FILL && eggsStored < MAX_EGGS_STORED)
             {
                 ++eggsStored;
                 eggCompletion = 0;
@@ -108,15 +108,15 @@ public class ShipWreckChickenTileStruct : IslandTileStruct
         {
             // Growth counts only while waiting for the chicken at the growing stage; other states
             // change nothing here.
-            if (status != ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN ||
-                chickenStage != ShipWreckChickenTileStruct.CHICKEN_STAGE.GROWING)
+            if (status != ISLAND_STATUS.WAITING_FOR_CHICKEN ||
+                chickenStage != CHICKEN_STAGE.GROWING)
                 return;
             ++chickenGrowth;
-            if (chickenGrowth < 15)
+            if (chickenGrowth < MAX_CHICKEN_GROWTH)
                 return;
             // Reached at 15 growth days; status then moves to CHICKEN and the egg branch runs from
             // the next day.
-            status = ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN;
+            status = ISLAND_STATUS.CHICKEN;
             SendMapMessage(TranslationHandler.Translate("chicken_grew_up"));
         }
     }
