@@ -72,7 +72,7 @@ public class InnTileStruct : IslandTileStruct
 
             MakeMoney(Mathf.RoundToInt(priceMult * (BREAD_PRICE + JUICE_PRICE)), true);
         }
-        else if (trustRating > 0)
+        else if (trustRating > TRUST_RATING_MIN)
         {
             trustRating--;
         }

@@ -48,7 +48,7 @@ public class ShippingOfficeTileStruct : IslandTileStruct
     /// </summary>
     public int GetMaxShips()
     {
-        return (this.buildingLevel + 1) * 2;
+        return (this.buildingLevel + 1) * SHIPS_PER_LEVEL;
     }
 
     /// <summary>
