@@ -29,21 +29,21 @@ public class BuildLighthouseWincondition : Wincondition
     /// </summary>
     public override string getProgress(GameSession session)
     {
-        List<IslandMapStruct> dbs = session.currentMap.getIslandsWithBuilding("ixnenex_lighthouse");
+        List<IslandMapStruct> lighthouseIslands = session.currentMap.getIslandsWithBuilding("ixnenex_lighthouse");
 
-        if (dbs.Count > 0)
+        if (lighthouseIslands.Count > 0)
         {
             if (this.triggered)
                 return TranslationHandler.Translate("lighthouse_island_progress_done");
             
-            if (dbs[0].visited)
+            if (lighthouseIslands[0].visited)
             {
-                return String.Format(TranslationHandler.Translate("lighthouse_progress"), progress, targetProgress, dbs[0].name);
+                return String.Format(TranslationHandler.Translate("lighthouse_progress"), progress, targetProgress, lighthouseIslands[0].name);
             }
             else
             {
                 return String.Format(TranslationHandler.Translate("lighthouse_island_progress"),
-                    session.currentMap.capitalIsland.RelativePositionOfOtherCoordinatesAgainstThisIsle(dbs[0].mapPos.x, dbs[0].mapPos.y));    
+                    session.currentMap.capitalIsland.RelativePositionOfOtherCoordinatesAgainstThisIsle(lighthouseIslands[0].mapPos.x, lighthouseIslands[0].mapPos.y));    
             }
         }
         return "Not found";

@@ -35,13 +35,13 @@ public class FeedTheMonsterCondition : Wincondition
     /// </summary>
     public override string getProgress(GameSession session)
     {
-        List<IslandMapStruct> applies = session.currentMap.getIslandsWithBuilding("ixnenex_hugefish");
+        List<IslandMapStruct> fishIslands = session.currentMap.getIslandsWithBuilding("ixnenex_hugefish");
 
-        if (applies.Count > 0)
+        if (fishIslands.Count > 0)
         {
             if (this.triggered)
                 return TranslationHandler.Translate("fish_goal_progress_done_new");
-            if (applies[0].visited)
+            if (fishIslands[0].visited)
             {
                 if (HugeFishProcessor.NameRevealed(Profile.getInstance().activeSession))
                 {
@@ -56,7 +56,7 @@ public class FeedTheMonsterCondition : Wincondition
             else
             {
                 return String.Format(TranslationHandler.Translate("find_god_island_progress"),
-                    session.currentMap.capitalIsland.RelativePositionOfOtherCoordinatesAgainstThisIsle(applies[0].mapPos.x, applies[0].mapPos.y));    
+                    session.currentMap.capitalIsland.RelativePositionOfOtherCoordinatesAgainstThisIsle(fishIslands[0].mapPos.x, fishIslands[0].mapPos.y));    
             }
         }
         return "Not found";
@@ -67,10 +67,10 @@ public class FeedTheMonsterCondition : Wincondition
     /// </summary>
     public override int GetTargetIslandId(GameSession session)
     {
-        List<IslandMapStruct> applies = session.currentMap.getIslandsWithBuilding("ixnenex_hugefish");
-        if (applies != null && applies.Count > 0)
+        List<IslandMapStruct> fishIslands = session.currentMap.getIslandsWithBuilding("ixnenex_hugefish");
+        if (fishIslands != null && fishIslands.Count > 0)
         {
-            return applies[0].islandId;
+            return fishIslands[0].islandId;
         }
 
         return -1;
