@@ -32,7 +32,7 @@ public class MultipleConditions : Wincondition
         allConditions = new List<Wincondition>();
         // Fixed campaign targets: 5 lighthouse steps, 4 inns, 800 food, 15000 gold and 1 garden.
         // Only gold starts revealed.
-        allConditions.Add(new BuildLighthouseWincondition(5, false));
+        allConditions.Add(new BuildLighthouseWincondition(MAX_LIGHTHOUSE_STEP_PROGRESS, false));
         allConditions.Add(new SupplyInnsCondition(4, false));
         allConditions.Add(new FeedTheMonsterCondition(800, false));
         allConditions.Add(new GatherGoldWincondition(15000, true));

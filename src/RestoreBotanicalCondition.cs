@@ -13,7 +13,7 @@ public class RestoreBotanicalCondition : Wincondition
     public const string BOTANICAL_CHANNEL = "botanical";
     public const string BOTANICAL_RESTORED_KEY = "br";
     
-    public RestoreBotanicalCondition(bool _revealed) : base(ConditionType.PLANT_PLANTS, 1, _revealed)
+    public RestoreBotanicalCondition(bool _revealed) : base(ConditionType.PLANT_PLANTS, MAX_BOTANICAL_PROGRESS, _revealed)
     {
     }
 

@@ -80,7 +80,7 @@ public class SupplyInnsCondition : Wincondition
                     // Assumes every island listed by getIslandsWithBuilding has an inn tile of
                     // type InnTileStruct.
                     InnTileStruct innTileStruct = focusedInns[i].GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
-                    if (innTileStruct.trustRating == 4)
+                    if (innTileStruct.trustRating == InnTileStruct.TRUST_RATING_MAX)
                         goodPrayerInns++;
                 }
             }
