@@ -45,7 +45,7 @@ public class FishGodTileStruct : IslandTileStruct
                     // Before that, it moves 10 units a day until it reaches up to 80% of the map
                     // width in step with goal progress. For example at half progress it stops at
                     // 40% of the width.
-                    if (island.mapPos.x < gs.currentMap.GetMapW() * 0.8f * ((float)ftm.progress / (float)ftm.targetProgress))
+                    if (island.mapPos.x < gs.currentMap.GetMapW() * 0.8f * ((float)ftm.progress / ftm.targetProgress))
                     {
                         island.mapPos = new Vector2(island.mapPos.x + 10, island.mapPos.y);
                     }
