@@ -14,16 +14,16 @@ public class BuildingRequirements
     public BuildingRequirements(int _maxLevel, int gold, params object[] items)
     {
         maxLevel = _maxLevel;
-        List<ResourceCostHint.ResourceCostRecord> list = new List<ResourceCostHint.ResourceCostRecord>
+        List<ResourceCostHint.ResourceCostRecord> costList = new List<ResourceCostHint.ResourceCostRecord>
         {
             new ResourceCostHint.ResourceCostRecord(gold, ResourceCostHint.ResourceCostRecord.resType.resource, "gold")
         };
         // items are pairs: resource key, amount.
         for (int i = 0; i < items.Length; i += 2)
         {
-            list.Add(new ResourceCostHint.ResourceCostRecord((int)items[i + 1], ResourceCostHint.ResourceCostRecord.resType.item, (string)items[i]));
+            costList.Add(new ResourceCostHint.ResourceCostRecord((int)items[i + 1], ResourceCostHint.ResourceCostRecord.resType.item, (string)items[i]));
         }
-        costs = list.ToArray();
+        costs = costList.ToArray();
     }
 
     public static Dictionary<string, BuildingRequirements> POSSIBLE_BUILDINGS = new Dictionary<string, BuildingRequirements>

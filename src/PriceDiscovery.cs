@@ -21,7 +21,7 @@ public class PriceDiscovery
     }
 
     public List<int> discoveredTowns = new List<int>();
-    public Dictionary<string, PriceDiscovery.PriceInfo> discoveredPrices = new Dictionary<string, PriceDiscovery.PriceInfo>();
+    public Dictionary<string, PriceInfo> discoveredPrices = new Dictionary<string, PriceInfo>();
 
     public PriceDiscovery()
     {
