@@ -230,8 +230,8 @@ public class GameMap : ObserverEngine.ObserverListener
     /// </summary>
     public int GetTileIdByMapCoords(Vector2 mapPos)
     {
-        int x = (int)Mathf.Floor(mapPos.x / 198f);
-        int y = (int)Mathf.Floor(mapPos.y / 198f);
+        int x = (int)Mathf.Floor(mapPos.x / MapGenerator.TILE_W);
+        int y = (int)Mathf.Floor(mapPos.y / MapGenerator.TILE_H);
         return tileTypes[x][y];
     }
 
@@ -311,7 +311,7 @@ public class GameMap : ObserverEngine.ObserverListener
                 WisemenTileStruct wise = island.tiles[0] as WisemenTileStruct;
                 // Wisemen islands advance 10 to 20 degrees a day around an ellipse centred on
                 // their centre point, angle kept within 360.
-                wise.angle += UnityEngine.Random.Range(10f, 20f);
+                wise.angle += UnityEngine.Random.Range(WisemenTileStruct.ANGLE_SPEED_MIN, WisemenTileStruct.ANGLE_SPEED_MAX);
                 wise.angle = wise.angle % (360f);
 
                 // Sin drives x and Cos drives y, so angle 0 places the island straight along +y
@@ -523,8 +523,8 @@ public class GameMap : ObserverEngine.ObserverListener
     /// </summary>
     public void GenerateResourceOrigins()
     {
-        List<int> w = Util.RandomEvenDistribution(TradePostTileStruct.possible_resource_ids.Length, mapTileWidth * mapTileHeight);
-        for (int i = 0; i < w.Count; i++)
+        List<int> originTiles = Util.RandomEvenDistribution(TradePostTileStruct.possible_resource_ids.Length, mapTileWidth * mapTileHeight);
+        for (int i = 0; i < originTiles.Count; i++)
         {
             if (TradePostTileStruct.possible_resource_ids[i] == "res_wheat")
             {
@@ -534,7 +534,7 @@ public class GameMap : ObserverEngine.ObserverListener
             {
                 // Tile index is split as index / width and index % width; with width 4, index 9
                 // gives (2, 1).
-                resourceOriginDictionary.Add(TradePostTileStruct.possible_resource_ids[i], new Vector2(w[i] / mapTileWidth, w[i] % mapTileWidth));
+                resourceOriginDictionary.Add(TradePostTileStruct.possible_resource_ids[i], new Vector2(originTiles[i] / mapTileWidth, originTiles[i] % mapTileWidth));
             }
         }
     }
@@ -544,12 +544,12 @@ public class GameMap : ObserverEngine.ObserverListener
     /// </summary>
     public int GetMapW()
     {
-        return mapTileWidth * 198;
+        return mapTileWidth * MapGenerator.TILE_W;
     }
 
     public int GetMapH()
     {
-        return mapTileHeight * 198;
+        return mapTileHeight * MapGenerator.TILE_H;
     }
 
     /// <summary>
