@@ -1214,8 +1214,7 @@ public class QuestGenerator
         {
             GameMap map = Profile.getInstance().activeSession.currentMap;
             int goldReward = 100;
-            // This passes a literal 100 rather than the local goldReward; both are 100.
-            Quest q = new QuestGenerator.MultiLayerQuest("new_island_discovery_quest_name", fromIsland, fromTile, islands[0].islandId, 0, 100, 25, 0, QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.VISIT, new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP[]{
+            Quest q = new QuestGenerator.MultiLayerQuest("new_island_discovery_quest_name", fromIsland, fromTile, islands[0].islandId, 0, goldReward, 25, 0, QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.VISIT, new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP[]{
                 new QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP("visit_new_island_step", islands[0].islandId, 0, QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.VISIT)
             }, "gr4");
 
