@@ -964,14 +964,14 @@ public static class MapGenerator
                                 // Tradeposts keep the grid x/y and biome and are flagged for the
                                 // capital and for the abandoned story city. The random value is
                                 // drawn from 0..4.
-                                tileStruct = new TradePostTileStruct("ixnenex_tradepost", 0, island.islandId, new ResourceContainer(6), UnityEngine.Random.Range(0, 5), currentMap.resourceOriginDictionary, x, y, biome, currentMap.capitalIsland == island, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
+                                tileStruct = new TradePostTileStruct("ixnenex_tradepost", 0, island.islandId, new ResourceContainer(TradePostTileStruct.CONTAINER_SIZE), UnityEngine.Random.Range(0, InGameTimer.DAYS_IN_WEEK), currentMap.resourceOriginDictionary, x, y, biome, currentMap.capitalIsland == island, abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
                                 islandTiles.Add(tileStruct);
                                 break;
                             case "ixnenex_house":
                                 // House rent is 5 + the whole-number Euclidean distance to the
                                 // capital. A city 3 across and 4 down pays 5 + 5 = 10.
                                 byte houseRent = (byte)Mathf.Sqrt((Mathf.Abs(capitalIslandX - x)) * (Mathf.Abs(capitalIslandX - x)) + (Mathf.Abs(capitalIslandY - y)) * (Mathf.Abs(capitalIslandY - y)));
-                                tileStruct = new HouseTileStruct("ixnenex_house", 0, island.islandId, (byte)(5 + houseRent), UnityEngine.Random.Range(0, 5), abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
+                                tileStruct = new HouseTileStruct("ixnenex_house", 0, island.islandId, (byte)(5 + houseRent), UnityEngine.Random.Range(0, InGameTimer.DAYS_IN_WEEK), abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
                                 islandTiles.Add(tileStruct);
                                 break;
                             case "ixnenex_lighthouse":
@@ -1171,7 +1171,7 @@ public static class MapGenerator
                                     if (!preDefinedTilesForTile.Contains("ixnenex_house"))
                                     {
                                         byte additionalHouseRent = (byte)Mathf.Sqrt((Mathf.Abs(capitalIslandX - x)) * (Mathf.Abs(capitalIslandX - x)) + (Mathf.Abs(capitalIslandY - y)) * (Mathf.Abs(capitalIslandY - y)));
-                                        IslandTileStruct additionalHouse = new HouseTileStruct("ixnenex_house", 0, island.islandId, (byte)(5 + additionalHouseRent), UnityEngine.Random.Range(0, 5), abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
+                                        IslandTileStruct additionalHouse = new HouseTileStruct("ixnenex_house", 0, island.islandId, (byte)(5 + additionalHouseRent), UnityEngine.Random.Range(0, InGameTimer.DAYS_IN_WEEK), abandonedCity != null && abandonedCity.x == x && abandonedCity.y == y);
                                         additionalHouse.biome = biome;
                                         islandTiles.Add(additionalHouse);
                                     }
@@ -1224,7 +1224,7 @@ public static class MapGenerator
         {
             float waveWidth = W * TILE_W / 3;
             float waveHeight = H * TILE_H / 3;
-            WisemenTileStruct wiseMenTile = new WisemenTileStruct("ixnenex_wisemen", 0, currentMap.islands.Count, new ResourceContainer(6), 0,new Vector2(capitalIslandX*TILE_W, capitalIslandY*TILE_H), new Vector2(waveWidth, waveHeight));
+            WisemenTileStruct wiseMenTile = new WisemenTileStruct("ixnenex_wisemen", 0, currentMap.islands.Count, new ResourceContainer(WisemenTileStruct.CONTAINER_SIZE), 0,new Vector2(capitalIslandX*TILE_W, capitalIslandY*TILE_H), new Vector2(waveWidth, waveHeight));
             Vector2 wiseManCoordinates = new Vector2(wiseMenTile.centerPosX+Mathf.Sin(wiseMenTile.angle*Mathf.Deg2Rad)*waveWidth, wiseMenTile.centerPosY + Mathf.Cos(wiseMenTile.angle * Mathf.Deg2Rad) * waveHeight);
             IslandMapStruct wiseIsland = new IslandMapStruct(wiseManCoordinates, currentMap.islands.Count, IslandMapStruct.IslandType.Wisemen, IslandMapStruct.Ownership.ByAiNonPurchasable);
             wiseIsland.name = TranslationHandler.Translate("ixnenex_wisemen");
