@@ -79,31 +79,31 @@ public static class MapGenerator
         // and 8 are their two-tile-wide borders. Any other code falls to the central biome.
         switch (map.tileTypes[x][y])
         {
-            case 1:
+            case GameMap.TileType.RED_ZONE_BOTTOM_RIGHT:
                 return BIOME_RED;
-            case 4:
+            case GameMap.TileType.YELLOW_ZONE_TOP_LEFT:
                 return BIOME_YELLOW;
-            case 7:
+            case GameMap.TileType.LIGHTBLUE_ZONE_TOP_RIGHT:
                 return BIOME_LIGHTBLUE;
             // A red border tile counts as central when the tile to its left is plain (code 0).
             // This reads x - 1, so a code-2 tile at x = 0 would index out of range; the red fill
             // only writes borders from its inner edge inward.
-            case 2:
-                if (map.tileTypes[x - 1][y] == 0)
+            case GameMap.TileType.RED_ZONE_BORDER:
+                if (map.tileTypes[x - 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 else
                     return BIOME_RED;
             // The yellow region sits on the left edge, so its border looks right (x + 1) to decide
             // whether it faces the centre.
-            case 5:
-                if (map.tileTypes[x + 1][y] == 0)
+            case GameMap.TileType.YELLOW_ZONE_BORDER:
+                if (map.tileTypes[x + 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 else
                     return BIOME_YELLOW;
             // The light-blue region sits on the right edge like red, so its border looks left (x -
             // 1).
-            case 8:
-                if (map.tileTypes[x - 1][y] == 0)
+            case GameMap.TileType.LIGHTBLUE_ZONE_BORDER:
+                if (map.tileTypes[x - 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 else
                     return BIOME_LIGHTBLUE;
@@ -663,10 +663,10 @@ public static class MapGenerator
 
         // A 2×2 block of border tiles just below the triangle, on the right edge, where the region
         // meets the light-blue one.
-        currentMap.tileTypes[W - 1][redSize] = 2;
-        currentMap.tileTypes[W - 2][redSize] = 2;
-        currentMap.tileTypes[W - 1][redSize + 1] = 2;
-        currentMap.tileTypes[W - 2][redSize + 1] = 2;
+        currentMap.tileTypes[W - 1][redSize] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 2][redSize] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 1][redSize + 1] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 2][redSize + 1] = GameMap.TileType.RED_ZONE_BORDER;
 
         // Row i fills columns from W - redSize + i to W - 1, so each row is one shorter than the
         // row above. For redSize = 4 and W = 12, row 0 covers x 8..11.
@@ -681,19 +681,19 @@ public static class MapGenerator
                 {
                     if (j % 2 == 1)
                     {
-                        currentMap.tileTypes[W - redSize + j - 2][i] = 2;
-                        currentMap.tileTypes[W - redSize + j - 3][i] = 2;
-                        currentMap.tileTypes[W - redSize + j - 1][i] = 3;
+                        currentMap.tileTypes[W - redSize + j - 2][i] = GameMap.TileType.RED_ZONE_BORDER;
+                        currentMap.tileTypes[W - redSize + j - 3][i] = GameMap.TileType.RED_ZONE_BORDER;
+                        currentMap.tileTypes[W - redSize + j - 1][i] = GameMap.TileType.RED_ZONE_MASK;
                     }
                     else
                     {
-                        currentMap.tileTypes[W - redSize + j - 1][i] = 2;
-                        currentMap.tileTypes[W - redSize + j - 2][i] = 2;
+                        currentMap.tileTypes[W - redSize + j - 1][i] = GameMap.TileType.RED_ZONE_BORDER;
+                        currentMap.tileTypes[W - redSize + j - 2][i] = GameMap.TileType.RED_ZONE_BORDER;
                     }
                 }
                 // The interior write comes after the border writes, so for the diagonal cell the 1
                 // wins and it never stays a border.
-                currentMap.tileTypes[W - redSize + j][i] = 1;
+                currentMap.tileTypes[W - redSize + j][i] = GameMap.TileType.RED_ZONE_BOTTOM_RIGHT;
             }
         }
     }
@@ -709,10 +709,10 @@ public static class MapGenerator
             yellowSize++;
 
         // The 2×2 junction block above the triangle on the left edge.
-        currentMap.tileTypes[0][H - yellowSize - 1] = 5;
-        currentMap.tileTypes[1][H - yellowSize - 1] = 5;
-        currentMap.tileTypes[0][H - yellowSize - 2] = 5;
-        currentMap.tileTypes[1][H - yellowSize - 2] = 5;
+        currentMap.tileTypes[0][H - yellowSize - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[1][H - yellowSize - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[0][H - yellowSize - 2] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[1][H - yellowSize - 2] = GameMap.TileType.YELLOW_ZONE_BORDER;
 
         for (int i = 0; i < yellowSize; i++)
         {
@@ -722,20 +722,20 @@ public static class MapGenerator
                 {
                     if (i % 2 == 1)
                     {
-                        currentMap.tileTypes[j + 2][H - i - 1] = 5;
-                        currentMap.tileTypes[j + 3][H - i - 1] = 5;
-                        currentMap.tileTypes[j + 1][H - i - 1] = 6;
+                        currentMap.tileTypes[j + 2][H - i - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+                        currentMap.tileTypes[j + 3][H - i - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+                        currentMap.tileTypes[j + 1][H - i - 1] = GameMap.TileType.YELLOW_ZONE_MASK;
                     }
                     else
                     {
-                        currentMap.tileTypes[j + 1][H - i - 1] = 5;
-                        currentMap.tileTypes[j + 2][H - i - 1] = 5;
+                        currentMap.tileTypes[j + 1][H - i - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+                        currentMap.tileTypes[j + 2][H - i - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
                     }
                 }
                 // Interior written after the border, so at j = yellowSize - i - 1 the last
                 // interior cell overrides nothing — the border sits further right at j + 1 to j +
                 // 3.
-                currentMap.tileTypes[j][H - i - 1] = 4;
+                currentMap.tileTypes[j][H - i - 1] = GameMap.TileType.YELLOW_ZONE_TOP_LEFT;
             }
         }
     }
@@ -755,17 +755,17 @@ public static class MapGenerator
         // rather than a light-blue border.
         if (GameMap.TileIsRedZone(currentMap.tileTypes[W - 1][H - lightBlueSize - 1]))
         {
-            currentMap.tileTypes[W - 1][H - lightBlueSize - 1] = 11;
-            currentMap.tileTypes[W - 2][H - lightBlueSize - 1] = 11;
-            currentMap.tileTypes[W - 1][H - lightBlueSize - 2] = 11;
-            currentMap.tileTypes[W - 2][H - lightBlueSize - 2] = 11;
+            currentMap.tileTypes[W - 1][H - lightBlueSize - 1] = GameMap.TileType.LIGHTBLUE_RED_ZONE_MASK;
+            currentMap.tileTypes[W - 2][H - lightBlueSize - 1] = GameMap.TileType.LIGHTBLUE_RED_ZONE_MASK;
+            currentMap.tileTypes[W - 1][H - lightBlueSize - 2] = GameMap.TileType.LIGHTBLUE_RED_ZONE_MASK;
+            currentMap.tileTypes[W - 2][H - lightBlueSize - 2] = GameMap.TileType.LIGHTBLUE_RED_ZONE_MASK;
         }
         else
         {
-            currentMap.tileTypes[W - 1][H - lightBlueSize - 1] = 8;
-            currentMap.tileTypes[W - 2][H - lightBlueSize - 1] = 8;
-            currentMap.tileTypes[W - 1][H - lightBlueSize - 2] = 8;
-            currentMap.tileTypes[W - 2][H - lightBlueSize - 2] = 8;
+            currentMap.tileTypes[W - 1][H - lightBlueSize - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 2][H - lightBlueSize - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 1][H - lightBlueSize - 2] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 2][H - lightBlueSize - 2] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
         }
 
         for (int i = 0; i < lightBlueSize; i++)
@@ -779,30 +779,30 @@ public static class MapGenerator
                     // show both regions meeting.
                     if (GameMap.TileIsYellowZone(currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1]))
                     {
-                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = 10;
-                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = 10;
+                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = GameMap.TileType.LIGHTBLUE_YELLOW_ZONE_MASK;
+                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = GameMap.TileType.LIGHTBLUE_YELLOW_ZONE_MASK;
                     }
                     else if (GameMap.TileIsYellowZone(currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1]))
                     {
-                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = 10;
-                        currentMap.tileTypes[W - lightBlueSize + j - 3][H - i - 1] = 10;
-                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = 9;
+                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = GameMap.TileType.LIGHTBLUE_YELLOW_ZONE_MASK;
+                        currentMap.tileTypes[W - lightBlueSize + j - 3][H - i - 1] = GameMap.TileType.LIGHTBLUE_YELLOW_ZONE_MASK;
+                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_MASK;
                     }
                     else if (j % 2 == 1)
                     {
-                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = 8;
-                        currentMap.tileTypes[W - lightBlueSize + j - 3][H - i - 1] = 8;
-                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = 9;
+                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+                        currentMap.tileTypes[W - lightBlueSize + j - 3][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_MASK;
                     }
                     else
                     {
-                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = 8;
-                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = 8;
+                        currentMap.tileTypes[W - lightBlueSize + j - 1][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+                        currentMap.tileTypes[W - lightBlueSize + j - 2][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
                     }
                 }
                 // The interior comes last, so the triangle's cells always end up 7 even where a
                 // border was written before.
-                currentMap.tileTypes[W - lightBlueSize + j][H - i - 1] = 7;
+                currentMap.tileTypes[W - lightBlueSize + j][H - i - 1] = GameMap.TileType.LIGHTBLUE_ZONE_TOP_RIGHT;
             }
         }
     }
