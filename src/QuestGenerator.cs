@@ -98,7 +98,7 @@ public class QuestGenerator
         {
             isCompleted = true;
             ObserverEngine.ObserverMessage m = new ObserverEngine.ObserverMessage(QUEST_COMPLETED_KEY);
-            SingletonTemplate<ObserverEngine>.instance.SendGameMessage("", m);
+            SingletonTemplate<ObserverEngine>.instance.SendGameMessage(QUEST_CHANNEL, m);
             return;
         }
         /// <summary>
@@ -250,7 +250,7 @@ public class QuestGenerator
             {
                 ObserverEngine.ObserverMessage m = new ObserverEngine.ObserverMessage(QUEST_PART_COMPLETED_KEY);
                 m.data[0] = this;
-                SingletonTemplate<ObserverEngine>.instance.SendGameMessage("", m);
+                SingletonTemplate<ObserverEngine>.instance.SendGameMessage(QUEST_CHANNEL, m);
             }
 
             public virtual string GetName()
