@@ -22,7 +22,7 @@ public class ShipPurchaseMenu : MonoBehaviour
     private Rewired.Player inputHandler;
     private ShipData activeShip;
     private int index = 0;
-    public ShipPurchaseMenu.ShipSpriteData[] shipSprites;
+    public ShipSpriteData[] shipSprites;
     private ShipData[] soldShips;
     private bool actionTaken;
     public Canvas canvas;
@@ -64,7 +64,7 @@ public class ShipPurchaseMenu : MonoBehaviour
         this.actionTaken = false;
         this.activeShip = _ship;
         this.Refresh();
-        MenuManager.OpenWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, HiddenPos, (MenuManager.OnActionCallback) (() => {}));
+        MenuManager.OpenWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, HiddenPos, () => {});
     }
 
     private void Update()
@@ -86,7 +86,7 @@ public class ShipPurchaseMenu : MonoBehaviour
 
         shipMenu.interactable = false;
         this.actionTaken = true;
-        MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, (MenuManager.Menu) this.shipMenu, ShipPurchaseMenu.HiddenPos, (MenuManager.OnActionCallback) null);
+        MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, ShipPurchaseMenu.HiddenPos, null);
     }
 
     /// <summary>
@@ -153,9 +153,9 @@ public class ShipPurchaseMenu : MonoBehaviour
                 }
             }
             if (islandsWithBuilding.Count == 0 || flag)
-                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message"), (object) this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), (ModalMenu.OnButtonPress) null);
+                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
             else
-                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message_warning_no_garage"), (object) this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), (ModalMenu.OnButtonPress) null);
+                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message_warning_no_garage"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
         }
         else
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("cant_afford_ship"), false, false);
@@ -169,7 +169,7 @@ public class ShipPurchaseMenu : MonoBehaviour
     {
         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.purchaseDoneSound);
         GameSession activeSession1 = Profile.getInstance().activeSession;
-        ShippingOfficeTileStruct shippingOffice = (ShippingOfficeTileStruct) null;
+        ShippingOfficeTileStruct shippingOffice = null;
         List<IslandMapStruct> islandsWithBuilding = activeSession1.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
         // Unlike the check in ConfirmPurchase this does not break, so the last office with a free
         // slot wins.
@@ -193,11 +193,11 @@ public class ShipPurchaseMenu : MonoBehaviour
             activeSession1.SetPlayerShip(newShip);
             for (int index = 0; index < Mathf.Min(playerShip.addonSlots.Length, activeSession1.getPlayerShip().addonSlots.Length); ++index)
                 activeSession1.getPlayerShip().addonSlots[index] = new ShipData.ShipAddonSlot(playerShip.addonSlots[index].addon, playerShip.addonSlots[index].durability);
-            activeSession1.resources.ChangeMoneyBy(Mathf.RoundToInt((float) this.getShipPriceFromStruct(playerShip) * 0.4f));
+            activeSession1.resources.ChangeMoneyBy(Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f));
             this.ReloadOnNewShipPurchase();
         }
         else
-            MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, (MenuManager.Menu) this.shipMenu, ShipPurchaseMenu.HiddenPos, (MenuManager.OnActionCallback) (() => this.purchasedShipMenu.Show(playerShip, newShip, Mathf.RoundToInt((float) this.getShipPriceFromStruct(playerShip) * 0.4f), shippingOffice, new ShipPurchasedMenu.OnShipReplacement(this.ReloadOnNewShipPurchase))));
+            MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, ShipPurchaseMenu.HiddenPos, () => this.purchasedShipMenu.Show(playerShip, newShip, Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f), shippingOffice, new ShipPurchasedMenu.OnShipReplacement(this.ReloadOnNewShipPurchase)));
         AchievementWrapper.Complete(AchievementWrapper.AType.BOUGHT_A_SHIP);
     }
 
