@@ -138,21 +138,21 @@ public class ShipPurchaseMenu : MonoBehaviour
     /// </summary>
     public void ConfirmPurchase()
     {
-        GameSession activeSession1 = Profile.getInstance().activeSession;
-        if (activeSession1.resources.HasMoney(this.getShipPrice(this.index)))
+        GameSession session = Profile.getInstance().activeSession;
+        if (session.resources.HasMoney(this.getShipPrice(this.index)))
         {
-            List<IslandMapStruct> islandsWithBuilding = activeSession1.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
-            bool flag = false;
+            List<IslandMapStruct> islandsWithBuilding = session.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
+            bool hasFreeSlot = false;
             for (int index = 0; index < islandsWithBuilding.Count; ++index)
             {
-                ShippingOfficeTileStruct first = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
-                if (first.GetFreeShipSlots() > 0)
+                ShippingOfficeTileStruct office = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+                if (office.GetFreeShipSlots() > 0)
                 {
-                    flag = true;
+                    hasFreeSlot = true;
                     break;
                 }
             }
-            if (islandsWithBuilding.Count == 0 || flag)
+            if (islandsWithBuilding.Count == 0 || hasFreeSlot)
                 ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
             else
                 ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message_warning_no_garage"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
@@ -168,32 +168,32 @@ public class ShipPurchaseMenu : MonoBehaviour
     public void ConfirmShipPurchase()
     {
         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.purchaseDoneSound);
-        GameSession activeSession1 = Profile.getInstance().activeSession;
+        GameSession session = Profile.getInstance().activeSession;
         ShippingOfficeTileStruct shippingOffice = null;
-        List<IslandMapStruct> islandsWithBuilding = activeSession1.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
+        List<IslandMapStruct> islandsWithBuilding = session.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
         // Unlike the check in ConfirmPurchase this does not break, so the last office with a free
         // slot wins.
         for (int index = 0; index < islandsWithBuilding.Count; ++index)
         {
-            ShippingOfficeTileStruct first = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
-            if (first.GetFreeShipSlots() > 0)
-                shippingOffice = first;
+            ShippingOfficeTileStruct office = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+            if (office.GetFreeShipSlots() > 0)
+                shippingOffice = office;
         }
-        activeSession1.resources.ChangeMoneyBy(-this.getShipPrice(this.index));
+        session.resources.ChangeMoneyBy(-this.getShipPrice(this.index));
         ShipData shipData = this.soldShips[this.index];
         // New ship starts with half fuel and keeps the current crew, capped at the new ship's
         // maxCrew.
         ShipData newShip = new ShipData(shipData.shipType, shipData.mainShipContainer.storageCapacity, Mathf.Min(Profile.getInstance().activeSession.getPlayerShip().crew, shipData.maxCrew), shipData.optimalCrew, shipData.maxCrew, shipData.maintenanceCost, shipData.maxFuel / 2f, shipData.maxFuel, shipData.getBaseConsumptionPerSecond(), shipData.addonSlotAmount, this.getShipPrice(this.index), shipData.shipSpeed);
-        ShipData playerShip = activeSession1.getPlayerShip();
+        ShipData playerShip = session.getPlayerShip();
         // Without a free office slot the old ship is traded in directly: addons carry over slot by
         // slot up to the smaller slot count, and 40% of the old ship's discounted price is
         // refunded.
         if (shippingOffice == null)
         {
-            activeSession1.SetPlayerShip(newShip);
-            for (int index = 0; index < Mathf.Min(playerShip.addonSlots.Length, activeSession1.getPlayerShip().addonSlots.Length); ++index)
-                activeSession1.getPlayerShip().addonSlots[index] = new ShipData.ShipAddonSlot(playerShip.addonSlots[index].addon, playerShip.addonSlots[index].durability);
-            activeSession1.resources.ChangeMoneyBy(Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f));
+            session.SetPlayerShip(newShip);
+            for (int index = 0; index < Mathf.Min(playerShip.addonSlots.Length, session.getPlayerShip().addonSlots.Length); ++index)
+                session.getPlayerShip().addonSlots[index] = new ShipData.ShipAddonSlot(playerShip.addonSlots[index].addon, playerShip.addonSlots[index].durability);
+            session.resources.ChangeMoneyBy(Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f));
             this.ReloadOnNewShipPurchase();
         }
         else
