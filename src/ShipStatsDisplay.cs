@@ -35,15 +35,15 @@ public class ShipStatsDisplay : MonoBehaviour
         }
 
         this.shipSize.text = TranslationHandler.Translate(ShipData.ShipTypeToSizeString(original.shipType));
-        this.maxShipFuel.text = string.Format(TranslationHandler.Translate("ship_max_fuel"), (object) this.addComparisonColor(Mathf.RoundToInt(comparedWith.maxFuel), Mathf.RoundToInt(original.maxFuel), Mathf.Round(original.maxFuel).ToString()));
+        this.maxShipFuel.text = string.Format(TranslationHandler.Translate("ship_max_fuel"), this.addComparisonColor(Mathf.RoundToInt(comparedWith.maxFuel), Mathf.RoundToInt(original.maxFuel), Mathf.Round(original.maxFuel).ToString()));
         // Arguments are swapped compared with the other stats because lower consumption is better,
         // so a drop shows green.
-        this.fuelConsumption.text = string.Format(TranslationHandler.Translate("ship_fuel_per_second"), (object) this.addComparisonColor(original.getBaseConsumptionPerSecond(), comparedWith.getBaseConsumptionPerSecond(), this.formatFuel(original.getBaseConsumptionPerSecond()).ToString()));
-        this.storageSize.text = string.Format(TranslationHandler.Translate("ship_storage_size"), (object) this.addComparisonColor(comparedWith.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity.ToString()));
-        this.necessaryCrewSize.text = string.Format(TranslationHandler.Translate("ship_necessary_people_size"), (object) this.addComparisonColor(comparedWith.optimalCrew, original.optimalCrew, original.optimalCrew.ToString()));
-        this.maxCrewSize.text = string.Format(TranslationHandler.Translate("ship_max_people_size"), (object) this.addComparisonColor(comparedWith.maxCrew, original.maxCrew, original.maxCrew.ToString()));
-        this.maxUpgradeSlots.text = string.Format(TranslationHandler.Translate("ship_max_module_slots"), (object) this.addComparisonColor(comparedWith.addonSlotAmount, original.addonSlotAmount, original.addonSlotAmount.ToString()));
-        this.maxSpeed.text = string.Format(TranslationHandler.Translate("ship_max_speed"), (object) this.addComparisonColor(Mathf.RoundToInt(comparedWith.shipSpeed), Mathf.RoundToInt(original.shipSpeed), Mathf.RoundToInt(original.shipSpeed).ToString()));
+        this.fuelConsumption.text = string.Format(TranslationHandler.Translate("ship_fuel_per_second"), this.addComparisonColor(original.getBaseConsumptionPerSecond(), comparedWith.getBaseConsumptionPerSecond(), this.formatFuel(original.getBaseConsumptionPerSecond()).ToString()));
+        this.storageSize.text = string.Format(TranslationHandler.Translate("ship_storage_size"), this.addComparisonColor(comparedWith.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity, original.mainShipContainer.storageCapacity.ToString()));
+        this.necessaryCrewSize.text = string.Format(TranslationHandler.Translate("ship_necessary_people_size"), this.addComparisonColor(comparedWith.optimalCrew, original.optimalCrew, original.optimalCrew.ToString()));
+        this.maxCrewSize.text = string.Format(TranslationHandler.Translate("ship_max_people_size"), this.addComparisonColor(comparedWith.maxCrew, original.maxCrew, original.maxCrew.ToString()));
+        this.maxUpgradeSlots.text = string.Format(TranslationHandler.Translate("ship_max_module_slots"), this.addComparisonColor(comparedWith.addonSlotAmount, original.addonSlotAmount, original.addonSlotAmount.ToString()));
+        this.maxSpeed.text = string.Format(TranslationHandler.Translate("ship_max_speed"), this.addComparisonColor(Mathf.RoundToInt(comparedWith.shipSpeed), Mathf.RoundToInt(original.shipSpeed), Mathf.RoundToInt(original.shipSpeed).ToString()));
         if (adjustedPrice == -1)
         {
             this.goldCost.text = original.shipPrice.ToString();
@@ -52,11 +52,11 @@ public class ShipStatsDisplay : MonoBehaviour
         {
             // Discount in whole percent, e.g. 850 against 1000 gives 15; a price of 0 would divide
             // by zero.
-            int num = Mathf.RoundToInt(100f - (float)adjustedPrice / (float)original.shipPrice * 100f);
-            if (num == 0)
-                this.goldCost.text = string.Format(TranslationHandler.Translate("price_normal"), (object) adjustedPrice);
+            int percentOff = Mathf.RoundToInt(100f - (float)adjustedPrice / original.shipPrice * 100f);
+            if (percentOff == 0)
+                this.goldCost.text = string.Format(TranslationHandler.Translate("price_normal"), adjustedPrice);
             else
-                this.goldCost.text = string.Format(TranslationHandler.Translate("price_x_off"), (object) adjustedPrice, (object) num);
+                this.goldCost.text = string.Format(TranslationHandler.Translate("price_x_off"), adjustedPrice, percentOff);
         }
         // Old values are appended in brackets only when a real comparison ship was passed.
         if (firstTime)
