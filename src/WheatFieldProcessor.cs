@@ -65,11 +65,11 @@ public class WheatFieldProcessor : BuildingProcessor, BuildingProcessor.Building
             if (!Profile.getInstance().activeSession.dailyActionTaken )
             {
                 // The cost falls with skill: a skill percentage of 0.5 gives 0.17 * 0.5 = 0.085.
-                ShipData.ModuleUseResponse lolwut = Profile.getInstance().activeSession.getPlayerShip().takeModuleDurability(ShipData.SHIP_ADDON.SCYTHES, DURABILITY_TAKEN * (1f - Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.TOOL_DURABILITY_SKILL_ID].getPercentageBasedOnLevelEffects()));
+                ShipData.ModuleUseResponse response = Profile.getInstance().activeSession.getPlayerShip().takeModuleDurability(ShipData.SHIP_ADDON.SCYTHES, DURABILITY_TAKEN * (1f - Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.TOOL_DURABILITY_SKILL_ID].getPercentageBasedOnLevelEffects()));
                 // Gathering starts only when the ship has the scythes module.
-                if (lolwut.modulefound)
+                if (response.modulefound)
                 {
-                    LocalMapScene.instance.GatherResources(this.tile.tileId, 0, "res_wheat", 3, 3, 4, lolwut);
+                    LocalMapScene.instance.GatherResources(this.tile.tileId, 0, "res_wheat", 3, 3, 4, response);
                 }
             }
         }));
