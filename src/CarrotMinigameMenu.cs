@@ -11,7 +11,7 @@ public class CarrotMinigameMenu : MonoBehaviour {
     public GamepadMultiRowMenu choiceMenu;
 
     public interface ButtonPressRegisterer {
-        void RegisterInput(int num);
+        void RegisterInput(int note);
         void CancelInput();
     }
 
@@ -62,7 +62,7 @@ public class CarrotMinigameMenu : MonoBehaviour {
         MenuManager.CloseWithOverlay(this.gameObject, this.choiceMenu.gameObject, this.choiceMenu, new Vector2(0f, -1500f), () => { }, 0.33f, false, true);
     }
 
-    public void ButtonPress(int num) {
-        this.buttonRegister.RegisterInput(num);
+    public void ButtonPress(int note) {
+        this.buttonRegister.RegisterInput(note);
     }
 }

@@ -19,10 +19,10 @@ public class FlyingNote : MonoBehaviour
     /// <summary>
     /// Even numbers sway left, odd ones right, so notes in a row spread apart.
     /// </summary>
-    public void Init(Color _color, int num)
+    public void Init(Color _color, int note)
     {
         color = _color;
-        sway = (num % 2 == 0) ? -SWAY_SPEED : SWAY_SPEED;
+        sway = (note % 2 == 0) ? -SWAY_SPEED : SWAY_SPEED;
         t = 0f;
         noteRenderer.color = color;
     }

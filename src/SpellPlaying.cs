@@ -62,22 +62,22 @@ public class SpellPlaying : MonoBehaviour, CarrotMinigameMenu.ButtonPressRegiste
         sheet.ActivateNoteChoice(idx);
     }
 
-    public void RegisterInput(int num)
+    public void RegisterInput(int note)
     {
         if (status == Status.READING_INPUT)
         {
             GameObject noteObj = IxnenexPoolManager.Create(notePrefab, Camera.main.ScreenToWorldPoint(CarrotMinigameMenu.carrotMenu.choiceMenu.transform.position + new Vector3(263f, 0f)) + new Vector3(40f,0,0), Quaternion.identity);
-            noteObj.GetComponent<FlyingNote>().Init(colorCodes[num], num);
+            noteObj.GetComponent<FlyingNote>().Init(colorCodes[note], note);
             noteObj.transform.position = new Vector3(noteObj.transform.position.x, noteObj.transform.position.y, 0f);
             // A wrong note restarts from the range start, not from zero.
-            if (noteSequence[idx] != num)
+            if (noteSequence[idx] != note)
             {
                 idx = noteStartIdx;
                 MusicHandler.currentHandler.PlayAudio(wrongNote);
             }
             else
             {
-                int channel = MusicHandler.currentHandler.PlayAudio(notes[num], 1f, 1f, 1f, false, false, true, true, 0.35f);
+                int channel = MusicHandler.currentHandler.PlayAudio(notes[note], 1f, 1f, 1f, false, false, true, true, 0.35f);
 
                 Sequence sequence = DOTween.Sequence();
 
