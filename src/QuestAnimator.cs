@@ -96,18 +96,18 @@ public class QuestAnimator : MonoBehaviour
         {
             // The middle waypoint is chosen by integer division: a 7-point path stops at index 3.
             // An empty path would throw here.
-            path[path.Count / 2].reachWaypointCallback = (GameObject obj) =>
+            path[path.Count / 2].reachWaypointCallback = (GameObject walker) =>
             {
                 // The walker holds for 3 s; a second thought effect and the hum sound come 1.5 s
                 // in, inside that pause.
-                obj.GetComponent<WaypointFollower>().HoldUp(3f);
-                IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
+                walker.GetComponent<WaypointFollower>().HoldUp(3f);
+                IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, walker.transform.position + new Vector3(0, 10f), Quaternion.identity);
                 Sequence s = DOTween.Sequence();
                 s.AppendInterval(1.5f);
                 s.AppendCallback(() =>
                 {
                     MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.touristHmm, 0.8f, 1.2f);
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
+                    IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, walker.transform.position + new Vector3(0, 10f), Quaternion.identity);
                    
                 });
             };
@@ -121,10 +121,10 @@ public class QuestAnimator : MonoBehaviour
             // overlapping at path[0].
             seq.AppendCallback(() =>
             {
-                LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, (GameObject obj) =>
+                LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, (GameObject walker) =>
                 {
                     // Walkers go back to the pool when they finish the path.
-                    IxnenexPoolManager.Return(obj);
+                    IxnenexPoolManager.Return(walker);
                 });
             });
             seq.AppendInterval(0.1f);
@@ -150,9 +150,9 @@ public class QuestAnimator : MonoBehaviour
             {
                 seq.AppendCallback(() =>
                 {
-                    LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, (GameObject obj) =>
+                    LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, (GameObject walker) =>
                     {
-                        IxnenexPoolManager.Return(obj);
+                        IxnenexPoolManager.Return(walker);
                     });
                 });
 
