@@ -35,13 +35,13 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener {
 		MenuManager.OpenWithOverlay(gameObject, characterMenu.gameObject, characterMenu, HiddenPos, delegate {
 			characterMenu.selectionIndicator.transform.localScale = Vector3.one;
 		}, new Vector2(0, -10), true, true, false);
-		SkillUpgradeButton[] components = GetComponentsInChildren<SkillUpgradeButton>();
-		Debug.Log("Showing skill window. Amount of buttons found?" + components.Length);
+		SkillUpgradeButton[] buttons = GetComponentsInChildren<SkillUpgradeButton>();
+		Debug.Log("Showing skill window. Amount of buttons found?" + buttons.Length);
 		// Every SkillUpgradeButton under this object gets the same visitingGiants flag.
-		for (int i = 0; i < components.Length; i++)
+		for (int i = 0; i < buttons.Length; i++)
 		{
 			Debug.Log("Showing buttons..." + visitingGiants);
-			components[i].Init(visitingGiants);
+			buttons[i].Init(visitingGiants);
 		}
 	}
 
