@@ -500,10 +500,10 @@ public class QuestList : MonoBehaviour
                     {
                         statuesActive = false;
                         plainInfoText.text += " " + (TranslationHandler.Translate("scroll_b_extra"));
-                        Profile session = Profile.getInstance();
-                        if(session.activeSession.hasFlag("G1")
-                            && session.activeSession.hasFlag("G2")
-                            && session.activeSession.hasFlag("G3"))
+                        Profile profile = Profile.getInstance();
+                        if(profile.activeSession.hasFlag("G1")
+                            && profile.activeSession.hasFlag("G2")
+                            && profile.activeSession.hasFlag("G3"))
                         {
                             firstChime = false;
                             plainInfoText.text += " " + (TranslationHandler.Translate("scroll_b_extra_2"));
