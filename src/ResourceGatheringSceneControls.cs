@@ -344,8 +344,8 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
                             // This mirrors the left edge. At width 1920, x = 1872 gives 1 - 48/96
                             // = 0.5, and x = 1920 gives 1.
                             float usedScreenWidth = Screen.width / 20f;
-                            float amountToMove2 = Screen.width - mousePosOnScreen;
-                            return 1f - (amountToMove2 / usedScreenWidth);
+                            float amountToMove = Screen.width - mousePosOnScreen;
+                            return 1f - (amountToMove / usedScreenWidth);
                         }
                     }
                     else if (Mathf.Abs(Input.mouseScrollDelta.y) > 0.1f)
