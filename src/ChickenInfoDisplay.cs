@@ -57,7 +57,7 @@ public class ChickenInfoDisplay : MonoBehaviour
             barStatus.text = string.Format(TranslationHandler.Translate("egg_amount"), tile.eggsStored);
             // The format receives the stored wheat plus the constants 15 and 1, which the
             // translated string may use.
-            wheatLeft.text = string.Format(TranslationHandler.Translate("wheat_left"), tile.wheatStored, 15, 1);
+            wheatLeft.text = string.Format(TranslationHandler.Translate("wheat_left"), tile.wheatStored, ShipWreckChickenTileStruct.MAX_WHEAT, 1);
         }
     }
 }

@@ -14,8 +14,8 @@ public class InnInfoDisplay : MonoBehaviour
     /// </summary>
     public void Init(string _header, int juiceRemains, int breadRemains, string repString) {
         header.text = _header;
-        breadLeft.text = string.Format(TranslationHandler.Translate("inn_bread_left"), breadRemains, 20, 2);
-        juiceLeft.text = string.Format(TranslationHandler.Translate("inn_juice_left"), juiceRemains, 20, 1);
+        breadLeft.text = string.Format(TranslationHandler.Translate("inn_bread_left"), breadRemains, InnTileStruct.MAX_BREAD, InnTileStruct.BREAD_CONSUMPTION);
+        juiceLeft.text = string.Format(TranslationHandler.Translate("inn_juice_left"), juiceRemains, InnTileStruct.MAX_JUICE, InnTileStruct.JUICE_CONSUMPTION);
         reputation.text = repString;
     }
 }

@@ -430,8 +430,8 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
                 go.transform.position = getTilePos(tX, tY, Mathf.RoundToInt(sr.sprite.rect.width), Mathf.RoundToInt(sr.sprite.rect.height));
                 // Marks every cell the sprite covers with this tile's key; tiles are assumed to
                 // fit inside the grid, or this indexes out of range.
-                int tileWidth = Mathf.RoundToInt(sr.sprite.rect.width / 2);
-                int tileHeight = Mathf.RoundToInt(sr.sprite.rect.height / 2);
+                int tileWidth = Mathf.RoundToInt(sr.sprite.rect.width / TILE_SIZE_PX);
+                int tileHeight = Mathf.RoundToInt(sr.sprite.rect.height / TILE_SIZE_PX);
                 for (int i = 0; i < tileWidth; i++)
                 {
                     for (int j = 0; j < tileHeight; j++)
@@ -586,9 +586,9 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
             yTo = tyFrom;
         }
 
-        // Tile sizes here are rect pixels / 2, which matches TILE_SIZE_PX only while that stays 2.
-        int tileWidth = Mathf.RoundToInt(spriteCursor.sprite.rect.width) / 2;
-        int tileHeight = Mathf.RoundToInt(spriteCursor.sprite.rect.height) / 2;
+        // Tile sizes here are in cells: rect pixels / TILE_SIZE_PX.
+        int tileWidth = Mathf.RoundToInt(spriteCursor.sprite.rect.width) / TILE_SIZE_PX;
+        int tileHeight = Mathf.RoundToInt(spriteCursor.sprite.rect.height) / TILE_SIZE_PX;
         int tilePlacementOrder = activeEditingLayer.sortingOrder;
         // The area check is made once for the whole drag; every preview tile is tinted approved or
         // denied by that one result.

@@ -25,7 +25,7 @@ public class SoundSheet : MonoBehaviour
     /// Notes wrap after this many per row.
     /// </summary>
     public const int DEFAULT_NOTES_PER_LINE = 8;
-    public int NOTES_PER_LINE = 8;
+    public int NOTES_PER_LINE = DEFAULT_NOTES_PER_LINE;
 
     bool encrypted = false;
 
