@@ -16,7 +16,7 @@ public class PriceSetter : MonoBehaviour
     private int basePrice = 0;
     private int minPrice;
     private int maxPrice;
-    public delegate void PriceSelected(int index, PriceSetter.PriceSetting newSettings);
+    public delegate void PriceSelected(int index, PriceSetting newSettings);
 
     private PriceSelected callback;
     private PriceSelected cancelCallback;
@@ -34,7 +34,7 @@ public class PriceSetter : MonoBehaviour
     private int calculateNewPrice(int minP, int maxP, float percentage)
     {
         // E.g. min 10, max 30 at 0.5 gives 20; the value is rounded before the cast.
-        return minP + (int)Mathf.Round((float)(maxP - minP) * percentage);
+        return minP + (int)Mathf.Round((maxP - minP) * percentage);
     }
 
     public void ChangedValue(float newVal)

@@ -11,7 +11,7 @@ public class UnspentSkillpointDisplay : MonoBehaviour, ObserverEngine.ObserverLi
 
     public void Awake()
     {
-        SingletonTemplate<ObserverEngine>.instance.AddListener("EXP_GAINED", (ObserverEngine.ObserverListener) this);
+        SingletonTemplate<ObserverEngine>.instance.AddListener("EXP_GAINED", this);
         this.captain = Profile.getInstance().activeSession.captain;
         this.Refresh();
     }

@@ -15,7 +15,7 @@ public class WaterDisplayUI : MonoBehaviour, ObserverEngine.ObserverListener
     {
         // connected is never set in this class, so every enable adds the listener again.
         if (!this.connected)
-            SingletonTemplate<ObserverEngine>.instance.AddListener("fuel", (ObserverEngine.ObserverListener) this);
+            SingletonTemplate<ObserverEngine>.instance.AddListener("fuel", this);
         this.waterStorageText.gameObject.SetActive(true);
         this.waterStorageText.text = Profile.getInstance().activeSession.getPlayerShip().waterStored.ToString();
         this.fill.anchoredPosition = new Vector2(this.fill.anchoredPosition.x, this.getYRatio());
@@ -30,7 +30,7 @@ public class WaterDisplayUI : MonoBehaviour, ObserverEngine.ObserverListener
     {
         ShipData playerShip = Profile.getInstance().activeSession.getPlayerShip();
         // The ratio is capped at 1, e.g. 30 of 60 water gives -36 and overflow stays at 0.
-        return -72f + 72f * Mathf.Min(1f, (float) playerShip.waterStored / (float) playerShip.getMaxWaterStored());
+        return -72f + 72f * Mathf.Min(1f, (float) playerShip.waterStored / playerShip.getMaxWaterStored());
     }
 
     public void Receive(ObserverEngine.ObserverMessage message)
