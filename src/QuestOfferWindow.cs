@@ -120,8 +120,7 @@ public class QuestOfferWindow : MonoBehaviour
                 // finishes, so they play over the map rather than the window.
                 MenuManager.CloseWithOverlay(gameObject, questMenu.gameObject, questMenu, HiddenPos, () => {
                     QuestAnimator.AnimateQuestStart(proposedQuest);
-                    ObserverEngine.ObserverMessage msg = new ObserverEngine.ObserverMessage("QUEST_ACCEPTED");
-                    ObserverEngine.instance.SendGameMessage(string.Empty, msg);
+                    ObserverEngine.instance.SendGameMessage(string.Empty, new ObserverEngine.ObserverMessage("QUEST_ACCEPTED"));
                     GameObject target = LocalMapScene.instance.islandRenderer.islandList[proposedQuest.originIslandTile];
                     EffectDirector.activeDirector.TakeQuestEffect(Camera.main.WorldToScreenPoint(target.transform.position), ResourceGatheringSceneControls.instance.bottomActionMenu.questButton.transform.position + new Vector3(-32, 32));
                     // The cast is valid only because qType MULTILAYER marks a MultiLayerQuest

@@ -47,8 +47,7 @@ public class SkillUpgradeButton : MonoBehaviour
                         actualSkill.LevelUp();
                         // Sent under the "EXP_GAINED" key with a "SKILL_LEARNED" payload so
                         // experience listeners can refresh.
-                        ObserverEngine.ObserverMessage msg = new ObserverEngine.ObserverMessage("SKILL_LEARNED");
-                        SingletonTemplate<ObserverEngine>.instance.SendGameMessage("EXP_GAINED", msg);
+                        SingletonTemplate<ObserverEngine>.instance.SendGameMessage("EXP_GAINED", new ObserverEngine.ObserverMessage("SKILL_LEARNED"));
                         Refresh();
                     }
                 }
