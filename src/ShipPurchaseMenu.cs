@@ -22,7 +22,7 @@ public class ShipPurchaseMenu : MonoBehaviour
     private Rewired.Player inputHandler;
     private ShipData activeShip;
     private int index = 0;
-    public ShipPurchaseMenu.ShipSpriteData[] shipSprites;
+    public ShipSpriteData[] shipSprites;
     private ShipData[] soldShips;
     private bool actionTaken;
     public Canvas canvas;
@@ -64,7 +64,7 @@ public class ShipPurchaseMenu : MonoBehaviour
         this.actionTaken = false;
         this.activeShip = _ship;
         this.Refresh();
-        MenuManager.OpenWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, HiddenPos, (MenuManager.OnActionCallback) (() => {}));
+        MenuManager.OpenWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, HiddenPos, () => {});
     }
 
     private void Update()
@@ -86,7 +86,7 @@ public class ShipPurchaseMenu : MonoBehaviour
 
         shipMenu.interactable = false;
         this.actionTaken = true;
-        MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, (MenuManager.Menu) this.shipMenu, ShipPurchaseMenu.HiddenPos, (MenuManager.OnActionCallback) null);
+        MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, ShipPurchaseMenu.HiddenPos, null);
     }
 
     /// <summary>
@@ -138,24 +138,24 @@ public class ShipPurchaseMenu : MonoBehaviour
     /// </summary>
     public void ConfirmPurchase()
     {
-        GameSession activeSession1 = Profile.getInstance().activeSession;
-        if (activeSession1.resources.HasMoney(this.getShipPrice(this.index)))
+        GameSession session = Profile.getInstance().activeSession;
+        if (session.resources.HasMoney(this.getShipPrice(this.index)))
         {
-            List<IslandMapStruct> islandsWithBuilding = activeSession1.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
-            bool flag = false;
+            List<IslandMapStruct> islandsWithBuilding = session.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
+            bool hasFreeSlot = false;
             for (int index = 0; index < islandsWithBuilding.Count; ++index)
             {
-                ShippingOfficeTileStruct first = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
-                if (first.GetFreeShipSlots() > 0)
+                ShippingOfficeTileStruct office = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+                if (office.GetFreeShipSlots() > 0)
                 {
-                    flag = true;
+                    hasFreeSlot = true;
                     break;
                 }
             }
-            if (islandsWithBuilding.Count == 0 || flag)
-                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message"), (object) this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), (ModalMenu.OnButtonPress) null);
+            if (islandsWithBuilding.Count == 0 || hasFreeSlot)
+                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
             else
-                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message_warning_no_garage"), (object) this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), (ModalMenu.OnButtonPress) null);
+                ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("purchase_ship_message_warning_no_garage"), this.getShipPrice(this.index)), TranslationHandler.Translate("confirm_purchase"), TranslationHandler.Translate("cancel_purchase"), new ModalMenu.OnButtonPress(this.ConfirmShipPurchase), null);
         }
         else
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("cant_afford_ship"), false, false);
@@ -168,36 +168,36 @@ public class ShipPurchaseMenu : MonoBehaviour
     public void ConfirmShipPurchase()
     {
         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.purchaseDoneSound);
-        GameSession activeSession1 = Profile.getInstance().activeSession;
-        ShippingOfficeTileStruct shippingOffice = (ShippingOfficeTileStruct) null;
-        List<IslandMapStruct> islandsWithBuilding = activeSession1.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
+        GameSession session = Profile.getInstance().activeSession;
+        ShippingOfficeTileStruct shippingOffice = null;
+        List<IslandMapStruct> islandsWithBuilding = session.currentMap.getIslandsWithBuilding("ixnenex_caravan_office");
         // Unlike the check in ConfirmPurchase this does not break, so the last office with a free
         // slot wins.
         for (int index = 0; index < islandsWithBuilding.Count; ++index)
         {
-            ShippingOfficeTileStruct first = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
-            if (first.GetFreeShipSlots() > 0)
-                shippingOffice = first;
+            ShippingOfficeTileStruct office = islandsWithBuilding[index].GetFirstTileWithType("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+            if (office.GetFreeShipSlots() > 0)
+                shippingOffice = office;
         }
-        activeSession1.resources.ChangeMoneyBy(-this.getShipPrice(this.index));
+        session.resources.ChangeMoneyBy(-this.getShipPrice(this.index));
         ShipData shipData = this.soldShips[this.index];
         // New ship starts with half fuel and keeps the current crew, capped at the new ship's
         // maxCrew.
         ShipData newShip = new ShipData(shipData.shipType, shipData.mainShipContainer.storageCapacity, Mathf.Min(Profile.getInstance().activeSession.getPlayerShip().crew, shipData.maxCrew), shipData.optimalCrew, shipData.maxCrew, shipData.maintenanceCost, shipData.maxFuel / 2f, shipData.maxFuel, shipData.getBaseConsumptionPerSecond(), shipData.addonSlotAmount, this.getShipPrice(this.index), shipData.shipSpeed);
-        ShipData playerShip = activeSession1.getPlayerShip();
+        ShipData playerShip = session.getPlayerShip();
         // Without a free office slot the old ship is traded in directly: addons carry over slot by
         // slot up to the smaller slot count, and 40% of the old ship's discounted price is
         // refunded.
         if (shippingOffice == null)
         {
-            activeSession1.SetPlayerShip(newShip);
-            for (int index = 0; index < Mathf.Min(playerShip.addonSlots.Length, activeSession1.getPlayerShip().addonSlots.Length); ++index)
-                activeSession1.getPlayerShip().addonSlots[index] = new ShipData.ShipAddonSlot(playerShip.addonSlots[index].addon, playerShip.addonSlots[index].durability);
-            activeSession1.resources.ChangeMoneyBy(Mathf.RoundToInt((float) this.getShipPriceFromStruct(playerShip) * 0.4f));
+            session.SetPlayerShip(newShip);
+            for (int index = 0; index < Mathf.Min(playerShip.addonSlots.Length, session.getPlayerShip().addonSlots.Length); ++index)
+                session.getPlayerShip().addonSlots[index] = new ShipData.ShipAddonSlot(playerShip.addonSlots[index].addon, playerShip.addonSlots[index].durability);
+            session.resources.ChangeMoneyBy(Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f));
             this.ReloadOnNewShipPurchase();
         }
         else
-            MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, (MenuManager.Menu) this.shipMenu, ShipPurchaseMenu.HiddenPos, (MenuManager.OnActionCallback) (() => this.purchasedShipMenu.Show(playerShip, newShip, Mathf.RoundToInt((float) this.getShipPriceFromStruct(playerShip) * 0.4f), shippingOffice, new ShipPurchasedMenu.OnShipReplacement(this.ReloadOnNewShipPurchase))));
+            MenuManager.CloseWithOverlay(this.gameObject, this.shipMenu.gameObject, this.shipMenu, ShipPurchaseMenu.HiddenPos, () => this.purchasedShipMenu.Show(playerShip, newShip, Mathf.RoundToInt(this.getShipPriceFromStruct(playerShip) * 0.4f), shippingOffice, new ShipPurchasedMenu.OnShipReplacement(this.ReloadOnNewShipPurchase)));
         AchievementWrapper.Complete(AchievementWrapper.AType.BOUGHT_A_SHIP);
     }
 
