@@ -118,18 +118,18 @@ public class CaravanMenu : MonoBehaviour
         // skipped as well, and it stays parented to the menu.
         for (int i = this.transform.childCount - 1; i >= 1; i--)
         {
-            Transform gameObject = this.transform.GetChild(i);
-            DOTween.Complete(gameObject, true);
-            Graphic[] gs = gameObject.GetComponentsInChildren<Graphic>(true);
+            Transform child = this.transform.GetChild(i);
+            DOTween.Complete(child, true);
+            Graphic[] gs = child.GetComponentsInChildren<Graphic>(true);
 
             foreach(Graphic g in gs)
             {
                 g.DOComplete(true);
             }
-            if (gameObject.gameObject != this.selector)
+            if (child.gameObject != this.selector)
             {
-                gameObject.SetParent(null);
-                IxnenexPoolManager.Return(gameObject.gameObject);
+                child.SetParent(null);
+                IxnenexPoolManager.Return(child.gameObject);
             }
         }
 
