@@ -279,14 +279,14 @@ public class CaravanMenu : MonoBehaviour
         // increments the y offset is -100 - (2*50)/2 - 15 = -165. After four it is -100 - 100 - 15
         // = -215.
         lineAmount++;
-        Button.ButtonClickedEvent buttonClicked3 = new Button.ButtonClickedEvent();
-        buttonClicked3.AddListener(() =>
+        Button.ButtonClickedEvent buttonClicked = new Button.ButtonClickedEvent();
+        buttonClicked.AddListener(() =>
         {
             priceComparer.Show(mapWindow.selectedCaravan.mapPosition, mapWindow);
         });
 
         lineAmount++;
-        priceNavInstructions.GetComponent<Button>().onClick = buttonClicked3;        
+        priceNavInstructions.GetComponent<Button>().onClick = buttonClicked;        
         priceNavInstructions.transform.SetParent(this.menu.transform);
         priceNavInstructions.transform.localScale = Vector3.one;
         (priceNavInstructions.transform as RectTransform).anchoredPosition = new Vector2(0, -100 - ((lineAmount * LINE_H)/2) - 15);
@@ -297,8 +297,8 @@ public class CaravanMenu : MonoBehaviour
         quickNavInstructions.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("caravan_select_via_quicknav_panel");
 
         lineAmount++;
-        buttonClicked3 = new Button.ButtonClickedEvent();
-        buttonClicked3.AddListener(()=> {
+        buttonClicked = new Button.ButtonClickedEvent();
+        buttonClicked.AddListener(()=> {
             // This menu is hidden while the quick-nav panel is open. Show with reset false can
             // then bring it back in island mode.
             this.gameObject.SetActive(false);
@@ -306,7 +306,7 @@ public class CaravanMenu : MonoBehaviour
         });
 
         lineAmount++;
-        quickNavInstructions.GetComponent<Button>().onClick = buttonClicked3;        
+        quickNavInstructions.GetComponent<Button>().onClick = buttonClicked;        
         quickNavInstructions.transform.SetParent(this.menu.transform);
         quickNavInstructions.transform.localScale = Vector3.one;
         (quickNavInstructions.transform as RectTransform).anchoredPosition = new Vector2(0, -100 - ((lineAmount * LINE_H)/2) - 15);
@@ -315,11 +315,11 @@ public class CaravanMenu : MonoBehaviour
         #region close button
         GameObject back = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity);
         back.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("button_close");
-        Button.ButtonClickedEvent buttonClicked4 = new Button.ButtonClickedEvent();
-        buttonClicked4.AddListener(SwitchToIndex);
+        Button.ButtonClickedEvent backClicked = new Button.ButtonClickedEvent();
+        backClicked.AddListener(SwitchToIndex);
 
         lineAmount++;
-        back.GetComponent<Button>().onClick = buttonClicked4;
+        back.GetComponent<Button>().onClick = backClicked;
         back.transform.SetParent(this.menu.transform);
         back.transform.localScale = Vector3.one;
         (back.transform as RectTransform).anchoredPosition = new Vector2(0, -100 - ((lineAmount * LINE_H))- 15);
