@@ -683,12 +683,9 @@ public class CaravanMenu : MonoBehaviour
     /// </summary>
     /// <param name="actionType"></param>
     /// <returns></returns>
-    private UnityEngine.Events.UnityAction getClickEvent(ShipRoute.PointType actionType, int aidx, bool createNewAction)
+    private UnityEngine.Events.UnityAction getClickEvent(ShipRoute.PointType actionType, int actionIndex, bool createNewAction)
     {
         GameSession session = Profile.getInstance().activeSession;
-        // The index is copied into a local so the lambdas keep this value, not a later
-        // currentActionIndex.
-        int actionIndex = aidx;
         switch (actionType)
         {
             case ShipRoute.PointType.BUY:
