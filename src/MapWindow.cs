@@ -632,14 +632,14 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                         // The line color comes from the ship's index within its office.
                         renderer.color = UILookup.instance.caravanColors[ship];
 
-                        List<Vector2> list = new List<Vector2>();
+                        List<Vector2> points = new List<Vector2>();
                         foreach (ShipRoute.RoutePoint point in data.activeCaravanRoute.routePoints)
                         {
                             RectTransform rectT = getIslandWithid(point.targetIslandId).transform as RectTransform;
                             // Route lines attach below each island icon, offset by its height.
-                            list.Add(rectT.anchoredPosition + new Vector2(0, -rectT.sizeDelta.y));
+                            points.Add(rectT.anchoredPosition + new Vector2(0, -rectT.sizeDelta.y));
                         }
-                        renderer.points = list;
+                        renderer.points = points;
                         renderer.Refresh();
 
                         lineRenderers.Add(caravanLookupId(i, ship), renderer);
