@@ -2143,32 +2143,32 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             MenuManager.AttemptClose(MenuManager.currentManager.getCurrentMenu());
         }
-        bool subMapComplete = false;
+        bool found = false;
         ShipData data = null;
-        GameObject selectedShip = null;
+        GameObject officeIsland = null;
         int ship = 0;
         if (caravanOffices != null)
         {
             // Stops at the first caravan without a route across all offices.
-            for (int i = 0; i < caravanOffices.Count && !subMapComplete; i++)
+            for (int i = 0; i < caravanOffices.Count && !found; i++)
             {
                 ship = 0;
                 foreach (ShipData checkData in caravanOffices[i].availableShipList)
                 {
                     if (!checkData.HasRoute())
                     {
-                        selectedShip = getIslandWithid(caravanOffices[i].islandId);
+                        officeIsland = getIslandWithid(caravanOffices[i].islandId);
                         data = checkData;
-                        subMapComplete = true;
+                        found = true;
                         break;
                     }
                     ship++;
                 }
             }
         }
-        if (subMapComplete)
+        if (found)
         {
-            FocusMap((selectedShip.transform as RectTransform).anchoredPosition, true, false);
+            FocusMap((officeIsland.transform as RectTransform).anchoredPosition, true, false);
             // The ship's position in its office is passed as the color index, the same as the
             // route colors.
             SetCaravanData(data, ship);
