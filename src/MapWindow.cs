@@ -444,7 +444,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
         if (caravanOfficeModeHideEnabled)
         {
-           Util.FadeColor(gameObject.GetComponent<Image>(), BUTTON_PRESS_DELAY, new Color(0, 0, 0, 0), new Color(0, 0, 0, 0.5f), true);
+           Util.FadeColor(gameObject.GetComponent<Image>(), 0.25f, new Color(0, 0, 0, 0), new Color(0, 0, 0, 0.5f), true);
             
             shipImage.gameObject.SetActive(false);
             if (toShipPointer != null)
@@ -473,7 +473,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                     GameObject pointerObject = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
                     pointerObject.transform.SetParent(shipImage.transform);
                     (pointerObject.transform as RectTransform).anchoredPosition = Vector2.zero;
-                    pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(q.GetTargetIslandId()), false, MAP_APPEAR_TIME, 500);
+                    pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(q.GetTargetIslandId()), false, 0.75f, 500);
                 }
             }
             SetMapMode(MapMode.Navigation);
@@ -485,7 +485,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                 GameObject pointerObject = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
                 pointerObject.transform.SetParent(shipImage.transform);
                 (pointerObject.transform as RectTransform).anchoredPosition = Vector2.zero;
-                pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].islandId), false, MAP_APPEAR_TIME, 500);
+                pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].islandId), false, 0.75f, 500);
             }
 
             toShipPointer = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
@@ -511,7 +511,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         if (selectedCaravan == null)
         {
             caravanSelector.DOComplete();
-            caravanSelector.DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            caravanSelector.DOFade(0, 0.25f).OnComplete(() =>
             {
                 caravanSelector.gameObject.SetActive(false);
             });
@@ -740,18 +740,18 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             x = 0.45f;
         }
-        else if(x > MAP_APPEAR_TIME)
+        else if(x > 0.75f)
         {
-            x = MAP_APPEAR_TIME;
+            x = 0.75f;
         }
         float y = (shipImage.transform as RectTransform).anchoredPosition.y / mapWindow.sizeDelta.y ;
         if(y < 0.25f)
         {
             y = 0.25f;
         }
-        else if(y > MAP_APPEAR_TIME)
+        else if(y > 0.75f)
         {
-            y = MAP_APPEAR_TIME;
+            y = 0.75f;
         }
         // The offset is stored so Downscale can restore it after the anchors change.
         lastPos = (mapPointContainer.transform.parent as RectTransform).anchoredPosition;
@@ -759,7 +759,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         (mapPointContainer.transform.parent as RectTransform).anchorMin = new Vector2(0.5f, 0.5f);
         (mapPointContainer.transform.parent as RectTransform).anchorMax = new Vector2(0.5f, 0.5f);
         (mapPointContainer.transform.parent as RectTransform).anchoredPosition = new Vector2(0, 0);
-        mapPointContainer.transform.parent.DOScale(Vector3.one * 0.5f, MOUSE_SELECTION_DELAY);
+        mapPointContainer.transform.parent.DOScale(Vector3.one * 0.5f, 0.15f);
         
     }
 
@@ -769,7 +769,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         (mapPointContainer.transform.parent as RectTransform).anchorMin = Vector2.zero;
         (mapPointContainer.transform.parent as RectTransform).anchorMax = Vector2.zero;
         (mapPointContainer.transform.parent as RectTransform).anchoredPosition = lastPos;
-        mapPointContainer.transform.parent.DOScale(Vector3.one, MOUSE_SELECTION_DELAY);
+        mapPointContainer.transform.parent.DOScale(Vector3.one, 0.15f);
     }
 
     private void Update()
@@ -1684,7 +1684,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         selector.gameObject.SetActive(true);
         selector.DOComplete();
         selector.color = new Color(1, 1, 1, 0);
-        selector.DOFade(1, BUTTON_PRESS_DELAY);
+        selector.DOFade(1, 0.25f);
     }
     public void DisplayIslandInfo(int id, bool forced = false, bool instant = false)
     {
@@ -1698,7 +1698,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         Profile profile = Profile.getInstance();
         islandInfoDisplay.DOComplete();
         islandInfoDisplay.gameObject.SetActive(true);
-        islandInfoDisplay.GetComponent<Image>().DOFade(1, BUTTON_PRESS_DELAY);
+        islandInfoDisplay.GetComponent<Image>().DOFade(1, 0.25f);
 
         islandInfoDisplay.Reset(!canSeeIslandInfo(id), profile.activeSession.currentMap.islands[id].name, instant);
         ShowSelector(islandSelector);
@@ -1853,13 +1853,13 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
             activeSelection = -1;
             islandInfoDisplay.HideAll(false);
             islandInfoDisplay.DOComplete();
-            islandInfoDisplay.GetComponent<Image>().DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            islandInfoDisplay.GetComponent<Image>().DOFade(0, 0.25f).OnComplete(() =>
             {
                 islandInfoDisplay.gameObject.SetActive(false);
             });
             lastInfoDisplayed = -1;
             islandSelector.DOComplete();
-            islandSelector.DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            islandSelector.DOFade(0, 0.25f).OnComplete(() =>
             {
                 islandSelector.gameObject.SetActive(false);
             });
