@@ -853,7 +853,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHMovementAxis());
                         // Stick input must pass the dead zone, and a new pick needs 0.33 s since
                         // the last one.
-                        if ((Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY))
+                        if ((Mathf.Abs(horizontal) > 0.33f || Mathf.Abs(vertical) > 0.33f))
                         {
                             if (Time.realtimeSinceStartup - lastSelectionTime > GAMEPAD_SELECTION_DELAY)
                             {
@@ -1046,20 +1046,19 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         float vertical = inputHandler.GetAxis(PlayerInputAxes.GetVScrollAxis());
         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHScrollAxis());
 
-        // The selection delay value doubles as the stick dead zone, 0.33.
-        if (Mathf.Abs(vertical) < GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(vertical) < 0.33f)
         {
             vertical = 0;
             yScrollRatio = 0;
         }
 
-        if (Mathf.Abs(horizontal) < GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(horizontal) < 0.33f)
         {
             horizontal = 0;
             xScrollRatio = 0;
         }
 
-        if (Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(vertical) > 0.33f || Mathf.Abs(horizontal) > 0.33f)
         {
             ScrollCameraBy(true, -horizontal, -vertical);
         }
@@ -1256,7 +1255,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
         // The click-to-move path keeps running only while the stick rests inside the dead zone. A
         // ship without fuel also keeps following it, which is what lets a tow reach port.
-        if (isMovingTo && ((Mathf.Abs(movement.x) < GAMEPAD_SELECTION_DELAY && Mathf.Abs(movement.y) < GAMEPAD_SELECTION_DELAY) || !player.hasFuel()))
+        if (isMovingTo && ((Mathf.Abs(movement.x) < 0.33f && Mathf.Abs(movement.y) < 0.33f) || !player.hasFuel()))
         {
             player.docked = false;
             // The step is scaled by the canvas scale so the speed on screen matches the stick
@@ -1302,7 +1301,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             isMovingTo = false;
 
-            if (Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY)
+            if (Mathf.Abs(vertical) > 0.33f || Mathf.Abs(horizontal) > 0.33f)
             {
                 float fuelUsed = player.getFuelConsumptionPerSecond(Profile.getInstance());
                 player.docked = false;
@@ -1463,7 +1462,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
     {
         float vertical = inputHandler.GetAxis(PlayerInputAxes.GetVMovementAxis());
         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHMovementAxis());
-        if (vertical > GAMEPAD_SELECTION_DELAY)
+        if (vertical > 0.33f)
         {
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
 
@@ -1493,7 +1492,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
             lastButtonPress = BUTTON_PRESS_DELAY;
         }
-        else if (vertical < -GAMEPAD_SELECTION_DELAY)
+        else if (vertical < -0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
@@ -1523,7 +1522,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
             }
             lastButtonPress = BUTTON_PRESS_DELAY;
         }
-        else if (horizontal > GAMEPAD_SELECTION_DELAY)
+        else if (horizontal > 0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
@@ -1552,7 +1551,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                 RefreshIndicator();
             }
         }
-        else if (horizontal < -GAMEPAD_SELECTION_DELAY)
+        else if (horizontal < -0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
