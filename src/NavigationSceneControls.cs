@@ -137,14 +137,14 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
                     // Same four costs as the summary-off path, given separately so the display can
                     // show each one and then run the loss check.
                     newWeekDisplay.Show(mapWindow.CheckForLoss, (int)(sess.getCrewSalary() * sess.getPlayerShip().crew * (1f - economicalSkillPerc)), 
-                                        (int)((int)((sess.getPlayerShip().maintenanceCost * sess.sessionSettings.maintenanceCostMultiplier) * (1f - economicalSkillPerc))),
+                                        (int)((sess.getPlayerShip().maintenanceCost * sess.sessionSettings.maintenanceCostMultiplier) * (1f - economicalSkillPerc)),
                                         (int)((sess.getBaseMaintenance()) * (1f - economicalSkillPerc)), Mathf.RoundToInt((sess.getCaravanMaintenance()) * (1f - economicalSkillPerc)));
                 }
                 else
                 {
                     NewWeekDisplay.ConsumeCosts(
                         (int)(sess.getCrewSalary() * sess.getPlayerShip().crew * (1f - economicalSkillPerc))
-                        + (int)((int)((sess.getPlayerShip().maintenanceCost * sess.sessionSettings.maintenanceCostMultiplier) * (1f - economicalSkillPerc)))
+                        + (int)((sess.getPlayerShip().maintenanceCost * sess.sessionSettings.maintenanceCostMultiplier) * (1f - economicalSkillPerc))
                         + (int)((sess.getBaseMaintenance()) * (1f - economicalSkillPerc))
                         + Mathf.RoundToInt((sess.getCaravanMaintenance()) * (1f - economicalSkillPerc)));
                 }
