@@ -214,7 +214,7 @@ public class NavigationSceneControls : MonoBehaviour, ObserverEngine.ObserverLis
 
                     if (tpTile != null)
                     {
-                        bool discovered1 = Profile.getInstance().activeSession.priceDiscovery.Discover(tpTile as TradePostTileStruct);
+                        Profile.getInstance().activeSession.priceDiscovery.Discover(tpTile as TradePostTileStruct);
                     }
                 }
             }
