@@ -12,7 +12,7 @@ public class UnusedCaravanDisplay : MonoBehaviour, ObserverEngine.ObserverListen
 
     public void Awake()
     {
-        SingletonTemplate<ObserverEngine>.instance.AddListener("caravan_info", (ObserverEngine.ObserverListener) this);
+        SingletonTemplate<ObserverEngine>.instance.AddListener("caravan_info", this);
     }
 
     public void Receive(ObserverEngine.ObserverMessage message)
