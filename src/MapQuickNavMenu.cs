@@ -198,8 +198,7 @@ public class MapQuickNavMenu : MonoBehaviour
 	/// </summary>
 	void SortByDistance()
     {
-		var x = new TownRowDistanceComparer(centerDistancePoint);
-		selectedIslands.Sort(x);
+		selectedIslands.Sort(new TownRowDistanceComparer(centerDistancePoint));
 	}
 	public void Show(MapWindow _window, GameObject _navBtn, Vector2 _distPoint)
 	{
