@@ -453,7 +453,7 @@ public class PriceComparer : MonoBehaviour {
             cityNameButton.onClick = onceCicked;
 
             EventTrigger trigger = cityName.GetComponent<EventTrigger>();
-            Util.VoidCallback lambda = delegate
+            Util.VoidCallback cb = delegate
             {
                 // A later Show may pass no map window; hovering then focuses nothing.
                 if (mapWindow == null)
@@ -469,8 +469,8 @@ public class PriceComparer : MonoBehaviour {
             trigger.triggers.Clear();
             if (enableClicks)
             {
-                Util.AddEventTriggerListener(trigger, EventTriggerType.PointerEnter, lambda);
-                Util.AddEventTriggerListener(trigger, EventTriggerType.Select, lambda);
+                Util.AddEventTriggerListener(trigger, EventTriggerType.PointerEnter, cb);
+                Util.AddEventTriggerListener(trigger, EventTriggerType.Select, cb);
             }
 
             
