@@ -26,8 +26,8 @@ public class VictoryMenu : MonoBehaviour
             if (lastFirework > FIREWORK_INTERVAL)
             {
                 lastFirework = 0;
-                GameObject prefab = IxnenexPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], Vector3.zero, Quaternion.identity);
-                RectTransform rt = prefab.transform as RectTransform;
+                GameObject firework = IxnenexPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], Vector3.zero, Quaternion.identity);
+                RectTransform rt = firework.transform as RectTransform;
                 RectTransform parentRt = this.gameObject.transform as RectTransform;
                 rt.SetParent(parentRt);
                 rt.localScale = Vector3.one * 2f;
