@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start's scene table (the scenes themselves are not written): per scene, the component types at its root
-/// and the Inspector element counts a job's code needs. Loading a scene builds it from here.
+/// and the Inspector element counts the game's code needs. Loading a scene builds it from here.
 /// </summary>
 public static class Scenes
 {
