@@ -444,7 +444,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
         if (caravanOfficeModeHideEnabled)
         {
-           Util.FadeColor(gameObject.GetComponent<Image>(), BUTTON_PRESS_DELAY, new Color(0, 0, 0, 0), new Color(0, 0, 0, 0.5f), true);
+           Util.FadeColor(gameObject.GetComponent<Image>(), 0.25f, new Color(0, 0, 0, 0), new Color(0, 0, 0, 0.5f), true);
             
             shipImage.gameObject.SetActive(false);
             if (toShipPointer != null)
@@ -473,7 +473,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                     GameObject pointerObject = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
                     pointerObject.transform.SetParent(shipImage.transform);
                     (pointerObject.transform as RectTransform).anchoredPosition = Vector2.zero;
-                    pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(q.GetTargetIslandId()), false, MAP_APPEAR_TIME, 500);
+                    pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(q.GetTargetIslandId()), false, 0.75f, 500);
                 }
             }
             SetMapMode(MapMode.Navigation);
@@ -485,7 +485,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                 GameObject pointerObject = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
                 pointerObject.transform.SetParent(shipImage.transform);
                 (pointerObject.transform as RectTransform).anchoredPosition = Vector2.zero;
-                pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].islandId), false, MAP_APPEAR_TIME, 500);
+                pointerObject.GetComponent<ObjectivePointer>().Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].islandId), false, 0.75f, 500);
             }
 
             toShipPointer = IxnenexPoolManager.Create(objectivePointerPrefab, Vector3.zero, Quaternion.identity);
@@ -511,7 +511,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         if (selectedCaravan == null)
         {
             caravanSelector.DOComplete();
-            caravanSelector.DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            caravanSelector.DOFade(0, 0.25f).OnComplete(() =>
             {
                 caravanSelector.gameObject.SetActive(false);
             });
@@ -632,14 +632,14 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                         // The line color comes from the ship's index within its office.
                         renderer.color = UILookup.instance.caravanColors[ship];
 
-                        List<Vector2> list = new List<Vector2>();
+                        List<Vector2> points = new List<Vector2>();
                         foreach (ShipRoute.RoutePoint point in data.activeCaravanRoute.routePoints)
                         {
                             RectTransform rectT = getIslandWithid(point.targetIslandId).transform as RectTransform;
                             // Route lines attach below each island icon, offset by its height.
-                            list.Add(rectT.anchoredPosition + new Vector2(0, -rectT.sizeDelta.y));
+                            points.Add(rectT.anchoredPosition + new Vector2(0, -rectT.sizeDelta.y));
                         }
-                        renderer.points = list;
+                        renderer.points = points;
                         renderer.Refresh();
 
                         lineRenderers.Add(caravanLookupId(i, ship), renderer);
@@ -740,18 +740,18 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             x = 0.45f;
         }
-        else if(x > MAP_APPEAR_TIME)
+        else if(x > 0.75f)
         {
-            x = MAP_APPEAR_TIME;
+            x = 0.75f;
         }
         float y = (shipImage.transform as RectTransform).anchoredPosition.y / mapWindow.sizeDelta.y ;
         if(y < 0.25f)
         {
             y = 0.25f;
         }
-        else if(y > MAP_APPEAR_TIME)
+        else if(y > 0.75f)
         {
-            y = MAP_APPEAR_TIME;
+            y = 0.75f;
         }
         // The offset is stored so Downscale can restore it after the anchors change.
         lastPos = (mapPointContainer.transform.parent as RectTransform).anchoredPosition;
@@ -759,7 +759,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         (mapPointContainer.transform.parent as RectTransform).anchorMin = new Vector2(0.5f, 0.5f);
         (mapPointContainer.transform.parent as RectTransform).anchorMax = new Vector2(0.5f, 0.5f);
         (mapPointContainer.transform.parent as RectTransform).anchoredPosition = new Vector2(0, 0);
-        mapPointContainer.transform.parent.DOScale(Vector3.one * 0.5f, MOUSE_SELECTION_DELAY);
+        mapPointContainer.transform.parent.DOScale(Vector3.one * 0.5f, 0.15f);
         
     }
 
@@ -769,7 +769,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         (mapPointContainer.transform.parent as RectTransform).anchorMin = Vector2.zero;
         (mapPointContainer.transform.parent as RectTransform).anchorMax = Vector2.zero;
         (mapPointContainer.transform.parent as RectTransform).anchoredPosition = lastPos;
-        mapPointContainer.transform.parent.DOScale(Vector3.one, MOUSE_SELECTION_DELAY);
+        mapPointContainer.transform.parent.DOScale(Vector3.one, 0.15f);
     }
 
     private void Update()
@@ -853,7 +853,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHMovementAxis());
                         // Stick input must pass the dead zone, and a new pick needs 0.33 s since
                         // the last one.
-                        if ((Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY))
+                        if ((Mathf.Abs(horizontal) > 0.33f || Mathf.Abs(vertical) > 0.33f))
                         {
                             if (Time.realtimeSinceStartup - lastSelectionTime > GAMEPAD_SELECTION_DELAY)
                             {
@@ -1046,20 +1046,19 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         float vertical = inputHandler.GetAxis(PlayerInputAxes.GetVScrollAxis());
         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHScrollAxis());
 
-        // The selection delay value doubles as the stick dead zone, 0.33.
-        if (Mathf.Abs(vertical) < GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(vertical) < 0.33f)
         {
             vertical = 0;
             yScrollRatio = 0;
         }
 
-        if (Mathf.Abs(horizontal) < GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(horizontal) < 0.33f)
         {
             horizontal = 0;
             xScrollRatio = 0;
         }
 
-        if (Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY)
+        if (Mathf.Abs(vertical) > 0.33f || Mathf.Abs(horizontal) > 0.33f)
         {
             ScrollCameraBy(true, -horizontal, -vertical);
         }
@@ -1256,7 +1255,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
         // The click-to-move path keeps running only while the stick rests inside the dead zone. A
         // ship without fuel also keeps following it, which is what lets a tow reach port.
-        if (isMovingTo && ((Mathf.Abs(movement.x) < GAMEPAD_SELECTION_DELAY && Mathf.Abs(movement.y) < GAMEPAD_SELECTION_DELAY) || !player.hasFuel()))
+        if (isMovingTo && ((Mathf.Abs(movement.x) < 0.33f && Mathf.Abs(movement.y) < 0.33f) || !player.hasFuel()))
         {
             player.docked = false;
             // The step is scaled by the canvas scale so the speed on screen matches the stick
@@ -1302,7 +1301,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             isMovingTo = false;
 
-            if (Mathf.Abs(vertical) > GAMEPAD_SELECTION_DELAY || Mathf.Abs(horizontal) > GAMEPAD_SELECTION_DELAY)
+            if (Mathf.Abs(vertical) > 0.33f || Mathf.Abs(horizontal) > 0.33f)
             {
                 float fuelUsed = player.getFuelConsumptionPerSecond(Profile.getInstance());
                 player.docked = false;
@@ -1463,7 +1462,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
     {
         float vertical = inputHandler.GetAxis(PlayerInputAxes.GetVMovementAxis());
         float horizontal = inputHandler.GetAxis(PlayerInputAxes.GetHMovementAxis());
-        if (vertical > GAMEPAD_SELECTION_DELAY)
+        if (vertical > 0.33f)
         {
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
 
@@ -1493,7 +1492,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
             lastButtonPress = BUTTON_PRESS_DELAY;
         }
-        else if (vertical < -GAMEPAD_SELECTION_DELAY)
+        else if (vertical < -0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
@@ -1523,7 +1522,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
             }
             lastButtonPress = BUTTON_PRESS_DELAY;
         }
-        else if (horizontal > GAMEPAD_SELECTION_DELAY)
+        else if (horizontal > 0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
@@ -1552,7 +1551,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                 RefreshIndicator();
             }
         }
-        else if (horizontal < -GAMEPAD_SELECTION_DELAY)
+        else if (horizontal < -0.33f)
         {
             lastButtonPress = BUTTON_PRESS_DELAY;
             IslandMapStruct sample = profile.activeSession.currentMap.islands[pointIndex];
@@ -1684,7 +1683,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         selector.gameObject.SetActive(true);
         selector.DOComplete();
         selector.color = new Color(1, 1, 1, 0);
-        selector.DOFade(1, BUTTON_PRESS_DELAY);
+        selector.DOFade(1, 0.25f);
     }
     public void DisplayIslandInfo(int id, bool forced = false, bool instant = false)
     {
@@ -1698,7 +1697,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         Profile profile = Profile.getInstance();
         islandInfoDisplay.DOComplete();
         islandInfoDisplay.gameObject.SetActive(true);
-        islandInfoDisplay.GetComponent<Image>().DOFade(1, BUTTON_PRESS_DELAY);
+        islandInfoDisplay.GetComponent<Image>().DOFade(1, 0.25f);
 
         islandInfoDisplay.Reset(!canSeeIslandInfo(id), profile.activeSession.currentMap.islands[id].name, instant);
         ShowSelector(islandSelector);
@@ -1853,13 +1852,13 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
             activeSelection = -1;
             islandInfoDisplay.HideAll(false);
             islandInfoDisplay.DOComplete();
-            islandInfoDisplay.GetComponent<Image>().DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            islandInfoDisplay.GetComponent<Image>().DOFade(0, 0.25f).OnComplete(() =>
             {
                 islandInfoDisplay.gameObject.SetActive(false);
             });
             lastInfoDisplayed = -1;
             islandSelector.DOComplete();
-            islandSelector.DOFade(0, BUTTON_PRESS_DELAY).OnComplete(() =>
+            islandSelector.DOFade(0, 0.25f).OnComplete(() =>
             {
                 islandSelector.gameObject.SetActive(false);
             });
@@ -2143,32 +2142,32 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
         {
             MenuManager.AttemptClose(MenuManager.currentManager.getCurrentMenu());
         }
-        bool subMapComplete = false;
+        bool found = false;
         ShipData data = null;
-        GameObject selectedShip = null;
+        GameObject officeIsland = null;
         int ship = 0;
         if (caravanOffices != null)
         {
             // Stops at the first caravan without a route across all offices.
-            for (int i = 0; i < caravanOffices.Count && !subMapComplete; i++)
+            for (int i = 0; i < caravanOffices.Count && !found; i++)
             {
                 ship = 0;
                 foreach (ShipData checkData in caravanOffices[i].availableShipList)
                 {
                     if (!checkData.HasRoute())
                     {
-                        selectedShip = getIslandWithid(caravanOffices[i].islandId);
+                        officeIsland = getIslandWithid(caravanOffices[i].islandId);
                         data = checkData;
-                        subMapComplete = true;
+                        found = true;
                         break;
                     }
                     ship++;
                 }
             }
         }
-        if (subMapComplete)
+        if (found)
         {
-            FocusMap((selectedShip.transform as RectTransform).anchoredPosition, true, false);
+            FocusMap((officeIsland.transform as RectTransform).anchoredPosition, true, false);
             // The ship's position in its office is passed as the color index, the same as the
             // route colors.
             SetCaravanData(data, ship);
