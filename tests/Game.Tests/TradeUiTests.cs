@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 using static TestWorld;
 
-/// <summary>Jobs 14 to 16: trading at a trade post, stocking the player's market, storage, donations and marks,
+/// <summary>Trading at a trade post, stocking the player's market, storage, donations and marks,
 /// through ContainerControls in the island scene, its panels clicked as the player clicks them.</summary>
 public class TradeUiTests
 {
